@@ -1,0 +1,20 @@
+using ZenvoNo.Mobile.Models;
+using ZenvoNo.Mobile.ViewModels;
+using ZenvoNo.UI.Localization;
+using Microsoft.Maui.Controls;
+using ZenvoNo.Mobile.Printing;
+
+namespace ZenvoNo.Mobile.Pages;
+
+/// <summary>
+/// Page de détail d'une commande.
+/// </summary>
+public partial class OrderDetailPage : ContentPage
+{
+    private sealed class Marker
+    {
+        public Marker()
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+public interface IForceKeyboardDismissalService
+{
+    void DismissKeyboard();
+}

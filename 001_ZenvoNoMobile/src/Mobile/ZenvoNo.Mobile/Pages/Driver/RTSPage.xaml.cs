@@ -1,0 +1,10 @@
+#nullable disable
+
+using ZenvoNo.Mobile.PageModels;
+
+namespace ZenvoNo.Mobile.Pages.Driver;
+
+public partial class RTSPage : ContentPage
+{
+	protected override void OnAppearing() => base.OnAppearing();
+}

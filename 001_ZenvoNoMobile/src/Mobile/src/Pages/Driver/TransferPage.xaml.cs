@@ -1,0 +1,31 @@
+using ZenvoNo.Mobile.Helpers;
+using ZenvoNo.Mobile.ViewModels.Driver;
+using System;
+using System.Runtime.ExceptionServices;
+using ZXing.Net.Maui;
+using ZXing.Net.Maui.Controls;
+
+namespace ZenvoNo.Mobile.Pages.Driver;
+
+public partial class TransferPage : ContentPage
+{
+    TransferPageModel pageModel;
+
+    public TransferPage(TransferPageModel pageModel)
+    {
+        InitializeComponent();
+
+        this.pageModel = pageModel;
+        BindingContext = pageModel;
+    }
+
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+
+        if (pageModel?.AppearingCommand.CanExecute(null) == true)
+            await pageModel.AppearingCommand.ExecuteAsync(null);
+
+        txtSearch.Unfocus();
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZenvoNo.Mobile.PageModels
+{
+    public class RemoveSearchFocus
+    {
+        public RemoveSearchFocus()
+        {
+        }
+    }
+}

@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using ZenvoNo.Mobile.Classes;
+using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using Microsoft.Data.Sqlite;
+using System.Net.Http;
+using Newtonsoft.Json;
+using ZenvoNo.Mobile.PageModels;
+
+public class Order 
+{
+    public int OrderId { get; set; }
+    public int OrderTypeId { get; set; }
+    public string OrderReference { get; set; }
+    public string Barcode { get; set; }
+    public string status { get; set; }
+    public int CompanyId { get; set; }
+    public DateTime CreatedDate { get; set; }
+    public int ClientId { get; set; }
+    public string ClientName { get; set; }
+    public int ServiceId { get; set; }
+    public int ServiceTypeId { get; set; }
+    public int ShipmentTypeId { get; set; }
+    public int ShipperId { get; set; }
+    public int ShipperContactId { get; set; }
+    public int ShipperAddressId { get; set; }
+    public int ConsigneeId { get; set; }
+    public int ConsigneeContactId { get; set; }
+    public int ConsigneeAddressId { get; set; }
+    public string ConsigneeContactMobileNumber { get; set; }
+    public string ShipperReference { get; set; }
+    public double NumberOfPieces { get; set; }
+    public double ActualWeightKG { get; set; }
+    public double DimensionLength { get; set; }
+    public double DimensionWidth { get; set; }
+    public double DimensionHeight { get; set; }
+    public double VolumeWeightCBM { get; set; }
+    public double ShipmentValue { get; set; }
+    public int CurrencyId { get; set; }
+    public DateTime PickupDate { get; set; }
+    public DateTime PickupTimeFrom { get; set; }
+    public DateTime PickupTimeTo { get; set; }
+    public DateTime DeliveryDate { get; set; }
+    public DateTime DeliveryTimeFrom { get; set; }
+    public DateTime DeliveryTimeTo { get; set; }
+    public string PickupSpecialInstructions { get; set; }
+    public string DeliverySpecialInstructions { get; set; }
+    public bool AutoAssign { get; set; }
+    public double TotalTariff { get; set; }
+    public double TotalDiscount { get; set; }
+    public double TotalReturn { get; set; }
+    public double TotalSurcharge { get; set; }
+    public double TotalVAT { get; set; }
+    public int ParentId { get; set; }
+    public int VehicleTypeId { get; set; }
+    public bool Confirmed { get; set; }
+    public double CODAmount { get; set; }
+    public int UsersId { get; set; }
+    public string ImageCOD { get; set; }
+    public int PickupDeliveryStatusId { get; set; }
+    public int LocationId { get; set; }
+    public int ZoneId { get; set; }
+    public int BinsId { get; set; }
+    public string LocationName { get; set; }
+    public string ToLocationName { get; set; }
+    public bool ShowDelete { get; set; }
+    public int CODCollectedEmployeeId { get; set; }
+    public int CODReceivedEmployeeId { get; set; }
+    public DateTime? CODCollectedDateTime { get; set; }
+    public DateTime? CODReceivedDateTime { get; set; }
+    public string AlternateReference { get; set; }
+    public bool Validated { get; set; }
+    public int ValidatedBy { get; set; }
+    public DateTime? ValidatedOn { get; set; }
+    public bool Posted { get; set; }
+    public int PostedBy { get; set; }
+    public DateTime? PostedOn { get; set; }
+    public string OrderRef { get; set; }
+    public int ConsigneeAddressCityId { get; set; }
+    public string ConsigneeAddressCity { get; set; }
+    public string DeliveryDateStr { get; set; }
+    public bool Canceled { get; set; }
+    public bool PaidCOD { get; set; }
+    public int PaidCODBy { get; set; }
+    public DateTime? PaidCODOn { get; set; }
+    public int PaymentVoucherId { get; set; }
+    public List<OrderCod> OrderCod { get; set; }
+    public bool IsVirtual { get; set; }
+    public bool IsReturn { get; set; }
+    public string BinsName { get; set; }
+    public string LocationStatus { get; set; }
+    public string ShipperName { get; set; }
+    public int InvoiceId { get; set; }
+    public int BagId { get; set; }
+    public int OrderStatusId { get; set; }
+    public bool WalkIn { get; set; }
+    public double ChargeableWeight { get; set; }
+    public double ExchangeRate { get; set; }
+    public int ShipmentValueCurrencyId { get; set; }
+    public double DeliveryAttempt { get; set; }
+    public bool International { get; set; }
+    public bool Approved { get; set; }
+    public bool Rejected { get; set; }
+    public string RejectedNote { get; set; }
+    public int ManifestId { get; set; }
+    public int VendorId { get; set; }
+    public int RoutingViaCompanyId { get; set; }
+    public double NumberOfPackages { get; set; }
+    public double NumberOfItems { get; set; }
+    public double ContractualWeight { get; set; }
+    public double ContractualLength { get; set; }
+    public double ContractualWidth { get; set; }
+    public double ContractualHeight { get; set; }
+    public double ContractualCBM { get; set; }
+    public double ContractualChargeableWeight { get; set; }
+    public double TotalCustoms { get; set; }
+    public int TotalCustomsCurrencyId { get; set; }
+    public int ShipmentTermsId { get; set; }
+    public int BusinessTypeId { get; set; }
+    public string ShipmentReason { get; set; }
+    public bool ReturnsService { get; set; }
+    public string Notes { get; set; }
+    public double CostOfGoods { get; set; }
+    public int CostOfGoodsCurrencyId { get; set; }
+    public string EORI { get; set; }
+    public double FreightCost { get; set; }
+    public int FreightCostCurrencyId { get; set; }
+    public int OrderInternationalTypeId { get; set; }
+    public string Documents { get; set; }
+    public bool WithItem { get; set; }
+    public bool ThirdParty { get; set; }
+    public double ClearanceValue { get; set; }
+    public double TotalEstimatedValuePerKG { get; set; }
+    public double GoodsEstimatedValue { get; set; }
+    public double CleranceDuty { get; set; }
+    public string InforReference { get; set; }
+    public string Label { get; set; }
+    public bool IsPartialSorted { get; set; }
+    public List<OrderCodList> CodRefundList { get; set; }
+    public string OrderTypeName { get; set; }
+    public string ConsigneeName { get; set; }
+}

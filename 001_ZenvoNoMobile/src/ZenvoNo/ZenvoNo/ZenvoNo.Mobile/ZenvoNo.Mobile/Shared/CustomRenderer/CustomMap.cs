@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Xamarin.Forms.Maps;
+namespace CustomRenderer
+{
+    public class CustomMap : Map
+    {
+        public List<CustomPin> CustomPins { set; get; }
+    }
+
+    public class CustomPin : Pin
+    {
+        public string Name { set; get; }
+        public string Url { set; get; }
+        public string Icon { set; get; }
+    }
+}
