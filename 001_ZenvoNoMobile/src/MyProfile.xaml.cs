@@ -2,6 +2,7 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Storage;
 using Newtonsoft.Json;
 using ZenvoNo.Mobile.Classes;
+using ZenvoNo.Mobile.Models;
 
 namespace ZenvoNo.Mobile.Pages;
 

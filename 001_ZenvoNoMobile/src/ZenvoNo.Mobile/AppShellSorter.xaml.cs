@@ -1,18 +1,10 @@
 using ZenvoNo.Mobile.Pages;
-using ZenvoNo.Mobile.Pages.Sorter;
-using ZenvoNo.Mobile.Pages.Sorter.Master;
-using ZenvoNo.Mobile.Utilities;
-using ZenvoNo.Shared.Models.Enums;
-using ZenvoNo.Shared.Utilities;
-using ZenvoNo.UI.Resources.Themes;
-using ZenvoNo.UI.ViewModels;
 using System.Runtime.CompilerServices;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;
 using ZenvoNo.Mobile.Classes;
-using ZenvoNo.UI.Helpers;
 
 namespace ZenvoNo.Mobile
 {

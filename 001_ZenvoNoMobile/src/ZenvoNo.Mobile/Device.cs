@@ -1,3 +1,4 @@
+namespace ZenvoNo.Mobile.Devices;
 public class Device
 {
     public int DeviceId { get; set; }

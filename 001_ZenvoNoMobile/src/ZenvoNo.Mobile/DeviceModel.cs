@@ -2,6 +2,7 @@ using System.Net.Http;
 using System.Text;
 using ZenvoNo.Mobile.Classes;
 using Newtonsoft.Json;
+using Device = ZenvoNo.Mobile.Devices.Device;
 
 public class DeviceModel
 {

@@ -4,10 +4,6 @@ using System.Net.Http.Headers;
 using System.Text;
 
 namespace ZenvoNo.Mobile;
-public class EmployeeEmployeeTask
-{
-}
-
 public class EmployeeEmployeeTaskModel
 {
     HttpClient httpClient;

@@ -1,9 +1,6 @@
 using ZenvoNo.Mobile.ViewModels;
 using System;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile
 {

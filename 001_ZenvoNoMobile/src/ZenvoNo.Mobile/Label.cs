@@ -2,7 +2,7 @@ using ZenvoNo.Mobile.Classes;
 using Newtonsoft.Json;
 using System.Net.Http.Headers;
 using System.Text;
-namespace ZenvoNo.Mobile;
+namespace ZenvoNo.Mobile.Labels;
 public class Label
 {
     public int LabelId { get; set; }

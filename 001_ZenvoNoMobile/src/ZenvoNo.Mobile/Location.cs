@@ -3,7 +3,7 @@ using ZenvoNo.Mobile.Classes;
 using Newtonsoft.Json;
 using Microsoft.Maui.Maps;
 
-namespace ZenvoNo.Mobile;
+namespace ZenvoNo.Mobile.Locations;
 public class Location
 {
     public int LocationId { get; set; }

@@ -1,13 +1,6 @@
 using CommunityToolkit.Maui;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Pages;
-using ZenvoNo.Mobile.Pages.Sorter;
-using ZenvoNo.Mobile.Pages.Sorter.Master;
-using ZenvoNo.Mobile.Platforms.Android;
-using ZenvoNo.Mobile.Services;
-using ZenvoNo.Mobile.Utilities;
-using ZenvoNo.UI.Resources.Themes;
-using ZenvoNo.UI.ViewModels;
 using Syncfusion.Maui.Toolkit.Hosting;
 using Syncfusion.Maui.Core.Hosting;
 using Syncfusion.Maui.Toolkit.Internals;
@@ -15,7 +8,6 @@ using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Views;
 using SkiaSharp.Views.Maui.Controls.Hosting;
 using ZXing.Net.Maui.Controls;
-using ZenvoNo.Mobile.Pages.Production;
 
 namespace ZenvoNo.Mobile
 {
@@ -32,6 +24,7 @@ namespace ZenvoNo.Mobile
             });
 #endif
             builder
+                .UseMauiApp<App>()
                 .UseMauiCommunityToolkit()
                 .UseMauiMaps()
                 .ConfigureFonts(fonts =>

@@ -1,8 +1,5 @@
 using ZenvoNo.Mobile.Classes;
 using System;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile
 {

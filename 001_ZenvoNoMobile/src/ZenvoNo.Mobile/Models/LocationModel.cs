@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Location = ZenvoNo.Mobile.Locations.Location;
 using System;
 using System.Collections.Generic;
 using ZenvoNo.Mobile.Classes;

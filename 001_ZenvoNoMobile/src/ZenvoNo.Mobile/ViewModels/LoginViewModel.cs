@@ -1,8 +1,6 @@
 using ZenvoNo.Mobile.Classes;
 using System;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
-using Xamarin.Forms;
 
 namespace ZenvoNo.Mobile.ViewModels
 {

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using System.Net.Http.Headers;
 using System.Text;
 
-namespace ZenvoNo.Mobile
+namespace ZenvoNo.Mobile.Routings
 {
     public class Routing
     {

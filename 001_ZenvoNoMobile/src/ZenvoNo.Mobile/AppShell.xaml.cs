@@ -1,0 +1,9 @@
+namespace ZenvoNo.Mobile;
+
+public partial class AppShell : Shell
+{
+    public AppShell()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZenvoNo.Mobile;
+
+public partial class AppShellDriver : Shell
+{
+    public AppShellDriver()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,166 @@
+using System.Reflection;
+using System.Text;
+using Maui.StandIn;
+using Microsoft.Maui;
+using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Networking;
+using Microsoft.Maui.Storage;
+using Syncfusion.Maui.Toolkit.SegmentedControl;
+using ZenvoNo.Backend;
+using ZenvoNo.Mobile;
+using ZenvoNo.Mobile.Classes;
+
+namespace ZenvoNo.Host;
+
+// The host's part: starts the back end replacement (live and test), points the app at it, starts the app through
+// MauiProgram, prints the page the user sees and carries out the user's commands.
+public sealed class Session : IAsyncDisposable
+{
+    public BackendServer Live { get; private set; }
+    public BackendServer Test { get; private set; }
+    int logSeen, dialogSeen;
+
+    public static async Task<Session> StartAsync(string appData = null)
+    {
+        var session = new Session { Live = await BackendServer.StartAsync(), Test = await BackendServer.StartAsync() };
+        Environment.SetEnvironmentVariable("ZENVONO_API_URL", session.Live.BaseUrl);
+        Environment.SetEnvironmentVariable("ZENVONO_API_URL_TEST", session.Test.BaseUrl);
+        if (appData != null) Environment.SetEnvironmentVariable("ZENVONO_APPDATA", appData);
+        SharedClass.ChangeMasterConnection(Preferences.Get("isDev", "") == "True");
+        session.logSeen = DeviceState.Log.Count;
+        session.dialogSeen = Dialogs.Log.Count;
+        Ui.StartApp(MauiProgram.CreateMauiApp());
+        return session;
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        while (Dialogs.Pending != null) Dialogs.Cancel();
+        await Live.DisposeAsync();
+        await Test.DisposeAsync();
+    }
+
+    public const string Help = "commands: show | tap <name or text> | type <name or placeholder> <text> | select <name> <index> | " +
+        "answer <button or text> | back | network on|off | permission granted|denied | quit";
+
+    // Carries out one command line and returns what the screen shows afterwards.
+    public string Execute(string line)
+    {
+        var parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return Show();
+        var arg = parts.Length > 1 ? parts[1] : "";
+        switch (parts[0].ToLowerInvariant())
+        {
+            case "show": break;
+            case "tap": Tap(arg); break;
+            case "type":
+                var (target, text) = Split(arg);
+                Ui.Run(() => ((InputView)Find(target, e => e is InputView)).Text = text);
+                break;
+            case "select":
+                var (name, index) = Split(arg);
+                Ui.Run(() => Select(Find(name, e => e is SfSegmentedControl), int.Parse(index)));
+                break;
+            case "answer": Dialogs.Answer(arg); break;
+            case "back": Ui.Back(); break;
+            case "network": DeviceState.NetworkAccess = arg == "off" ? NetworkAccess.None : NetworkAccess.Internet; break;
+            case "permission": DeviceState.PermissionAnswer = arg == "denied" ? PermissionStatus.Denied : PermissionStatus.Granted; break;
+            default: return Help;
+        }
+        return Show();
+    }
+
+    static (string, string) Split(string arg)
+    {
+        var p = arg.Split(' ', 2);
+        return (p[0], p.Length > 1 ? p[1] : "");
+    }
+
+    static void Select(Element element, int index)
+    {
+        if (element is SfSegmentedControl segments) segments.SelectedIndex = index;
+    }
+
+    void Tap(string target)
+    {
+        var shell = Ui.CurrentShell;
+        var tab = shell?.Items.SelectMany(i => i.Items).SelectMany(s => s.Items)
+            .FirstOrDefault(c => c.IsVisible && string.Equals(c.Title, target, StringComparison.OrdinalIgnoreCase));
+        if (tab != null && Ui.CurrentPage?.Parent is ShellContent) { Ui.SelectTab(tab); return; }
+        Ui.Tap(Find(target, e => e is Button or ImageButton || e is View v && v.GestureRecognizers.Count > 0));
+    }
+
+    // An element of the current page by x:Name, text or placeholder.
+    static Element Find(string target, Func<Element, bool> kind)
+    {
+        var page = Ui.CurrentPage ?? throw new InvalidOperationException("No page is shown.");
+        var named = Names(page).FirstOrDefault(n => string.Equals(n.Key, target, StringComparison.OrdinalIgnoreCase)).Value;
+        if (named != null && kind(named)) return named;
+        return Visible(page).FirstOrDefault(e => kind(e) && string.Equals(TextOf(e), target, StringComparison.OrdinalIgnoreCase))
+            ?? throw new InvalidOperationException($"Nothing called '{target}' on this page.");
+    }
+
+    static Dictionary<string, Element> Names(Page page) =>
+        page.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+            .Where(f => typeof(Element).IsAssignableFrom(f.FieldType) && f.GetValue(page) != null)
+            .GroupBy(f => f.GetValue(page)).ToDictionary(g => g.First().Name, g => (Element)g.Key);
+
+    static IEnumerable<Element> Visible(Element element)
+    {
+        if (element is VisualElement { IsVisible: false }) yield break;
+        yield return element;
+        foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>())
+            foreach (var e in Visible(child)) yield return e;
+    }
+
+    static string TextOf(Element e) => e switch
+    {
+        Button b => b.Text,
+        Label l => l.Text,
+        InputView i => string.IsNullOrEmpty(i.Text) ? (i as Entry)?.Placeholder : i.Text,
+        ImageButton ib => (ib.Source as FileImageSource)?.File,
+        _ => null,
+    };
+
+    // The page the user sees, as text: title, tabs, labels, entries, buttons, then dialogs and device events.
+    public string Show()
+    {
+        var sb = new StringBuilder();
+        var page = Ui.CurrentPage;
+        if (page == null) return "(no page)";
+        var shell = Ui.CurrentShell;
+        sb.AppendLine($"== {page.GetType().Name}{(string.IsNullOrEmpty(page.Title) ? "" : ": " + page.Title)} ==");
+        if (shell != null && page.Parent is ShellContent current)
+        {
+            var tabs = shell.CurrentItem?.Items.SelectMany(s => s.Items).Where(c => c.IsVisible && c.Title != null).ToList();
+            if (tabs?.Count > 1) sb.AppendLine("tabs: " + string.Join(" | ", tabs.Select(c => c == current ? $"*{c.Title}*" : c.Title)));
+        }
+        var names = Names(page).ToDictionary(n => n.Value, n => n.Key);
+        if (Shell.GetTitleView(page) is View titleView) Describe(titleView, names, sb);
+        foreach (var e in Visible(page)) Describe(e, names, sb);
+        var dialogs = Dialogs.Log.Skip(dialogSeen).ToList();
+        foreach (var d in dialogs) sb.AppendLine($"dialog: {d}{(d.IsAnswered ? $" -> {d.Answer}" : "")}");
+        if (dialogs.All(d => d.IsAnswered)) dialogSeen += dialogs.Count;
+        foreach (var what in DeviceState.Log.Skip(logSeen)) sb.AppendLine($"device: {what}");
+        logSeen = DeviceState.Log.Count;
+        return sb.ToString().TrimEnd();
+    }
+
+    static void Describe(Element e, Dictionary<Element, string> names, StringBuilder sb)
+    {
+        var name = names.TryGetValue(e, out var n) ? n : null;
+        var line = e switch
+        {
+            Label l when !string.IsNullOrEmpty(l.Text) => (l.GestureRecognizers.Count > 0 ? "[link] " : "") + l.Text,
+            Entry x => $"[entry {name ?? x.Placeholder}] " + (string.IsNullOrEmpty(x.Text) ? $"({x.Placeholder})" : x.IsPassword ? new string('*', x.Text.Length) : x.Text),
+            Button b => $"[button] {b.Text}",
+            ImageButton ib => $"[image button {name ?? TextOf(ib)}]",
+            Image i when i.GestureRecognizers.Count > 0 => $"[image {name}] {i.Source}",
+            ActivityIndicator { IsRunning: true } => "(working...)",
+            SfSegmentedControl s => $"[segments {name}] selected {s.SelectedIndex}",
+            _ => null,
+        };
+        if (line != null) sb.AppendLine(line);
+    }
+}
