@@ -137,7 +137,6 @@ public sealed class Session : IAsyncDisposable
             if (tabs?.Count > 1) sb.AppendLine("tabs: " + string.Join(" | ", tabs.Select(c => c == current ? $"*{c.Title}*" : c.Title)));
         }
         var names = Names(page).ToDictionary(n => n.Value, n => n.Key);
-        if (Shell.GetTitleView(page) is View titleView) Describe(titleView, names, sb);
         foreach (var e in Visible(page)) Describe(e, names, sb);
         var dialogs = Dialogs.Log.Skip(dialogSeen).ToList();
         foreach (var d in dialogs) sb.AppendLine($"dialog: {d}{(d.IsAnswered ? $" -> {d.Answer}" : "")}");
