@@ -6,7 +6,9 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
+using BarcodeScanning;
 using Syncfusion.Maui.Toolkit.SegmentedControl;
+using Syncfusion.SfChart.XForms;
 using ZenvoNo.Backend;
 using ZenvoNo.Mobile;
 using ZenvoNo.Mobile.Classes;
@@ -42,7 +44,7 @@ public sealed class Session : IAsyncDisposable
     }
 
     public const string Help = "commands: show | tap <name or text> | type <name or placeholder> <text> | select <name> <index> | " +
-        "answer <button or text> | back | network on|off | permission granted|denied | quit";
+        "scan <code> | wait <seconds> | search <name> <text> | refresh | answer <button or text> | back | network on|off | permission granted|denied | quit";
 
     // Carries out one command line and returns what the screen shows afterwards.
     public string Execute(string line)
@@ -60,8 +62,15 @@ public sealed class Session : IAsyncDisposable
                 break;
             case "select":
                 var (name, index) = Split(arg);
-                Ui.Run(() => Select(Find(name, e => e is SfSegmentedControl), int.Parse(index)));
+                Ui.Run(() => Select(Find(name, e => e is SfSegmentedControl or Picker or ListView), int.Parse(index)));
                 break;
+            case "scan": Scan(arg); break;
+            case "wait": Ui.RunFor(TimeSpan.FromSeconds(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture))); break;
+            case "search":
+                var (bar, words) = Split(arg);
+                Ui.Run(() => { var b = (SearchBar)Find(bar, e => e is SearchBar); b.Text = words; b.OnSearchButtonPressed(); });
+                break;
+            case "refresh": Ui.Run(() => Visible(Ui.CurrentPage).OfType<RefreshView>().First().IsRefreshing = true); break;
             case "answer": Dialogs.Answer(arg); break;
             case "back": Ui.Back(); break;
             case "network": DeviceState.NetworkAccess = arg == "off" ? NetworkAccess.None : NetworkAccess.Internet; break;
@@ -80,6 +89,17 @@ public sealed class Session : IAsyncDisposable
     static void Select(Element element, int index)
     {
         if (element is SfSegmentedControl segments) segments.SelectedIndex = index;
+        if (element is Picker picker) picker.SelectedIndex = index;
+        if (element is ListView list) list.NotifyRowTapped(index);
+    }
+
+    // A code read the way the page reads codes: its camera when one is on and shown, else the scanner typing into its entry.
+    static void Scan(string code)
+    {
+        var shown = Visible(Ui.CurrentPage ?? throw new InvalidOperationException("No page is shown.")).ToList();
+        if (shown.OfType<CameraView>().FirstOrDefault(c => c.CameraEnabled) is { } camera) { Ui.Run(() => camera.Detect(code)); return; }
+        var entry = shown.OfType<NoKeyboardEntry>().FirstOrDefault(x => x.IsEnabled) ?? throw new InvalidOperationException("Nothing on this page reads codes.");
+        Ui.Run(() => { entry.Text = code; entry.SendCompleted(); });
     }
 
     void Tap(string target)
@@ -87,8 +107,26 @@ public sealed class Session : IAsyncDisposable
         var shell = Ui.CurrentShell;
         var tab = shell?.Items.SelectMany(i => i.Items).SelectMany(s => s.Items)
             .FirstOrDefault(c => c.IsVisible && string.Equals(c.Title, target, StringComparison.OrdinalIgnoreCase));
-        if (tab != null && Ui.CurrentPage?.Parent is ShellContent) { Ui.SelectTab(tab); return; }
-        Ui.Tap(Find(target, e => e is Button or ImageButton || e is View v && v.GestureRecognizers.Count > 0));
+        if (tab != null && Ui.CurrentPage?.Parent is ShellContent current && current != tab) { Ui.SelectTab(tab); return; }
+        var e = Find(target, e => e is Button or ImageButton || e is View v && v.GestureRecognizers.Count > 0 || RowOf(e).List != null);
+        if (e is Label && RowOf(e) is ({ } list, var item) && Tappable(e) == null) Ui.Select(list, SelectableItemsView.SelectedItemProperty, item);
+        else Ui.Tap(Tappable(e) ?? e);
+    }
+
+    // The list and item of the row (of a CollectionView) that holds the element.
+    static (SelectableItemsView List, object Item) RowOf(Element e)
+    {
+        for (; e?.Parent != null; e = e.Parent)
+            if (e.Parent is SelectableItemsView list) return (list, e.BindingContext);
+        return (null, null);
+    }
+
+    // The element itself or, in a list row, the part of the row around it that has a tap gesture.
+    static Element Tappable(Element e)
+    {
+        for (var a = e; a != null && a is not ItemsView; a = a.Parent)
+            if (a is View { GestureRecognizers.Count: > 0 } || a == e && a is Button or ImageButton) return a;
+        return null;
     }
 
     // An element of the current page by x:Name, text or placeholder.
@@ -116,6 +154,7 @@ public sealed class Session : IAsyncDisposable
 
     static string TextOf(Element e) => e switch
     {
+        Button { Text: null or "" } b => b.GetType() != typeof(Button) ? b.GetType().Name : b.ImageSource is FontImageSource f ? $"icon {char.ConvertToUtf32(f.Glyph, 0):X}" : null,
         Button b => b.Text,
         Label l => l.Text,
         InputView i => string.IsNullOrEmpty(i.Text) ? (i as Entry)?.Placeholder : i.Text,
@@ -151,13 +190,18 @@ public sealed class Session : IAsyncDisposable
         var name = names.TryGetValue(e, out var n) ? n : null;
         var line = e switch
         {
+            Label l when !string.IsNullOrEmpty(l.Text) && RowOf(l) is ({ } list, var item) => list.SelectedItem == item ? $"*{l.Text}*" : l.Text,
             Label l when !string.IsNullOrEmpty(l.Text) => (l.GestureRecognizers.Count > 0 ? "[link] " : "") + l.Text,
             Entry x => $"[entry {name ?? x.Placeholder}] " + (string.IsNullOrEmpty(x.Text) ? $"({x.Placeholder})" : x.IsPassword ? new string('*', x.Text.Length) : x.Text),
-            Button b => $"[button] {b.Text}",
+            Button b => $"[button] {TextOf(b)}",
+            SearchBar x => $"[search {name ?? x.Placeholder}] " + (string.IsNullOrEmpty(x.Text) ? $"({x.Placeholder})" : x.Text),
             ImageButton ib => $"[image button {name ?? TextOf(ib)}]",
             Image i when i.GestureRecognizers.Count > 0 => $"[image {name}] {i.Source}",
             ActivityIndicator { IsRunning: true } => "(working...)",
             SfSegmentedControl s => $"[segments {name}] selected {s.SelectedIndex}",
+            Picker p => $"[picker {name ?? p.Title}] {p.Title}: " + string.Join(" | ", p.Items.Select((t, i) => i == p.SelectedIndex ? $"*{t}*" : t)),
+            SfChart c => $"[chart] {c.Title?.Text}" + string.Concat(c.Series.Select(x => "\n  " + string.Join(", ", x.Points.Select(p => $"{p.X}: {p.Y:N2}")))),
+            CameraView c => $"[camera {name}] {(c.CameraEnabled ? "on" : "off")}",
             _ => null,
         };
         if (line != null) sb.AppendLine(line);

@@ -39,11 +39,12 @@ public sealed partial class BackendServer
                 && (Str(parameter, "Type") == "COD" ? cod.Contains(Int(t, "MainParentId")) : Str(t, "AssignDateTime").StartsWith(day))).ToList();
         }
 
-        // Category 2 stands for every category but 1; BinsId ≠ 0 keeps that bin; GroupByParent keeps one task per shipment.
+        // Category 2 stands for every category but 1; BinsId or ShipperId ≠ 0 keeps that bin or shipper; GroupByParent keeps one task per shipment.
         IResult List(JObject body, JObject parameter)
         {
-            int category = Int(parameter, "PickupDeliveryCategoryId"), bin = Int(body, "BinsId");
-            var rows = Mine(body, parameter).Where(t => (category == 2 ? Category(t) != 1 : Category(t) == category) && (bin == 0 || Int(t, "BinsId") == bin));
+            int category = Int(parameter, "PickupDeliveryCategoryId"), bin = Int(body, "BinsId"), shipper = Int(body, "ShipperId");
+            var rows = Mine(body, parameter).Where(t => (category == 2 ? Category(t) != 1 : Category(t) == category) && (bin == 0 || Int(t, "BinsId") == bin)
+                && (shipper == 0 || Int(t, "ShipperId") == shipper));
             if (Str(body, "GroupByParent") == "True") rows = rows.GroupBy(t => Int(t, "MainParentId")).Select(g => g.First());
             return Paged(body, rows.ToList());
         }
@@ -107,7 +108,7 @@ public sealed partial class BackendServer
             return Json(counts);
         });
         api.MapPost($"{pd}/GetCountMobileTransfer", async (HttpRequest request) =>
-            Json(Counts(Sorted(await Counted(request)), "TotalPending", "TotalCheckOut", "TotalCheckIn", "TotalDone", "TotalRejected")));
+            Json(Counts(Sorted(await Counted(request)), "TotalPending", "TotalCheckOut", "TotalCheckIn", "TotalDone", "TotalRejected", "TotalFailed")));
         api.MapPost($"{pd}/GetCountMobileRTS", async (HttpRequest request) =>
             Json(Counts(Sorted(await Counted(request)), "TotalPending", "TotalCheckOut", "TotalDelivery", "TotalDone", "TotalRejected")));
 

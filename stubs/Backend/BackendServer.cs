@@ -53,6 +53,7 @@ public sealed partial class BackendServer : IAsyncDisposable
         MapCrud(api);
         MapSorter(api);
         MapTasks(api);
+        MapDashboard(api);
     }
 
     public static async Task<BackendServer> StartAsync(string seedPath = null, TimeSpan? tokenLifetime = null)

@@ -15,10 +15,15 @@ public sealed class Store
     readonly Dictionary<string, Table> tables = new(StringComparer.OrdinalIgnoreCase);
     readonly object gate = new();
 
-    /// <summary>Loads the seed; "{today}", "{today+1}", "{today-1}" … in it become that date (yyyy-MM-dd).</summary>
+    /// <summary>Loads the seed; "{today}", "{today+1}", "{today-1}" … in it become that date (yyyy-MM-dd); "{today-1m}", "{today-1y}" count months, years.</summary>
     public Store(string seedJson)
     {
-        seedJson = Regex.Replace(seedJson, @"\{today([+-]\d+)?\}", m => DateTime.Today.AddDays(m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 0).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+        seedJson = Regex.Replace(seedJson, @"\{today(?:([+-]\d+)([my]?))?\}", m =>
+        {
+            int n = m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 0;
+            var day = m.Groups[2].Value == "y" ? DateTime.Today.AddYears(n) : m.Groups[2].Value == "m" ? DateTime.Today.AddMonths(n) : DateTime.Today.AddDays(n);
+            return day.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+        });
         foreach (var p in JsonConvert.DeserializeObject<JObject>(seedJson, Json).Properties())
         {
             tables[p.Name] = new Table();

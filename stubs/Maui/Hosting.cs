@@ -1,4 +1,4 @@
-// Stands in for MAUI hosting (MauiApp, MauiAppBuilder, fonts, handlers, UseMauiApp, UseMauiMaps) on the real dependency injection container.
+// Stands in for MAUI hosting (MauiApp, MauiAppBuilder, MauiApplication, fonts, handlers, UseMauiApp, UseMauiMaps) on the real dependency injection container.
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
 
@@ -72,6 +72,16 @@ namespace Microsoft.Maui.Hosting
             configureDelegate?.Invoke(new Handlers(builder));
             return builder;
         }
+    }
+}
+
+namespace Microsoft.Maui
+{
+    // The platform's application object (the host plays the platform): its services are those of the built MauiApp.
+    public class MauiApplication
+    {
+        public static MauiApplication Current { get; } = new();
+        public IServiceProvider Services => Hosting.MauiApp.CurrentServices;
     }
 }
 

@@ -64,5 +64,6 @@ namespace ZenvoNo.Mobile.Models
         public string ConsigneeContactName { get; set; }
         public string ConsigneeContactMobileNumber { get; set; }
         public int OrderHistoryStatusId { get; set; }
+        public override string ToString() => $"{Label} {DeliveryLocationName}";
     }
 }

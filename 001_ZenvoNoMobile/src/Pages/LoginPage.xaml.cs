@@ -52,7 +52,8 @@ public partial class LoginPage : ContentPage
                         Application.Current.Windows[0].Page = new AppShellDriver();
                         if (SharedClass.GetDriverTask() == ECustomShellTypes.Transfer.ToString())
                         {
-
+                            ((ShellContent)Shell.Current.FindByName("TabPickupPage")).IsVisible = false;
+                            ((ShellContent)Shell.Current.FindByName("TabDeliveryPage")).IsVisible = false;
                         }
                         else if (SharedClass.GetDriverTask() == ECustomShellTypes.Pickup.ToString())
                         {
@@ -61,11 +62,12 @@ public partial class LoginPage : ContentPage
                         }
                         else if (SharedClass.GetDriverTask() == ECustomShellTypes.Delivery.ToString())
                         {
-
+                            ((ShellContent)Shell.Current.FindByName("TabPickupPage")).IsVisible = false;
+                            ((ShellContent)Shell.Current.FindByName("TabTransferPage")).IsVisible = false;
                         }
                         else if (SharedClass.GetDriverTask() == ECustomShellTypes.PickupDelivery.ToString())
                         {
-
+                            ((ShellContent)Shell.Current.FindByName("TabTransferPage")).IsVisible = false;
                         }
                     }
                     else if (SharedClass.CurrentEmployee.EmployeeTypeId == 3) // Sorter

@@ -1,6 +1,8 @@
+using Microsoft.Extensions.DependencyInjection;
 using CommunityToolkit.Maui;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Pages;
+using ZenvoNo.Mobile.Services;
 using Syncfusion.Maui.Toolkit.Hosting;
 using Syncfusion.Maui.Core.Hosting;
 using Syncfusion.Maui.Toolkit.Internals;
@@ -36,6 +38,9 @@ namespace ZenvoNo.Mobile
                     fonts.AddFont("MaterialDesignIcons-webfont.ttf", "MaterialDesignIcons");
                 });
 
+            builder.Services.AddSingleton<IForceKeyboardDismissalService, Platforms.StandIn.ForceKeyboardDismissalService>();
+
+            builder.Services.AddSingleton<ModalErrorHandler>();
             return builder.Build();
         }
     }

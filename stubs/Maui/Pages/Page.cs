@@ -202,6 +202,7 @@ public class Page : VisualElement
     protected virtual bool OnBackButtonPressed() => false;
     public bool SendBackButtonPressed() => OnBackButtonPressed();
     public void ForceLayout() { }
+    public IPlatformElementConfiguration<T, Page> On<T>() where T : IConfigPlatform => new PlatformElementConfiguration<T, Page>(this);
 
     public Task DisplayAlert(string title, string message, string cancel) => Show(DialogKind.Alert, title, message, null, cancel);
 

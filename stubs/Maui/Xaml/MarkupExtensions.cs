@@ -248,5 +248,6 @@ namespace Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific
         public static readonly BindableProperty ModalPresentationStyleProperty = BindableProperty.CreateAttached("ModalPresentationStyle", typeof(UIModalPresentationStyle), typeof(Page), UIModalPresentationStyle.FullScreen);
         public static bool GetUseSafeArea(BindableObject element) => (bool)element.GetValue(UseSafeAreaProperty);
         public static void SetUseSafeArea(BindableObject element, bool value) => element.SetValue(UseSafeAreaProperty, value);
+        public static IPlatformElementConfiguration<iOS, Controls.Page> SetUseSafeArea(this IPlatformElementConfiguration<iOS, Controls.Page> config, bool value) { SetUseSafeArea(config.Element, value); return config; }
     }
 }

@@ -167,7 +167,9 @@ namespace Microsoft.Maui.Controls.Xaml
 
         sealed class Names(XamlLoader l) : IReferenceProvider
         {
-            public object FindByName(string name) => l.scope.FindByName(name) ?? (l.target as Element)?.FindByName(name);
+            // A template's own names, then those of the page it stands in (x:Reference from an item template to the page).
+            public object FindByName(string name) => l.scope.FindByName(name) ?? (l.root is BindableObject r ? NameScope.GetNameScope(r)?.FindByName(name) : null)
+                ?? (l.target as Element)?.FindByName(name);
         }
 
         public object GetService(Type serviceType)

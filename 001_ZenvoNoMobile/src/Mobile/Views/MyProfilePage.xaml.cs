@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using ZenvoNo.Mobile.Classes;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {

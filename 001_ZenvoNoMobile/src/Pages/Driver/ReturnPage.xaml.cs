@@ -1,12 +1,7 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Media;
-using ZenvoNo.Mobile.Components;
-using ZenvoNo.Mobile.Controls;
 using ZenvoNo.Mobile.Models;
-using ZenvoNo.Mobile.Resources.Styles;
-using ZenvoNo.Mobile.RestrictionRules.Driver;
 using ZenvoNo.Mobile.Services;
-using Syncfusion.Maui.SignaturePad;
 using System.Collections.ObjectModel;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;

@@ -32,14 +32,6 @@ public partial class TransferPage : ContentPage
     #endregion Constructeur
     #region Événements
 
-    protected override async void OnAppearing()
-    {
-        if (pageModel is not null)
-        {
-            await pageModel.InitAsync();
-        }
-    }
-
     private void OnSearchBarSearchButtonPressed(object sender, EventArgs e)
     {
         if (sender is SearchBar searchBar)

@@ -1,4 +1,3 @@
-using Microsoft.Maui.Converters;
 
 namespace ZenvoNo.Mobile.Pages.Sorter;
 

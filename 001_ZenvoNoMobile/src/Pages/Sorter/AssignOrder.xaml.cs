@@ -1,10 +1,7 @@
 using Microsoft.Maui.Devices;
-using ZenvoNo.Data;
 using ZenvoNo.Mobile.Classes;
-using ZenvoNo.Mobile.Pages.Admin;
+using Location = ZenvoNo.Mobile.Locations.Location;
 using ZenvoNo.Mobile.Pages.Driver;
-using ZenvoNo.Utilities;
-using SkiaSharp;
 using System.Collections.Generic;
 
 namespace ZenvoNo.Mobile.Pages.Sorter;

@@ -9,11 +9,10 @@ using Newtonsoft.Json;
 using System.Net.Http.Headers;
 using BarcodeScanning;
 using static Microsoft.Maui.ApplicationModel.Permissions;
-using ZenvoNo.UI.View;
-using ZenvoNo.UI.Classes;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Dispatching;
 using ZenvoNo.Mobile.Classes;
+using Location = ZenvoNo.Mobile.Locations.Location;
 namespace ZenvoNo.Mobile.Pages.Sorter;
 
 public partial class SortingPage : ContentPage

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views.Manager
 {

@@ -3,9 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using ZenvoNo.Mobile.PageModels;
 
 namespace ZenvoNo.Mobile.Views.Sorter
 {
@@ -13,10 +11,6 @@ namespace ZenvoNo.Mobile.Views.Sorter
     public partial class DashboardPage : ContentPage
     {
         Order SelectedOrder = new Order();
-        public DashboardPage()
-        {
-            InitializeComponent();
-        }
         protected override void OnAppearing()
         {
             base.OnAppearing();
@@ -65,86 +59,86 @@ namespace ZenvoNo.Mobile.Views.Sorter
             if (date.Date == Monday.Date)
             {
                 btnMonday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtMonday.TextColor = Color.White;
-                intMonday.TextColor = Color.White;
+                txtMonday.TextColor = Colors.White;
+                intMonday.TextColor = Colors.White;
             }
             else
             {
-                btnMonday.BackgroundColor = Color.White;
-                txtMonday.TextColor = Color.Gray;
+                btnMonday.BackgroundColor = Colors.White;
+                txtMonday.TextColor = Colors.Gray;
                 intMonday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
             if (date.Date == Tuesday.Date)
             {
                 btnTuesday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtTuesday.TextColor = Color.White;
-                intTuesday.TextColor = Color.White;
+                txtTuesday.TextColor = Colors.White;
+                intTuesday.TextColor = Colors.White;
             }
             else
             {
-                btnTuesday.BackgroundColor = Color.White;
-                txtTuesday.TextColor = Color.Gray;
+                btnTuesday.BackgroundColor = Colors.White;
+                txtTuesday.TextColor = Colors.Gray;
                 intTuesday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
             if (date.Date == Wednesday.Date)
             {
                 btnWednesday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtWednesday.TextColor = Color.White;
-                intWednesday.TextColor = Color.White;
+                txtWednesday.TextColor = Colors.White;
+                intWednesday.TextColor = Colors.White;
             }
             else
             {
-                btnWednesday.BackgroundColor = Color.White;
-                txtWednesday.TextColor = Color.Gray;
+                btnWednesday.BackgroundColor = Colors.White;
+                txtWednesday.TextColor = Colors.Gray;
 
                 intWednesday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
             if (date.Date == Thursday.Date)
             {
                 btnThursday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtThursday.TextColor = Color.White;
-                intThursday.TextColor = Color.White;
+                txtThursday.TextColor = Colors.White;
+                intThursday.TextColor = Colors.White;
             }
             else
             {
-                btnThursday.BackgroundColor = Color.White;
-                txtThursday.TextColor = Color.Gray;
+                btnThursday.BackgroundColor = Colors.White;
+                txtThursday.TextColor = Colors.Gray;
                 intThursday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
             if (date.Date == Friday.Date)
             {
                 btnFriday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtFriday.TextColor = Color.White;
-                intFriday.TextColor = Color.White;
+                txtFriday.TextColor = Colors.White;
+                intFriday.TextColor = Colors.White;
             }
             else
             {
-                btnFriday.BackgroundColor = Color.White;
-                txtFriday.TextColor = Color.Gray;
+                btnFriday.BackgroundColor = Colors.White;
+                txtFriday.TextColor = Colors.Gray;
                 intFriday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
             if (date.Date == Saturday.Date)
             {
                 btnSaturday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtSaturday.TextColor = Color.White;
-                intSaturday.TextColor = Color.White;
+                txtSaturday.TextColor = Colors.White;
+                intSaturday.TextColor = Colors.White;
             }
             else
             {
-                btnSaturday.BackgroundColor = Color.White;
-                txtSaturday.TextColor = Color.Gray;
+                btnSaturday.BackgroundColor = Colors.White;
+                txtSaturday.TextColor = Colors.Gray;
                 intSaturday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
             if (date.Date == Sunday.Date)
             {
                 btnSunday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtSunday.TextColor = Color.White;
-                intSunday.TextColor = Color.White;
+                txtSunday.TextColor = Colors.White;
+                intSunday.TextColor = Colors.White;
             }
             else
             {
-                btnSunday.BackgroundColor = Color.White;
-                txtSunday.TextColor = Color.Gray;
+                btnSunday.BackgroundColor = Colors.White;
+                txtSunday.TextColor = Colors.Gray;
                 intSunday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 

@@ -13,7 +13,7 @@ public static class SharedClass
     public static List<EmployeeEmployeeTask> CurrentListEmployeeEmployeeTask { get; set; } = new();
     public static string FcmToken { get; set; } = "";
 
-    public static bool ScanByCamera { get; set; }
+    public static bool ScanByCamera { get; set; } = Preferences.Get("ScanByCamera", false);
     public static string ScannedAction { get; set; } = "";
     public static string ScannedCode { get; set; } = "";
     public static string ScannedCodeFormat { get; set; } = "";

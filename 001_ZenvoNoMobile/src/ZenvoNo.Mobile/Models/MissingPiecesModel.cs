@@ -6,7 +6,6 @@ using ZenvoNo.Mobile.Classes;
 using System.Net.Http.Headers;
 using System.Collections.ObjectModel;
 using System.Security.Cryptography;
-using Microsoft.Data.Sqlite;
 using System.Net.Http;
 using Newtonsoft.Json;
 using ZenvoNo.Mobile.PageModels;

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using ZenvoNo.Mobile.Classes;
 using System.Net.Http.Headers;
 using System.Security.Cryptography;
-using Microsoft.Data.Sqlite;
 using System.Net.Http;
 using Newtonsoft.Json;
-using ZenvoNo.Mobile.PageModels;
 
 public class Order 
 {

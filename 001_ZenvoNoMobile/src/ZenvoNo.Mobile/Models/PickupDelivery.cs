@@ -2,7 +2,7 @@ using ZenvoNo.Mobile.Classes;
 using System;
 using System.Collections.Generic;
 
-public class PickupDelivery
+public partial class PickupDelivery
 {
     public int PickupDeliveryId { get; set; }
     public int EmployeeId { get; set; }

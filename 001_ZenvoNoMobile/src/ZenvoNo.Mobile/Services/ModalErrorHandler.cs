@@ -1,4 +1,3 @@
-using ZenvoNo.UI.ViewModels;
 using System.Threading;
 
 using ZenvoNo.Mobile.Utilities;

@@ -1,6 +1,5 @@
 using CommunityToolkit.Maui.Alerts;
 using ZenvoNo.Mobile.Services;
-using ZenvoNo.UI.ViewModels;
 using System;
 using System.Threading.Tasks;
 

@@ -1,6 +1,5 @@
 using System;
 using ZenvoNo.Mobile.ViewModels;
-using Xamarin.Forms;
 
 namespace ZenvoNo.Mobile.Views
 {

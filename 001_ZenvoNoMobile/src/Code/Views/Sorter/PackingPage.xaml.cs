@@ -1,17 +1,8 @@
-using ZenvoNo.Mobile.Core.Controls;
 using Newtonsoft.Json;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Bootstrap.Icons;
-using ZenvoNo.Shared.Models.Requests;
-using ZenvoNo.Shared.Models.Responses;
-using ZenvoNo.Mobile.Core.Services;
-using ZenvoNo.Mobile.Core.Helpers;
-using ZenvoNo.Mobile.Core.Services.Orders;
 
 namespace ZenvoNo.Mobile.Views.Sorter
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PackingPage : ContentPage
     {
         private DataTemplate CreatePackedOrderTemplate()
@@ -48,7 +39,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                 {
                     StyleId = "btnRemove",
                     HorizontalOptions = LayoutOptions.EndAndExpand,
-                    BackgroundColor = Color.Transparent,
+                    BackgroundColor = Colors.Transparent,
                     WidthRequest = 20,
                     HeightRequest = 20,
                     ImageSource = new IconSource

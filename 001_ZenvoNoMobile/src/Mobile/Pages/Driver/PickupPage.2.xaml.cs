@@ -3,8 +3,6 @@ using Microsoft.Maui.Controls;
 using ZenvoNo.Mobile.Models;
 using ZenvoNo.Mobile.Services;
 using System.Security;
-using ZenvoNo.Utilities.Helpers;
-using Syncfusion.Maui.Popup;
 using ZXing.Net.Maui;
 using CommunityToolkit.Maui.Alerts;
 

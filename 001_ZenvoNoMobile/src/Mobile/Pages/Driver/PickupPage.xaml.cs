@@ -1,5 +1,4 @@
 using System;
-using Microsoft.Extensions.Logging;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using CommunityToolkit.Mvvm.Messaging;
@@ -41,30 +40,14 @@ public partial class PickupPage : ContentPage
 
     #region Event Handlers
 
-    protected override async void OnAppearing()
-    {
-        base.OnAppearing();
-    }
-
     private async void ScanBarcode(object sender, EventArgs e)
     {
         
     }
 
-    private void OnSearchBarSearchButtonPressed(object sender, EventArgs e)
-    {
-        var searchBar = sender as SearchBar;
-        searchBar?.Unfocus();
-    }
-
     private void OnHeaderTapped(object sender, TappedEventArgs e)
     {
         txtSearch.Unfocus();
-    }
-
-    private async void OnQuickScanClicked(object sender, EventArgs e)
-    {
-        await Shell.Current.Navigation.PushAsync(new QuickScan());
     }
     #endregion
 

@@ -26,34 +26,9 @@ namespace ZenvoNo.Mobile.Pages.Driver
             });
         }
 
-        protected override async void OnAppearing()
-        {
-            base.OnAppearing();
-            if (pageModel != null)
-            {
-                await pageModel.LoadDataAsync(DriverFilterType.Today);
-            }
-        }
-
-        // Handle SearchBar button click (magnifying glass)
-        private void OnSearchBarSearchButtonPressed(object sender, EventArgs e)
-        {
-            // Hide keyboard
-            if (sender is SearchBar searchBar)
-            {
-                searchBar.Unfocus();
-            }
-        }
-
         // Handle header tap to dismiss keyboard
         private void OnHeaderTapped(object sender, TappedEventArgs e)
         {
             txtSearch.Unfocus();
-        }
-
-        private async void OnQuickScanClicked(object sender, EventArgs e)
-        {
-            await Shell.Current.Navigation.PushAsync(new QuickScan());
-        }
-    }
+        }    }
 }

@@ -1,8 +1,7 @@
 using Microsoft.Maui.Controls.Shapes;
 using ZenvoNo.Mobile.Classes;
-using ZenvoNo.Mobile.PageModels.Driver;
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Pages.Controls;
-using Syncfusion.Maui.Toolkit.TextInputLayout;
 
 namespace ZenvoNo.Mobile.Pages.Driver;
 
@@ -16,7 +15,6 @@ public partial class DeliveryPage : ContentPage
 	{
 		InitializeComponent();
         BindingContext = viewModel;
-        Routing.RegisterRoute("delivery-files", typeof(DeliveryPageFiles));
     }
 
     private void InitializeComponent()
@@ -205,6 +203,7 @@ public partial class DeliveryPage : ContentPage
             SelectionMode = SelectionMode.Single,
             VerticalScrollBarVisibility = ScrollBarVisibility.Default
         };
+        groupCollection.ItemTemplate = DeliveryGroupTemplate;
         groupCollection.SetBinding(ItemsView.ItemsSourceProperty, "ListGroup");
         groupCollection.SetBinding(SelectableItemsView.SelectedItemProperty, "SelectedItemGroup", BindingMode.TwoWay);
 

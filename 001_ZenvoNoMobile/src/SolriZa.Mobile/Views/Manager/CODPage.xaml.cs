@@ -1,8 +1,5 @@
-using ZenvoNo.Obex;
 using System;
 using System.Collections.Generic;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views.Manager
 {

@@ -20,24 +20,4 @@ public partial class PickupPage : ContentPage
         }
         txtSearch.Unfocus();
     }
-
-    private async void OnPickupSelectionChanged(object sender, SelectionChangedEventArgs e)
-    {
-        var selectedItem = e.CurrentSelection.FirstOrDefault();
-
-        if (sender is not null && selectedItem is not null)
-        {
-             await DetailsOverlay.ShowAsync(new PickupConfirmationPopup(selectedItem, pageModel!));
-        }
-    }
-
-    private async void TestAuto(object sender, EventArgs e)
-    {
-        txtSearch.Unfocus();
-        var code = "971-8-4-321365";
-        if (pageModel?.UpdateRecordCommand.CanExecute(code) ?? false)
-        {
-            await pageModel.UpdateRecordCommand.ExecuteAsync(code);
-        }
-    }
 }

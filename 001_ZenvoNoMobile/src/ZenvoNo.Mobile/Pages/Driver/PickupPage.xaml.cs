@@ -1,12 +1,7 @@
 using ZenvoNo.Mobile.PageModels;
-using Syncfusion.Maui.Popup;
 
 namespace ZenvoNo.Mobile.Pages.Driver;
 
 public partial class PickupPage : ContentPage
 {
-	protected override void OnAppearing()
-	{
-		base.OnAppearing();
-	}
 }

@@ -1,11 +1,6 @@
     using ZenvoNo.Mobile.PageModels;
     using Microsoft.Maui.Controls.Shapes;
-    using ZenvoNo.Mobile.PageModels.Components;
-    using Syncfusion.Maui.Toolkit.Carousel;
-    using Syncfusion.Maui.Toolkit.Navigation;
-    using Syncfusion.Maui.Toolkit.Charts;
     using Microsoft.Maui.Graphics;
-    using ZenvoNo.Mobile.Repository;
     using ZenvoNo.Mobile.Classes;
     using ZenvoNo.Mobile.Pages.Controls;
 

@@ -1,6 +1,5 @@
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Helpers;
-using ZenvoNo.Mobile.Services;
 using BarcodeScanning;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.PlatformConfiguration;

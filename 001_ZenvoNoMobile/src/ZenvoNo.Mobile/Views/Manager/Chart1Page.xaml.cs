@@ -1,9 +1,6 @@
-using ZenvoNo.Mobile.Controllers;
 using Syncfusion.SfChart.XForms;
 using System;
 using System.Linq;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views.Manager
 {

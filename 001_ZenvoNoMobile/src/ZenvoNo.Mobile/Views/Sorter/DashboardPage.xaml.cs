@@ -1,11 +1,8 @@
-using Xamarin.Forms;
 using Xamarin.Forms.Bootstrap.Icons;
-using Xamarin.Forms.Xaml;
 using ZXing;
 using ZXing.Common;
 namespace ZenvoNo.Mobile.Views.Sorter
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardPage : ContentPage
     {
         public DashboardPage()

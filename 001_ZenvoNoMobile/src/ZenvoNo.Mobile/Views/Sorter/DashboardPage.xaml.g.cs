@@ -1,4 +1,3 @@
-using Xamarin.Forms;
 
 namespace ZenvoNo.Mobile.Views.Sorter {
     

@@ -1,12 +1,9 @@
 using System.IO;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views.Sorter
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MyProfilePage
+    public partial class MyProfilePage : ContentPage
     {
         public MyProfilePage()
         {

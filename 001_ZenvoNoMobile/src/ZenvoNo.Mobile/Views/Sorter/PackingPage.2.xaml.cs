@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using ZenvoNo.Mobile.Classes;
 
 namespace ZenvoNo.Mobile.Views.Sorter
@@ -161,7 +159,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
 
             if (x != null)
             {
-                try { x.Print(webView, ipAddress: "192.168.0.8", wordsArray: list); }
+                try { x.Print(webView, ipAddress: Environment.GetEnvironmentVariable("ZENVONO_RECEIPT_PRINTER"), wordsArray: list); }
                 catch (Exception ex)
                 {
                     await DisplayAlert("Error", "Failed to Print: " + ex.Message, "Close");

@@ -5,8 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Location = ZenvoNo.Mobile.Locations.Location;
+using ZenvoNo.Mobile.PageModels;
 
 namespace ZenvoNo.Mobile.Views.Sorter
 {
@@ -35,11 +35,11 @@ namespace ZenvoNo.Mobile.Views.Sorter
                 if (BarcodeScanner.IsScanning)
                 {
                     _simpleAudioPlayer.Play();
-                    Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
+                    MainThread.BeginInvokeOnMainThread(() =>
                     {
                         string ScannedCode = result.Text;
                         string BarcodeType = result.BarcodeFormat.ToString();
-                        Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(async () =>
+                        MainThread.BeginInvokeOnMainThread(async () =>
                         {
                             await AddOrder(ScannedCode);
                         });
@@ -98,94 +98,94 @@ namespace ZenvoNo.Mobile.Views.Sorter
 
             if (date.Date == Monday)
             {
-                btnMonday.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-                txtMonday.TextColor = Color.White;
-                intMonday.TextColor = Color.White;
+                btnMonday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+                txtMonday.TextColor = Colors.White;
+                intMonday.TextColor = Colors.White;
             }
             else
             {
-                btnMonday.BackgroundColor = Color.White;
-                txtMonday.TextColor = Color.Gray;
-                intMonday.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+                btnMonday.BackgroundColor = Colors.White;
+                txtMonday.TextColor = Colors.Gray;
+                intMonday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == Tuesday)
             {
-                btnTuesday.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-                txtTuesday.TextColor = Color.White;
-                intTuesday.TextColor = Color.White;
+                btnTuesday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+                txtTuesday.TextColor = Colors.White;
+                intTuesday.TextColor = Colors.White;
             }
             else
             {
-                btnTuesday.BackgroundColor = Color.White;
-                txtTuesday.TextColor = Color.Gray;
-                intTuesday.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+                btnTuesday.BackgroundColor = Colors.White;
+                txtTuesday.TextColor = Colors.Gray;
+                intTuesday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
 
             if (date.Date == Wednesday)
             {
-                btnWednesday.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-                txtWednesday.TextColor = Color.White;
-                intWednesday.TextColor = Color.White;
+                btnWednesday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+                txtWednesday.TextColor = Colors.White;
+                intWednesday.TextColor = Colors.White;
             }
             else
             {
-                btnWednesday.BackgroundColor = Color.White;
-                txtWednesday.TextColor = Color.Gray;
-                intWednesday.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+                btnWednesday.BackgroundColor = Colors.White;
+                txtWednesday.TextColor = Colors.Gray;
+                intWednesday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == Thursday)
             {
-                btnThursday.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-                txtThursday.TextColor = Color.White;
-                intThursday.TextColor = Color.White;
+                btnThursday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+                txtThursday.TextColor = Colors.White;
+                intThursday.TextColor = Colors.White;
             }
             else
             {
-                btnThursday.BackgroundColor = Color.White;
-                txtThursday.TextColor = Color.Gray;
-                intThursday.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+                btnThursday.BackgroundColor = Colors.White;
+                txtThursday.TextColor = Colors.Gray;
+                intThursday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == Friday)
             {
-                btnFriday.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-                txtFriday.TextColor = Color.White;
-                intFriday.TextColor = Color.White;
+                btnFriday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+                txtFriday.TextColor = Colors.White;
+                intFriday.TextColor = Colors.White;
             }
             else
             {
-                btnFriday.BackgroundColor = Color.White;
-                txtFriday.TextColor = Color.Gray;
-                intFriday.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+                btnFriday.BackgroundColor = Colors.White;
+                txtFriday.TextColor = Colors.Gray;
+                intFriday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == Saturday)
             {
-                btnSaturday.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-                txtSaturday.TextColor = Color.White;
-                intSaturday.TextColor = Color.White;
+                btnSaturday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+                txtSaturday.TextColor = Colors.White;
+                intSaturday.TextColor = Colors.White;
             }
             else
             {
-                btnSaturday.BackgroundColor = Color.White;
-                txtSaturday.TextColor = Color.Gray;
-                intSaturday.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+                btnSaturday.BackgroundColor = Colors.White;
+                txtSaturday.TextColor = Colors.Gray;
+                intSaturday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == Sunday)
             {
-                btnSunday.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-                txtSunday.TextColor = Color.White;
-                intSunday.TextColor = Color.White;
+                btnSunday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+                txtSunday.TextColor = Colors.White;
+                intSunday.TextColor = Colors.White;
             }
             else
             {
-                btnSunday.BackgroundColor = Color.White;
-                txtSunday.TextColor = Color.Gray;
-                intSunday.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+                btnSunday.BackgroundColor = Colors.White;
+                txtSunday.TextColor = Colors.Gray;
+                intSunday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
         }
 

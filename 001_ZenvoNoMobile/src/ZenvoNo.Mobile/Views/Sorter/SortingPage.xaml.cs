@@ -2,9 +2,7 @@ using ZenvoNo.Mobile.Classes;
 using System;
 using System.Threading.Tasks;
 
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using Xamarin.Essentials;
+using Location = ZenvoNo.Mobile.Locations.Location;
 using ZXing;
 using Plugin.SimpleAudioPlayer;
 
@@ -260,7 +258,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                             orderHistory.BinName = orderZoneBin.Bins.BinsName;
                             this.lblLabelCode.Text = ScannedCode;
                             this.lblBinName.Text = LastLocationName + ": " + orderZoneBin.Zone.ZoneName + " - " + orderZoneBin.Bins.BinsName;
-                            this.lblBinName.TextColor = Color.Green;
+                            this.lblBinName.TextColor = Colors.Green;
                             this.lblEmployeeName.Text = "Driver: " + orderZoneBin.Employee.EmployeeName;
                             this.lblDate.Text = "Delivery: " + orderZoneBin.Order.DeliveryDate.ToString("dd-MM-yyyy");
                         }
@@ -268,7 +266,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                         {
                             this.lblLabelCode.Text = ScannedCode;
                             this.lblBinName.Text = "Missing Zone & Bin";
-                            this.lblBinName.TextColor = Color.Red;
+                            this.lblBinName.TextColor = Colors.Red;
                         }
                     
                     }
@@ -277,7 +275,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                         this.lblLabelCode.Text = ScannedCode;
                         this.lblZoneName.Text = "";
                         this.lblBinName.Text = "Order not found!";
-                        this.lblBinName.TextColor = Color.Red;
+                        this.lblBinName.TextColor = Colors.Red;
                     }
                 }
 
@@ -291,7 +289,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
             this.info.IsVisible = false;
             this.btnBack.IsVisible = true;
             this.lblTitle.Text = "Scan Bin: " + this.orderHistory.BinName;
-            this.lblTitle.TextColor = Color.Red;
+            this.lblTitle.TextColor = Colors.Red;
             if (!SharedClass.ScanByCamera)
             {
                 this.txtCode.Focus();
@@ -308,7 +306,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
             this.info.IsVisible = false;
             this.btnBack.IsVisible = true;
             this.lblTitle.Text = "Scan Bin: " + this.orderHistory.BinName;
-            this.lblTitle.TextColor = Color.Red;
+            this.lblTitle.TextColor = Colors.Red;
             if (!SharedClass.ScanByCamera)
             {
                 this.txtCode.Focus();
@@ -324,7 +322,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
             this.IsScanningBin = false;
             this.info.IsVisible = true;
             this.lblTitle.Text = "Scan Barcode";
-            this.lblTitle.TextColor = Color.Black;
+            this.lblTitle.TextColor = Colors.Black;
             this.btnBack.IsVisible = false;
             ShowHideErrorMessage(false, "");
             if (!SharedClass.ScanByCamera)
@@ -387,7 +385,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                         }
                         this.info.IsVisible = true;
                         this.lblTitle.Text = "Scan Barcode";
-                        this.lblTitle.TextColor = Color.Black;
+                        this.lblTitle.TextColor = Colors.Black;
                         this.lblLabelCode.Text = ScannedCode;
                         this.lblBinName.Text = "Done, you can continue scanning.";
                         this.lblZoneName.Text = "";

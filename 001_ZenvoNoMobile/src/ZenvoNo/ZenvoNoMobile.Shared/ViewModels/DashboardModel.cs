@@ -1,4 +1,3 @@
-using ZenvoNo.Mobile.Services.Rest;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -6,5 +6,4 @@ namespace ZenvoNo.Mobile.Pages.Driver;
 
 public partial class RTSPage : ContentPage
 {
-	protected override void OnAppearing() => base.OnAppearing();
 }

@@ -1,9 +1,5 @@
 using ZenvoNo.Mobile.ViewModels;
-using ZenvoNo.Mobile.ViewModels.Manager;
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using Xamarin.Essentials;
 
 namespace ZenvoNo.Mobile.Views.Manager
 {

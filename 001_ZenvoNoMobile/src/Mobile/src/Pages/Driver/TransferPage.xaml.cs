@@ -1,5 +1,4 @@
 using ZenvoNo.Mobile.Helpers;
-using ZenvoNo.Mobile.ViewModels.Driver;
 using System;
 using System.Runtime.ExceptionServices;
 using ZXing.Net.Maui;
@@ -9,16 +8,6 @@ namespace ZenvoNo.Mobile.Pages.Driver;
 
 public partial class TransferPage : ContentPage
 {
-    TransferPageModel pageModel;
-
-    public TransferPage(TransferPageModel pageModel)
-    {
-        InitializeComponent();
-
-        this.pageModel = pageModel;
-        BindingContext = pageModel;
-    }
-
     protected override async void OnAppearing()
     {
         base.OnAppearing();

@@ -1,5 +1,3 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views.Sorter
 {
@@ -14,9 +12,9 @@ namespace ZenvoNo.Mobile.Views.Sorter
                 dayLabel = new Label
                 {
                     Text = dayText,
-                    TextColor = Color.Gray,
+                    TextColor = Colors.Gray,
                     FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
-                    BackgroundColor = Color.Transparent,
+                    BackgroundColor = Colors.Transparent,
                     HorizontalOptions = LayoutOptions.Center,
                     VerticalOptions = LayoutOptions.Center
                 };
@@ -26,7 +24,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                     TextColor = Resource("Primary"),
                     FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
                     FontAttributes = FontAttributes.Bold,
-                    BackgroundColor = Color.Transparent,
+                    BackgroundColor = Colors.Transparent,
                     HorizontalOptions = LayoutOptions.Center,
                     VerticalOptions = LayoutOptions.Center
                 };
@@ -39,7 +37,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                     VerticalOptions = LayoutOptions.Center,
                     WidthRequest = 40,
                     HeightRequest = 40,
-                    BackgroundColor = Color.White,
+                    BackgroundColor = Colors.White,
                     Padding = new Thickness(0, 5, 0, 5),
                     Content = new StackLayout
                     {
@@ -56,7 +54,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
             }
 
             Shell.SetNavBarIsVisible(this, false);
-            SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
+            SetValue(Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
 
             // Week header
             WeekDays = new Grid { IsVisible = false };
@@ -89,7 +87,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
 
             PreviousWeek = new ImageButton
             {
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Source = (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = "ZenvoNo.Mobile.Images.Previous.png" }).ProvideValue(null)
             };
             PreviousWeek.Clicked += PreviousWeek_Tapped;
@@ -113,7 +111,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
 
             NextWeek = new ImageButton
             {
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Source = (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = "ZenvoNo.Mobile.Images.Next.png" }).ProvideValue(null)
             };
             NextWeek.Clicked += NextWeek_Tapped;
@@ -141,7 +139,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
             var daysGrid = new Grid
             {
                 Margin = new Thickness(5, 0, 5, 0),
-                BackgroundColor = Color.Transparent
+                BackgroundColor = Colors.Transparent
             };
             Grid.SetRow(daysGrid, 1);
             Grid.SetColumn(daysGrid, 0);
@@ -199,7 +197,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
             lblTitle = new Label
             {
                 Text = "Orders To Be Transferred",
-                TextColor = Color.Blue,
+                TextColor = Colors.Blue,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
             };
             itemsStack.Children.Add(lblTitle);
@@ -224,7 +222,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
             lblTitleTransferred = new Label
             {
                 Text = "Orders To Be Transferred",
-                TextColor = Color.Green,
+                TextColor = Colors.Green,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
             };
             transferredStack.Children.Add(lblTitleTransferred);
@@ -249,7 +247,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
             lblTitleTotalTransferred = new Label
             {
                 Text = "Total Transfers",
-                TextColor = Color.Green,
+                TextColor = Colors.Green,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
             };
             totalStack.Children.Add(lblTitleTotalTransferred);
