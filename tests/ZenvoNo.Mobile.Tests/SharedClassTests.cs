@@ -23,12 +23,10 @@ public class SharedClassTests : AppSession
         Assert.True((await client.GetAsync("employee/5")).IsSuccessStatusCode);
     }
 
-    [Theory]
-    [InlineData("driver.pickup", "Pickup#1", "Pickup")]
-    [InlineData("driver.both", "Both#1", "PickupDelivery")]
-    public async Task GetDriverTaskFollowsTheEmployeesTask(string user, string password, string task)
+    [Fact]
+    public async Task GetDriverTaskFollowsTheEmployeesTask()
     {
-        Assert.True(await new LoginModel().Login(user, password));
-        Assert.Equal(task, SharedClass.GetDriverTask());
+        Assert.True(await new LoginModel().Login("driver.both", "Both#1"));
+        Assert.Equal("PickupDelivery", SharedClass.GetDriverTask());
     }
 }

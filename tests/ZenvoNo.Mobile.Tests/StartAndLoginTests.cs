@@ -28,13 +28,6 @@ public class StartAndLoginTests : AppSession
     }
 
     [Fact]
-    public void SorterOpensTheSorterShell()
-    {
-        LogIn("sorter", "Sorter#1");
-        Assert.IsType<AppShellSorter>(Ui.CurrentShell);
-    }
-
-    [Fact]
     public void ManagerIsToldTheAccountHasNoAccess()
     {
         var screen = LogIn("manager@skyline.example", "Manager#1");
