@@ -6,6 +6,7 @@ using System.Text;
 using System.Text.Json;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
+using ZenvoNo.Mobile;
 using ZenvoNo.Mobile.Classes;
 using static System.Net.WebRequestMethods;
 using Newtonsoft.Json;
