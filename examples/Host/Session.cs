@@ -44,7 +44,8 @@ public sealed class Session : IAsyncDisposable
     }
 
     public const string Help = "commands: show | tap <name or text> | type <name or placeholder> <text> | select <name> <index> | " +
-        "scan <code> | wait <seconds> | search <name> <text> | refresh | answer <button or text> | back | network on|off | permission granted|denied | quit";
+        "scan <code> | wait <seconds> | search <name> <text> | refresh | answer <button or text> | back | network on|off | permission granted|denied | " +
+        "location <latitude> <longitude> [name of a place the geocoder finds there] | quit";
 
     // Carries out one command line and returns what the screen shows afterwards.
     public string Execute(string line)
@@ -75,10 +76,19 @@ public sealed class Session : IAsyncDisposable
             case "back": Ui.Back(); break;
             case "network": DeviceState.NetworkAccess = arg == "off" ? NetworkAccess.None : NetworkAccess.Internet; break;
             case "permission": DeviceState.PermissionAnswer = arg == "denied" ? PermissionStatus.Denied : PermissionStatus.Granted; break;
+            case "location":
+                var (latitude, rest) = Split(arg);
+                var (longitude, place) = Split(rest);
+                var at = new Microsoft.Maui.Devices.Sensors.Location(Number(latitude), Number(longitude));
+                if (place == "") DeviceState.Location = at;
+                else lock (DeviceState.Places) DeviceState.Places[place] = at;
+                break;
             default: return Help;
         }
         return Show();
     }
+
+    static double Number(string text) => double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
 
     static (string, string) Split(string arg)
     {
@@ -93,12 +103,14 @@ public sealed class Session : IAsyncDisposable
         if (element is ListView list) list.NotifyRowTapped(index);
     }
 
-    // A code read the way the page reads codes: its camera when one is on and shown, else the scanner typing into its entry.
+    // A code read the way the page reads codes: its camera when one is on and shown, else the scanner typing into its (scanner) entry.
     static void Scan(string code)
     {
         var shown = Visible(Ui.CurrentPage ?? throw new InvalidOperationException("No page is shown.")).ToList();
         if (shown.OfType<CameraView>().FirstOrDefault(c => c.CameraEnabled) is { } camera) { Ui.Run(() => camera.Detect(code)); return; }
-        var entry = shown.OfType<NoKeyboardEntry>().FirstOrDefault(x => x.IsEnabled) ?? throw new InvalidOperationException("Nothing on this page reads codes.");
+        if (shown.OfType<ZXing.Net.Mobile.Forms.ZXingScannerView>().FirstOrDefault(c => c.IsScanning) is { } zxing) { Ui.Run(() => zxing.Scan(code)); return; }
+        var entry = shown.OfType<NoKeyboardEntry>().FirstOrDefault(x => x.IsEnabled) ?? shown.OfType<Entry>().FirstOrDefault(x => x.IsEnabled)
+            ?? throw new InvalidOperationException("Nothing on this page reads codes.");
         Ui.Run(() => { entry.Text = code; entry.SendCompleted(); });
     }
 
@@ -154,7 +166,7 @@ public sealed class Session : IAsyncDisposable
 
     static string TextOf(Element e) => e switch
     {
-        Button { Text: null or "" } b => b.GetType() != typeof(Button) ? b.GetType().Name : b.ImageSource is FontImageSource f ? $"icon {char.ConvertToUtf32(f.Glyph, 0):X}" : null,
+        Button { Text: null or "" } b => b.GetType() != typeof(Button) ? b.GetType().Name : b.ImageSource is FontImageSource { Glyph: { } g } ? $"icon {char.ConvertToUtf32(g, 0):X}" : b.StyleId,
         Button b => b.Text,
         Label l => l.Text,
         InputView i => string.IsNullOrEmpty(i.Text) ? (i as Entry)?.Placeholder : i.Text,

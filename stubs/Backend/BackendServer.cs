@@ -54,6 +54,7 @@ public sealed partial class BackendServer : IAsyncDisposable
         MapSorter(api);
         MapTasks(api);
         MapDashboard(api);
+        MapLegacy(api);
     }
 
     public static async Task<BackendServer> StartAsync(string seedPath = null, TimeSpan? tokenLifetime = null)

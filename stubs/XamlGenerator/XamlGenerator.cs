@@ -61,7 +61,7 @@ public sealed class XamlGenerator : IIncrementalGenerator
         else if (ns.StartsWith("clr-namespace:"))
         {
             var clr = ns.Substring("clr-namespace:".Length).Split(';')[0];
-            candidates = new[] { clr.StartsWith("Xamarin.Forms") ? "Microsoft.Maui.Controls" + clr.Substring("Xamarin.Forms".Length) : clr };
+            candidates = clr.StartsWith("Xamarin.Forms") ? new[] { clr, "Microsoft.Maui.Controls" + clr.Substring("Xamarin.Forms".Length) } : new[] { clr };
         }
         else return null;
         return candidates.Select(c => compilation.GetTypeByMetadataName(c + "." + name.LocalName)).Where(t => t != null)

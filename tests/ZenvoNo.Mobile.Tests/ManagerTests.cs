@@ -8,6 +8,7 @@ using Syncfusion.SfChart.XForms;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Views;
 using ZenvoNo.Mobile.Views.Manager;
+using DashboardPage = ZenvoNo.Mobile.Views.Manager.DashboardPage;
 using PackingPage = ZenvoNo.Mobile.Views.Sorter.PackingPage;
 
 namespace ZenvoNo.Mobile.Tests;

@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
-using Xamarin.Forms;
 
 namespace ZenvoNo.Mobile.Views
 {
@@ -23,15 +21,15 @@ namespace ZenvoNo.Mobile.Views
             deliveryModel.Items.Clear();
             SelectedTab = "Delivery";
             InternalMenu.IsVisible = false;
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
             btnDelivery.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-            btnDelivery.TextColor = Color.White;
-            iconDelivery.Color = Color.White;
+            btnDelivery.TextColor = Colors.White;
+            iconDelivery.Color = Colors.White;
             deliveryModel.Last = "";
             deliveryModel.StatusId = 3;
             deliveryModel.Pagination.page = 1;
@@ -74,13 +72,13 @@ namespace ZenvoNo.Mobile.Views
             btnRejectAllTasks.IsVisible = false;
             btnDropOffAll.IsVisible = false;
             btnFailedAllTasks.IsVisible = false;
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
-            btnDelivery.BackgroundColor = Color.White;
+            btnDelivery.BackgroundColor = Colors.White;
             btnDelivery.TextColor = (Color)Application.Current.Resources["Primary"];
             iconDelivery.Color = (Color)Application.Current.Resources["Primary"];
             deliveryModel.Last = "";
@@ -110,13 +108,13 @@ namespace ZenvoNo.Mobile.Views
             btnRejectAllTasks.IsVisible = false;
             btnDropOffAll.IsVisible = false;
             btnFailedAllTasks.IsVisible = false;
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
-            btnDelivery.BackgroundColor = Color.White;
+            btnDelivery.BackgroundColor = Colors.White;
             btnDelivery.TextColor = (Color)Application.Current.Resources["Primary"];
             iconDelivery.Color = (Color)Application.Current.Resources["Primary"];
             deliveryModel.Last = "";
@@ -146,13 +144,13 @@ namespace ZenvoNo.Mobile.Views
             btnRejectAllTasks.IsVisible = false;
             btnDropOffAll.IsVisible = false;
             btnFailedAllTasks.IsVisible = false;
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
-            btnDelivery.BackgroundColor = Color.White;
+            btnDelivery.BackgroundColor = Colors.White;
             btnDelivery.TextColor = (Color)Application.Current.Resources["Primary"];
             iconDelivery.Color = (Color)Application.Current.Resources["Primary"];
             deliveryModel.Last = "";
@@ -305,7 +303,6 @@ namespace ZenvoNo.Mobile.Views
             UpdateCountAll();
             Loading.IsVisible = false;
         }
-        bool isbtnScanTaskClicked = false;
         private async void btnScanTask_Clicked(object sender, EventArgs e)
         {
             if (isbtnScanTaskClicked == true)
@@ -339,7 +336,6 @@ namespace ZenvoNo.Mobile.Views
                 isbtnScanTaskClicked = false;
             }
         }
-        bool isbtnFailedTaskClicked = false;
         private async void btnFailedTask_Clicked(object sender, EventArgs e)
         {
             if (isbtnFailedTaskClicked == true)
@@ -454,7 +450,6 @@ namespace ZenvoNo.Mobile.Views
                 UpdateCountAll();
             }
         }
-        bool isbtnScanTaskGroupClicked = false;
         private async void btnScanTaskGroup_Clicked(object sender, EventArgs e)
         {
             if (isbtnScanTaskGroupClicked == true)

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-using Xamarin.Forms;
-using Xamarin.Essentials;
 using ZenvoNo.Mobile.Classes;
 
 namespace ZenvoNo.Mobile.Views

@@ -1,3 +1,4 @@
+using ZenvoNo.Mobile.PageModels;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,9 +8,6 @@ using System.Threading.Tasks;
 using ZenvoNo.Mobile.Classes;
 using NativeFeaturesIImageResizer;
 using Plugin.SimpleAudioPlayer;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using ZXing;
 using ZXing.Net.Mobile.Forms;
 

@@ -1,11 +1,8 @@
 using ZenvoNo.Mobile.Classes;
-using ZenvoNo.Mobile.Helper;
 using ZenvoNo.Mobile.Models;
 using ZenvoNo.Mobile.Views;
 using System;
 using System.Linq;
-using Xamarin.Essentials;
-using Xamarin.Forms;
 using ZXing.Net.Mobile.Forms;
 
 namespace ZenvoNo.Mobile.Views

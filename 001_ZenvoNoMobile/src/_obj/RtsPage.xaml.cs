@@ -1,8 +1,7 @@
 namespace ZenvoNo.Mobile.Views {
-    using Xamarin.Forms;
     
     
-    public partial class RtsPage : global::Xamarin.Forms.ContentPage {
+    public partial class RtsPage : global::Microsoft.Maui.Controls.ContentPage {
         
         private sealed partial class qr {
             internal sealed class qs {
@@ -13,18 +12,18 @@ namespace ZenvoNo.Mobile.Views {
                 }
                 
                 internal object LoadDataTemplate() {
-                    var __root = new global::Xamarin.Forms.ViewCell();
-                    var __parent0 = new global::Xamarin.Forms.Label();
-                    var __parent1 = new global::Xamarin.Forms.MultiBinding();
-                    __parent0.Margin = new global::Xamarin.Forms.Thickness(((double)(0)));
-                    __parent0.Padding = new global::Xamarin.Forms.Thickness(((double)(0)));
-                    __parent0.TextColor = global::Xamarin.Forms.Color.Red;
+                    var __root = new global::Microsoft.Maui.Controls.ViewCell();
+                    var __parent0 = new global::Microsoft.Maui.Controls.Label();
+                    var __parent1 = new global::Microsoft.Maui.Controls.MultiBinding();
+                    __parent0.Margin = new global::Microsoft.Maui.Thickness(((double)(0)));
+                    __parent0.Padding = new global::Microsoft.Maui.Thickness(((double)(0)));
+                    __parent0.TextColor = global::Microsoft.Maui.Graphics.Colors.Red;
                     __parent1.StringFormat = "- {0} {1}";
-                    var __parent1_0 = new global::Xamarin.Forms.Binding("CurrencyCode");
+                    var __parent1_0 = new global::Microsoft.Maui.Controls.Binding("CurrencyCode");
                     __parent1.Bindings.Add(__parent1_0);
-                    var __parent1_1 = new global::Xamarin.Forms.Binding("FormattedAmount");
+                    var __parent1_1 = new global::Microsoft.Maui.Controls.Binding("FormattedAmount");
                     __parent1.Bindings.Add(__parent1_1);
-                    __parent0.SetBinding(global::Xamarin.Forms.Label.TextProperty, __parent1);
+                    __parent0.SetBinding(global::Microsoft.Maui.Controls.Label.TextProperty, __parent1);
                     __root.View = __parent0;
                     return __root;
                 }
@@ -37,18 +36,18 @@ namespace ZenvoNo.Mobile.Views {
                 }
                 
                 internal object LoadDataTemplate() {
-                    var __root = new global::Xamarin.Forms.ViewCell();
-                    var __parent0 = new global::Xamarin.Forms.Label();
-                    var __parent1 = new global::Xamarin.Forms.MultiBinding();
-                    __parent0.Margin = new global::Xamarin.Forms.Thickness(((double)(0)));
-                    __parent0.Padding = new global::Xamarin.Forms.Thickness(((double)(0)));
-                    __parent0.TextColor = global::Xamarin.Forms.Color.Blue;
+                    var __root = new global::Microsoft.Maui.Controls.ViewCell();
+                    var __parent0 = new global::Microsoft.Maui.Controls.Label();
+                    var __parent1 = new global::Microsoft.Maui.Controls.MultiBinding();
+                    __parent0.Margin = new global::Microsoft.Maui.Thickness(((double)(0)));
+                    __parent0.Padding = new global::Microsoft.Maui.Thickness(((double)(0)));
+                    __parent0.TextColor = global::Microsoft.Maui.Graphics.Colors.Blue;
                     __parent1.StringFormat = "- {0} {1}";
-                    var __parent1_0 = new global::Xamarin.Forms.Binding("CurrencyCode");
+                    var __parent1_0 = new global::Microsoft.Maui.Controls.Binding("CurrencyCode");
                     __parent1.Bindings.Add(__parent1_0);
-                    var __parent1_1 = new global::Xamarin.Forms.Binding("FormattedAmount");
+                    var __parent1_1 = new global::Microsoft.Maui.Controls.Binding("FormattedAmount");
                     __parent1.Bindings.Add(__parent1_1);
-                    __parent0.SetBinding(global::Xamarin.Forms.Label.TextProperty, __parent1);
+                    __parent0.SetBinding(global::Microsoft.Maui.Controls.Label.TextProperty, __parent1);
                     __root.View = __parent0;
                     return __root;
                 }

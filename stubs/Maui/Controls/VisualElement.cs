@@ -10,7 +10,7 @@ public class FocusEventArgs(VisualElement visualElement, bool isFocused) : Event
     public bool IsFocused { get; } = isFocused;
 }
 
-public class VisualElement : NavigableElement, IView, IResourcesProvider
+public class VisualElement : NavigableElement, IView, IResourcesProvider, IAnimatable
 {
     public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
     public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(VisualElement), true);
@@ -202,4 +202,19 @@ public static class ViewExtensions
     public static Task<bool> TranslateTo(this VisualElement view, double x, double y, uint length = 250, Easing easing = null)
         => Done(() => { view.TranslationX = x; view.TranslationY = y; });
     public static void CancelAnimations(this VisualElement view) { }
+}
+
+public interface IAnimatable { }
+
+// An animation, run to its end value at once when committed.
+public class Animation(Action<double> callback, double start = 0, double end = 1, Easing easing = null, Action finished = null)
+{
+    readonly Action done = finished;
+
+    public void Commit(IAnimatable owner, string name, uint rate = 16, uint length = 250, Easing easing = null, Action<double, bool> finished = null, Func<bool> repeat = null)
+    {
+        callback(end);
+        finished?.Invoke(end, false);
+        done?.Invoke();
+    }
 }

@@ -171,6 +171,9 @@ namespace Microsoft.Maui.Controls
         public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => ApplicationModel.MainThread.InvokeOnMainThreadAsync(funcTask);
         public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask) => ApplicationModel.MainThread.InvokeOnMainThreadAsync(funcTask);
 
+        [Obsolete("Use Launcher.OpenAsync.")]
+        public static void OpenUri(Uri uri) => ApplicationModel.Launcher.OpenAsync(uri);
+
         public static void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             var t = Dispatching.Dispatcher.GetForCurrentThread().CreateTimer();

@@ -105,6 +105,9 @@ public static class DeviceState
     public static Microsoft.Maui.Devices.Sensors.Location Location { get; set; }
     public static string PhotoFile { get; set; }
 
+    // Places the device's geocoder knows, by name (an address naming one resolves to it).
+    public static Dictionary<string, Microsoft.Maui.Devices.Sensors.Location> Places { get; } = new(StringComparer.OrdinalIgnoreCase);
+
     public static string AppName { get; set; } = System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name ?? "App";
     public static string AppVersion { get; set; } = "1.0";
 
@@ -127,6 +130,7 @@ public static class DeviceState
         PermissionAnswer = PermissionStatus.Granted;
         lock (Permissions) Permissions.Clear();
         Location = null;
+        lock (Places) Places.Clear();
         PhotoFile = null;
         ClearLog();
     }

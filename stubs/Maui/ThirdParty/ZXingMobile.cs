@@ -9,7 +9,7 @@ public class ZXingScannerView : View
     public delegate void ScanResultDelegate(Result result);
 
     public bool IsScanning { get; set; }
-    public bool IsAnalyzing { get; set; }
+    public bool IsAnalyzing { get; set; } = true;
     public bool IsTorchOn { get; set; }
     public event ScanResultDelegate OnScanResult;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZenvoNo.Mobile.Classes;
-using Xamarin.Forms;
 
 namespace ZenvoNo.Mobile.Views
 {

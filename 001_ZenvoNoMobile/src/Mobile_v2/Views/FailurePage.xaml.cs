@@ -1,10 +1,10 @@
+using ZenvoNo.Models;
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Classes;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {

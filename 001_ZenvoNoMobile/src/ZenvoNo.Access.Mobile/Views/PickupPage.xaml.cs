@@ -1,17 +1,12 @@
+using Microsoft.Maui.Controls.Shapes;
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Shapes;
 using Xamarin.Forms.Bootstrap.Icons;
 using System.Timers;
 using ZXing.Net.Mobile.Forms;
-using Plugin.DeviceInfo;
-using Xamarin.Essentials;
 using Plugin.SimpleAudioPlayer;
 
 namespace ZenvoNo.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PickupPage : ContentPage
     {
         private static readonly Icon OrdersIcon = (Icon)61991;
@@ -20,17 +15,6 @@ namespace ZenvoNo.Mobile.Views
         private static readonly Icon ScanIcon = (Icon)62977;
         private static readonly Icon FailedIcon = (Icon)63015;
 
-        public PickupPage()
-        {
-            InitializeComponent();
-            
-            this.BindingContext = dm;
-            dm.userId = Preferences.Get("UserId", "");
-            dm.GetItems();
-            this.lstTasks.ItemTemplate = new DataTemplate(CreateTaskGroupCell);
-            this.lstTasks.ItemsSource = dm.Tasks;
-        }
-
         private ViewCell CreateTaskGroupCell()
         {
             var cell = new ViewCell();
@@ -38,7 +22,7 @@ namespace ZenvoNo.Mobile.Views
 
             var lblCount = new Label
             {
-                TextColor = Color.Red,
+                TextColor = Colors.Red,
                 FontAttributes = FontAttributes.Bold
             };
             lblCount.SetBinding(Label.TextProperty, "Count");
@@ -70,7 +54,7 @@ namespace ZenvoNo.Mobile.Views
             var btnRejectTaskGroup = CreateTaskGroupButton("Reject", Color.FromHex("#F64E60"), 35d, RejectIcon, btnRejectTaskGroup_Clicked);
             btnRejectTaskGroup.SetBinding(VisualElement.IsVisibleProperty, "ShowReject");
 
-            var btnScanTaskGroup = CreateTaskGroupButton("Bulk Scan", Color.Black, 40d, ScanIcon, btnScanTaskGroup_Clicked);
+            var btnScanTaskGroup = CreateTaskGroupButton("Bulk Scan", Colors.Black, 40d, ScanIcon, btnScanTaskGroup_Clicked);
             btnScanTaskGroup.SetBinding(VisualElement.IsVisibleProperty, "ShowScan");
 
             var btnFailedTaskGroup = CreateTaskGroupButton("Failed", Color.FromHex("#F64E60"), 40d, FailedIcon, btnFailedTaskGroup_Clicked);
@@ -91,7 +75,7 @@ namespace ZenvoNo.Mobile.Views
             var buttonLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Padding = new Thickness(0)
             };
             Grid.SetRow(buttonLayout, 5);
@@ -106,7 +90,7 @@ namespace ZenvoNo.Mobile.Views
             var frame = new Frame
             {
                 CornerRadius = 8f,
-                BackgroundColor = Color.White,
+                BackgroundColor = Colors.White,
                 Margin = new Thickness(2),
                 Padding = new Thickness(5),
                 Content = contentLayout
@@ -121,7 +105,7 @@ namespace ZenvoNo.Mobile.Views
             var iconSource = new IconSource();
             iconSource.SetValue(IconSource.IconProperty, icon);
             iconSource.Size = 18;
-            iconSource.Color = Color.White;
+            iconSource.Color = Colors.White;
 
             var button = new Button
             {
@@ -135,31 +119,6 @@ namespace ZenvoNo.Mobile.Views
             };
             button.Clicked += clicked;
             return button;
-        }
-
-        private void btnViewTaskGroup_Clicked(object sender, EventArgs e)
-        {
-
-        }
-
-        private void btnAcceptTaskGroup_Clicked(object sender, EventArgs e)
-        {
-
-        }
-
-        private void btnRejectTaskGroup_Clicked(object sender, EventArgs e)
-        {
-
-        }
-
-        private void btnFailedTaskGroup_Clicked(object sender, EventArgs e)
-        {
-
-        }
-
-        private void btnScanTaskGroup_Clicked(object sender, EventArgs e)
-        {
-
         }
     }
 }

@@ -1,3 +1,4 @@
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.ViewModels;
 using Syncfusion.SfChart.XForms;
@@ -5,8 +6,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO.IsolatedStorage;
 using System.Security.Cryptography;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
@@ -21,6 +20,8 @@ namespace ZenvoNo.Mobile.Views
             InitializeComponent();
 
             BindingContext = this.pickupModel;
+            ListViewPickupDeliveryGroup.ItemTemplate = new DataTemplate(CreateTaskGroupCell);
+            ListViewItems.ItemTemplate = new DataTemplate(CreatePickupItemCell);
 
         }
 
@@ -132,16 +133,16 @@ namespace ZenvoNo.Mobile.Views
 
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            btnNew.TextColor = Color.White;
-            iconNew.Color = Color.White;
+            btnNew.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+            btnNew.TextColor = Colors.White;
+            iconNew.Color = Colors.White;
 
-            btnPickup.BackgroundColor = Color.White;
-            btnPickup.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconPickup.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            btnCheckIn.BackgroundColor = Color.White;
-            btnCheckIn.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconCheckIn.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnPickup.BackgroundColor = Colors.White;
+            btnPickup.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconPickup.Color = (Color)Application.Current.Resources["Primary"];
+            btnCheckIn.BackgroundColor = Colors.White;
+            btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
 
             pickupModel.Last = "";
             pickupModel.StatusId = (int)Constants.Task.Status.TaskStatus_New;
@@ -195,17 +196,17 @@ namespace ZenvoNo.Mobile.Views
 
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
-            btnNew.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconNew.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnNew.BackgroundColor = Colors.White;
+            btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnPickup.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            btnPickup.TextColor = Color.White;
-            iconPickup.Color = Color.White;
+            btnPickup.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+            btnPickup.TextColor = Colors.White;
+            iconPickup.Color = Colors.White;
 
-            btnCheckIn.BackgroundColor = Color.White;
-            btnCheckIn.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconCheckIn.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnCheckIn.BackgroundColor = Colors.White;
+            btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
 
             pickupModel.Last = "";
             pickupModel.StatusId = (int)Constants.Task.Status.TaskStatus_Accepted;
@@ -255,17 +256,17 @@ namespace ZenvoNo.Mobile.Views
 
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
-            btnNew.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconNew.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnNew.BackgroundColor = Colors.White;
+            btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnPickup.BackgroundColor = Color.White;
-            btnPickup.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconPickup.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnPickup.BackgroundColor = Colors.White;
+            btnPickup.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconPickup.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckIn.BackgroundColor = Color.White;
-            btnCheckIn.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconCheckIn.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnCheckIn.BackgroundColor = Colors.White;
+            btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
 
             pickupModel.Last = "";
             pickupModel.StatusId = (int)Constants.Task.Status.TaskStatus_Rejected;
@@ -317,17 +318,17 @@ namespace ZenvoNo.Mobile.Views
             btnAcceptAllTasks.IsVisible = false;
             btnRejectAllTasks.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
-            btnNew.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconNew.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnNew.BackgroundColor = Colors.White;
+            btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnPickup.BackgroundColor = Color.White;
-            btnPickup.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconPickup.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnPickup.BackgroundColor = Colors.White;
+            btnPickup.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconPickup.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckIn.BackgroundColor = Color.White;
-            btnCheckIn.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconCheckIn.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnCheckIn.BackgroundColor = Colors.White;
+            btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
 
             pickupModel.Last = "";
             pickupModel.StatusId = (int)Constants.Task.Status.TaskStatus_Done;
@@ -359,17 +360,17 @@ namespace ZenvoNo.Mobile.Views
 
             SelectedTab = "Failed";
 
-            btnNew.BackgroundColor = Color.White;
-            btnNew.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconNew.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnNew.BackgroundColor = Colors.White;
+            btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnPickup.BackgroundColor = Color.White;
-            btnPickup.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconPickup.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnPickup.BackgroundColor = Colors.White;
+            btnPickup.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconPickup.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckIn.BackgroundColor = Color.White;
-            btnCheckIn.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconCheckIn.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnCheckIn.BackgroundColor = Colors.White;
+            btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
 
             pickupModel.Last = "";
             pickupModel.StatusId = (int)Constants.Task.Status.TaskStatus_Failed;
@@ -413,17 +414,17 @@ namespace ZenvoNo.Mobile.Views
 
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
-            btnNew.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconNew.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnNew.BackgroundColor = Colors.White;
+            btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnPickup.BackgroundColor = Color.White;
-            btnPickup.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconPickup.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnPickup.BackgroundColor = Colors.White;
+            btnPickup.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconPickup.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckIn.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            btnCheckIn.TextColor = Color.White;
-            iconCheckIn.Color = Color.White;
+            btnCheckIn.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+            btnCheckIn.TextColor = Colors.White;
+            iconCheckIn.Color = Colors.White;
 
             pickupModel.Last = "";
             pickupModel.StatusId = (int)Constants.Task.Status.TaskStatus_Arrived;
@@ -477,17 +478,17 @@ namespace ZenvoNo.Mobile.Views
 
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
-            btnNew.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconNew.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnNew.BackgroundColor = Colors.White;
+            btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnPickup.BackgroundColor = Color.White;
-            btnPickup.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconPickup.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnPickup.BackgroundColor = Colors.White;
+            btnPickup.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconPickup.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckIn.BackgroundColor = Color.White;
-            btnCheckIn.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
-            iconCheckIn.Color = (Color)Xamarin.Forms.Application.Current.Resources["Primary"];
+            btnCheckIn.BackgroundColor = Colors.White;
+            btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
 
             pickupModel.Last = "";
             pickupModel.StatusId = (int)Constants.Task.Status.TaskStatus_Canceled;

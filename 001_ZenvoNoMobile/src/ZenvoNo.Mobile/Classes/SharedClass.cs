@@ -1,4 +1,5 @@
 using System.Globalization;
+using Newtonsoft.Json;
 
 namespace ZenvoNo.Mobile.Classes;
 
@@ -22,6 +23,13 @@ public static class SharedClass
     public static List<int> OrderIdsShared { get; set; } = new();
     public static int OrderToReturnId { get; set; }
     public static int AddToBarcode { get; set; }
+    public static Order OrderToReturn { get; set; }
+    public static List<MissingPiecesObj> MissingOrders { get; set; } = new();
+    public static PickupDelivery SelectedPickupDeliveryTemp { get; set; }
+    public static PickupDeliveryGroup pickupDeliveryGroupShared { get; set; }
+
+    // PickupDeliveryStatusId of a task, as the earlier generation's map names them.
+    public enum PickupDeliveryStatus { Pending = 1, InProgress = 3, OnMyWay = 7 }
 
     static string ApiUrlSetting(bool isDev) => Environment.GetEnvironmentVariable(isDev ? "ZENVONO_API_URL_TEST" : "ZENVONO_API_URL");
 
@@ -55,6 +63,16 @@ public static class SharedClass
     public static Task<Microsoft.Maui.Devices.Sensors.Location> GetCurrentLocation()
     {
         return Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(10)));
+    }
+
+    // The route from one point to another on the map, with the directions service's path.
+    public static async Task DrawPolyline(Microsoft.Maui.Controls.Maps.Map map, Location from, Location to)
+    {
+        var path = JsonConvert.DeserializeObject<Geo.GeoPathRes>(await (await new Geo.GeoService().GetGeoPath(from, to)).Content.ReadAsStringAsync());
+        var line = new Microsoft.Maui.Controls.Maps.Polyline { StrokeColor = Colors.Blue, StrokeWidth = 12 };
+        foreach (var step in path?.routes.FirstOrDefault()?.legs.FirstOrDefault()?.steps ?? new())
+            foreach (var point in Geo.GeoPathRes.DecodePolyline(step.polyline.points)) line.Geopath.Add(point);
+        map.MapElements.Add(line);
     }
 
     public static void PlayBeep() => Play("beep.mp3");

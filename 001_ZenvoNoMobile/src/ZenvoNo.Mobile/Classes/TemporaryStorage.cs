@@ -1,3 +1,4 @@
+using ZenvoNo.Mobile.PageModels;
 namespace ZenvoNo.Mobile.Classes
 {
     public class TemporaryStorage

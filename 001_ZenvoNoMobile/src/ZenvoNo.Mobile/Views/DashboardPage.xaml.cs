@@ -1,13 +1,12 @@
+using Microsoft.Maui.Controls.Maps;
+using Microsoft.Maui.Maps;
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Classes;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Maps;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
@@ -56,11 +55,11 @@ namespace ZenvoNo.Mobile.Views
             {
                 Type = PinType.Place,
                 Label = "Me",
-                Position = new Position(MyLocation.Latitude, MyLocation.Longitude)
+                Location = new Location(MyLocation.Latitude, MyLocation.Longitude)
             };
             myMap.Pins.Add(MyPin);
             myMap.MoveToRegion(MapSpan.FromCenterAndRadius(
-                new Position(MyLocation.Latitude, MyLocation.Longitude), Distance.FromKilometers(1)));
+                new Location(MyLocation.Latitude, MyLocation.Longitude), Distance.FromKilometers(1)));
 
             Pagination pagination = new Pagination();
             if (pagination.perpage == 0)
@@ -119,7 +118,7 @@ namespace ZenvoNo.Mobile.Views
                                 {
                                     AutomationId = pickupDelivery.PickupDeliveryId.ToString(),
                                     Label = DestinationName,
-                                    Position = new Position(DestinationLocation.Latitude, DestinationLocation.Longitude),
+                                    Location = new Location(DestinationLocation.Latitude, DestinationLocation.Longitude),
                                     Type = PinType.Place,
                                     Address = DestinationAddress
                                 };
@@ -207,13 +206,13 @@ namespace ZenvoNo.Mobile.Views
             {
                 Polyline Line = new Polyline
                 {
-                    StrokeColor = Color.Blue,
+                    StrokeColor = Colors.Blue,
                     StrokeWidth = 12
                 };
-                Line.Geopath.Add(new Position(MyLocation.Latitude, MyLocation.Longitude));
+                Line.Geopath.Add(new Location(MyLocation.Latitude, MyLocation.Longitude));
                 foreach (var item in pickupDeliveryLocationListOrderByNearest)
                 {
-                    Line.Geopath.Add(new Position(item.Location.Latitude, item.Location.Longitude));
+                    Line.Geopath.Add(new Location(item.Location.Latitude, item.Location.Longitude));
 
                 }
                 try
@@ -244,10 +243,10 @@ namespace ZenvoNo.Mobile.Views
                 LocationIndex++;
                 {
 
-                    await SharedClass.DrawPolyline(myMap, new Position(MyLocation.Latitude, MyLocation.Longitude),
-                        new Position(lastLocation.Location.Latitude, lastLocation.Location.Longitude));
+                    await SharedClass.DrawPolyline(myMap, new Location(MyLocation.Latitude, MyLocation.Longitude),
+                        new Location(lastLocation.Location.Latitude, lastLocation.Location.Longitude));
                     myMap.MoveToRegion(MapSpan.FromCenterAndRadius(
-                        new Position(lastLocation.Location.Latitude, lastLocation.Location.Longitude), Distance.FromKilometers(2)));
+                        new Location(lastLocation.Location.Latitude, lastLocation.Location.Longitude), Distance.FromKilometers(2)));
                 }
             }
         }

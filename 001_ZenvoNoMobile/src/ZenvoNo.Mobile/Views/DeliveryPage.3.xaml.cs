@@ -1,33 +1,19 @@
 using ZenvoNo.Mobile.ViewModels;
-using ZenvoNo.UI.Resources;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
     /// <summary>
     /// The delivery page.
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeliveryPage : ContentPage
     {
-        /// <summary>
-        /// Initializes a new instance of the <see cref="DeliveryPage"/> class.
-        /// </summary>
-        /// <param name="viewModel">The view model.</param>
-        public DeliveryPage(DeliveryOrderViewModel viewModel)
-        {
-            InitializeComponent();
-            BindingContext = viewModel;
-        }
-
         /// <summary>
         /// Creates the cell template that shows an amount in red.
         /// </summary>
         /// <returns>The data template.</returns>
         private static DataTemplate CreateRedAmountTemplate()
         {
-            return CreateAmountTemplate(Color.Red);
+            return CreateAmountTemplate(Colors.Red);
         }
 
         /// <summary>
@@ -36,7 +22,7 @@ namespace ZenvoNo.Mobile.Views
         /// <returns>The data template.</returns>
         private static DataTemplate CreateBlueAmountTemplate()
         {
-            return CreateAmountTemplate(Color.Blue);
+            return CreateAmountTemplate(Colors.Blue);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
+using ZenvoNo.Mobile.PageModels;
 using System;
 using System.Collections.ObjectModel;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using System.Linq;
 using ZenvoNo.Mobile.Classes;
 
@@ -25,6 +24,7 @@ namespace ZenvoNo.Mobile.Views
         {
             InitializeComponent();
             this.BindingContext = deliveryModel;
+            ListViewPickupDeliveryGroup.ItemTemplate = new DataTemplate(CreateTaskGroupCell);
         }
 
         protected override void OnAppearing()
@@ -107,12 +107,12 @@ namespace ZenvoNo.Mobile.Views
             InternalMenu.IsVisible = false;
 
             btnNew.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-            btnNew.TextColor = Color.White;
-            iconNew.Color = Color.White;
-            btnCheckOut.BackgroundColor = Color.White;
+            btnNew.TextColor = Colors.White;
+            iconNew.Color = Colors.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
-            btnDelivery.BackgroundColor = Color.White;
+            btnDelivery.BackgroundColor = Colors.White;
             btnDelivery.TextColor = (Color)Application.Current.Resources["Primary"];
             iconDelivery.Color = (Color)Application.Current.Resources["Primary"];
 
@@ -162,13 +162,13 @@ namespace ZenvoNo.Mobile.Views
             btnBulkScan.IsVisible = false;
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
             btnCheckOut.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-            btnCheckOut.TextColor = Color.White;
-            iconCheckOut.Color = Color.White;
-            btnDelivery.BackgroundColor = Color.White;
+            btnCheckOut.TextColor = Colors.White;
+            iconCheckOut.Color = Colors.White;
+            btnDelivery.BackgroundColor = Colors.White;
             btnDelivery.TextColor = (Color)Application.Current.Resources["Primary"];
             iconDelivery.Color = (Color)Application.Current.Resources["Primary"];
 
@@ -221,13 +221,13 @@ namespace ZenvoNo.Mobile.Views
             btnBulkScan.IsVisible = false;
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
-            btnDelivery.BackgroundColor = Color.White;
+            btnDelivery.BackgroundColor = Colors.White;
             btnDelivery.TextColor = (Color)Application.Current.Resources["Primary"];
             iconDelivery.Color = (Color)Application.Current.Resources["Primary"];
 
@@ -280,13 +280,13 @@ namespace ZenvoNo.Mobile.Views
             btnDropOffAll.IsVisible = false;
             btnFailedAllTasks.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
-            btnDelivery.BackgroundColor = Color.White;
+            btnDelivery.BackgroundColor = Colors.White;
             btnDelivery.TextColor = (Color)Application.Current.Resources["Primary"];
             iconDelivery.Color = (Color)Application.Current.Resources["Primary"];
 
@@ -325,13 +325,13 @@ namespace ZenvoNo.Mobile.Views
             btnBulkScan.IsVisible = false;
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
-            btnDelivery.BackgroundColor = Color.White;
+            btnDelivery.BackgroundColor = Colors.White;
             btnDelivery.TextColor = (Color)Application.Current.Resources["Primary"];
             iconDelivery.Color = (Color)Application.Current.Resources["Primary"];
 

@@ -1,9 +1,6 @@
+using Timer = System.Timers.Timer;
 using System;
 using System.Timers;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {

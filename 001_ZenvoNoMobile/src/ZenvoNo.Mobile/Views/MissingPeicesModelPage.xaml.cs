@@ -1,9 +1,8 @@
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.ViewModels;
 using System;
 using System.Linq;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {

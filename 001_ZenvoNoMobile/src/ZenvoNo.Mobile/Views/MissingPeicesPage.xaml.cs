@@ -1,8 +1,6 @@
 using ZenvoNo.Mobile.Classes;
 using System;
 using System.Collections.Generic;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {

@@ -1,10 +1,8 @@
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Models;
 using System;
 using System.Collections.Generic;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
@@ -57,7 +55,7 @@ namespace ZenvoNo.Mobile.Views
                 // Number was null or white space    
             }
             // To handle FeatureNotSupportedException if the device doesn't support calling    
-            catch (Xamarin.Essentials.FeatureNotSupportedException)
+            catch (FeatureNotSupportedException)
             {
                 // Phone Dialer is not supported on this device.    
             }

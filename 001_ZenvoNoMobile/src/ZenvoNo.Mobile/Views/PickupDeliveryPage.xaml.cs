@@ -1,11 +1,9 @@
+using Microsoft.Maui.Controls.Internals;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Services;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using ZXing.Net.Mobile.Forms;
 
 namespace ZenvoNo.Mobile.Views
@@ -15,15 +13,15 @@ namespace ZenvoNo.Mobile.Views
 		private async void FillOnMyWay()
 		{
 			InternalMenu.IsVisible = false;
-			btnNew.BackgroundColor = Color.White;
+			btnNew.BackgroundColor = Colors.White;
 			btnNew.TextColor = (Color)App.Current.Resources["Primary"];
 			iconNew.Color = (Color)App.Current.Resources["Primary"];
-			btnJobs.BackgroundColor = Color.White;
+			btnJobs.BackgroundColor = Colors.White;
 			btnJobs.TextColor = (Color)App.Current.Resources["Primary"];
 			iconJobs.Color = (Color)App.Current.Resources["Primary"];
 			btnOnMyWay.BackgroundColor = (Color)App.Current.Resources["Primary"];
-			btnOnMyWay.TextColor = Color.White;
-			iconOnMyWay.Color = Color.White;
+			btnOnMyWay.TextColor = Colors.White;
+			iconOnMyWay.Color = Colors.White;
 			WeekDays.IsVisible = false;
 			SelectedTab = "OnMyWay";
 			pickupDeliveryModel.Last = "";
@@ -59,13 +57,13 @@ namespace ZenvoNo.Mobile.Views
 		{
 			SelectedTab = "Rejected";
 			InternalMenu.IsVisible = false;
-			btnNew.BackgroundColor = Color.White;
+			btnNew.BackgroundColor = Colors.White;
 			btnNew.TextColor = (Color)App.Current.Resources["Primary"];
 			iconNew.Color = (Color)App.Current.Resources["Primary"];
-			btnJobs.BackgroundColor = Color.White;
+			btnJobs.BackgroundColor = Colors.White;
 			btnJobs.TextColor = (Color)App.Current.Resources["Primary"];
 			iconJobs.Color = (Color)App.Current.Resources["Primary"];
-			btnOnMyWay.BackgroundColor = Color.White;
+			btnOnMyWay.BackgroundColor = Colors.White;
 			btnOnMyWay.TextColor = (Color)App.Current.Resources["Primary"];
 			iconOnMyWay.Color = (Color)App.Current.Resources["Primary"];
 			pickupDeliveryModel.Last = "";
@@ -107,13 +105,13 @@ namespace ZenvoNo.Mobile.Views
 			btnPickupAll.IsVisible = false;
 			btnDropOffAll.IsVisible = false;
 			btnFailedAllTasks.IsVisible = false;
-			btnNew.BackgroundColor = Color.White;
+			btnNew.BackgroundColor = Colors.White;
 			btnNew.TextColor = (Color)App.Current.Resources["Primary"];
 			iconNew.Color = (Color)App.Current.Resources["Primary"];
-			btnJobs.BackgroundColor = Color.White;
+			btnJobs.BackgroundColor = Colors.White;
 			btnJobs.TextColor = (Color)App.Current.Resources["Primary"];
 			iconJobs.Color = (Color)App.Current.Resources["Primary"];
-			btnOnMyWay.BackgroundColor = Color.White;
+			btnOnMyWay.BackgroundColor = Colors.White;
 			btnOnMyWay.TextColor = (Color)App.Current.Resources["Primary"];
 			iconOnMyWay.Color = (Color)App.Current.Resources["Primary"];
 			pickupDeliveryModel.Last = "";
@@ -137,13 +135,13 @@ namespace ZenvoNo.Mobile.Views
 			btnDropOffAll.IsVisible = false;
 			btnFailedAllTasks.IsVisible = false;
 			InternalMenu.IsVisible = false;
-			btnNew.BackgroundColor = Color.White;
+			btnNew.BackgroundColor = Colors.White;
 			btnNew.TextColor = (Color)App.Current.Resources["Primary"];
 			iconNew.Color = (Color)App.Current.Resources["Primary"];
-			btnJobs.BackgroundColor = Color.White;
+			btnJobs.BackgroundColor = Colors.White;
 			btnJobs.TextColor = (Color)App.Current.Resources["Primary"];
 			iconJobs.Color = (Color)App.Current.Resources["Primary"];
-			btnOnMyWay.BackgroundColor = Color.White;
+			btnOnMyWay.BackgroundColor = Colors.White;
 			btnOnMyWay.TextColor = (Color)App.Current.Resources["Primary"];
 			iconOnMyWay.Color = (Color)App.Current.Resources["Primary"];
 			pickupDeliveryModel.Last = "";
@@ -161,13 +159,13 @@ namespace ZenvoNo.Mobile.Views
 		{
 			SelectedTab = "Collected";
 			InternalMenu.IsVisible = false;
-			btnNew.BackgroundColor = Color.White;
+			btnNew.BackgroundColor = Colors.White;
 			btnNew.TextColor = (Color)App.Current.Resources["Primary"];
 			iconNew.Color = (Color)App.Current.Resources["Primary"];
-			btnJobs.BackgroundColor = Color.White;
+			btnJobs.BackgroundColor = Colors.White;
 			btnJobs.TextColor = (Color)App.Current.Resources["Primary"];
 			iconJobs.Color = (Color)App.Current.Resources["Primary"];
-			btnOnMyWay.BackgroundColor = Color.White;
+			btnOnMyWay.BackgroundColor = Colors.White;
 			btnOnMyWay.TextColor = (Color)App.Current.Resources["Primary"];
 			iconOnMyWay.Color = (Color)App.Current.Resources["Primary"];
 			pickupDeliveryModel.Last = "";
@@ -209,13 +207,13 @@ namespace ZenvoNo.Mobile.Views
 			btnDropOffAll.IsVisible = false;
 			btnFailedAllTasks.IsVisible = false;
 			InternalMenu.IsVisible = false;
-			btnNew.BackgroundColor = Color.White;
+			btnNew.BackgroundColor = Colors.White;
 			btnNew.TextColor = (Color)App.Current.Resources["Primary"];
 			iconNew.Color = (Color)App.Current.Resources["Primary"];
-			btnJobs.BackgroundColor = Color.White;
+			btnJobs.BackgroundColor = Colors.White;
 			btnJobs.TextColor = (Color)App.Current.Resources["Primary"];
 			iconJobs.Color = (Color)App.Current.Resources["Primary"];
-			btnOnMyWay.BackgroundColor = Color.White;
+			btnOnMyWay.BackgroundColor = Colors.White;
 			btnOnMyWay.TextColor = (Color)App.Current.Resources["Primary"];
 			iconOnMyWay.Color = (Color)App.Current.Resources["Primary"];
 			pickupDeliveryModel.Last = "";
@@ -360,7 +358,7 @@ namespace ZenvoNo.Mobile.Views
 		private async void btnAcceptTask_Clicked(object sender, EventArgs e)
 		{
 			Loading.IsVisible = true;
-			PickupDelivery item = (PickupDelivery)((Xamarin.Forms.Button)sender).BindingContext;
+			PickupDelivery item = (PickupDelivery)((Button)sender).BindingContext;
 			PickupDelivery pickupDelivery = await pickupDeliveryModel.Get(item.PickupDeliveryId);
 			pickupDelivery.PickupDeliveryStatusId = 2;
 			pickupDelivery = await pickupDeliveryModel.Edit(pickupDelivery);
@@ -378,7 +376,7 @@ namespace ZenvoNo.Mobile.Views
 		private async void btnRejectTask_Clicked(object sender, EventArgs e)
 		{
 			Loading.IsVisible = true;
-			PickupDelivery item = (PickupDelivery)((Xamarin.Forms.Button)sender).BindingContext;
+			PickupDelivery item = (PickupDelivery)((Button)sender).BindingContext;
 			PickupDelivery pickupDelivery = await pickupDeliveryModel.Get(item.PickupDeliveryId);
 			pickupDelivery.PickupDeliveryStatusId = 5;
 			pickupDelivery = await pickupDeliveryModel.Edit(pickupDelivery);
@@ -396,7 +394,7 @@ namespace ZenvoNo.Mobile.Views
 		private async void btnScanTask_Clicked(object sender, EventArgs e)
 		{
 			SharedClass.ScannedCode = "";
-			SelectedPickupDeliveryTemp = (PickupDelivery)((Xamarin.Forms.Button)sender).BindingContext;
+			SelectedPickupDeliveryTemp = (PickupDelivery)((Button)sender).BindingContext;
 			if (SelectedPickupDeliveryTemp.PickupDeliveryTypeId == 1)
 			{
 				SharedClass.ScannedAction = "Pickup";
@@ -409,7 +407,7 @@ namespace ZenvoNo.Mobile.Views
 		}
 		private async void btnFailedTask_Clicked(object sender, EventArgs e)
 		{
-			PickupDelivery newItem = (PickupDelivery)((Xamarin.Forms.Button)sender).BindingContext;
+			PickupDelivery newItem = (PickupDelivery)((Button)sender).BindingContext;
 			List<PickupDelivery> newItemsList = new List<PickupDelivery>();
 			newItemsList.Add(newItem);
 			await base.Navigation.PushModalAsync(new FailurePage(newItemsList));
@@ -418,7 +416,7 @@ namespace ZenvoNo.Mobile.Views
 		{
 			Loading.IsVisible = true;
 			SharedClass.DoNotLoad = true;
-			PickupDelivery newItem = (PickupDelivery)((Xamarin.Forms.Button)sender).BindingContext;
+			PickupDelivery newItem = (PickupDelivery)((Button)sender).BindingContext;
 			MapPage newPage = new MapPage();
 			newPage.PickupDelivery = newItem;
 			if (newItem.PickupDeliveryTypeId == 1)
@@ -439,7 +437,7 @@ namespace ZenvoNo.Mobile.Views
 		{
 			try
 			{
-				PhoneDialer.Open(((Xamarin.Forms.Button)sender).ClassId);
+				PhoneDialer.Open(((Button)sender).ClassId);
 			}
 			catch (ArgumentNullException)
 			{
@@ -456,7 +454,7 @@ namespace ZenvoNo.Mobile.Views
 		{
 			try
 			{
-				Device.OpenUri(new Uri("whatsapp://send?phone=" + ((Xamarin.Forms.Button)sender).ClassId));
+				Device.OpenUri(new Uri("whatsapp://send?phone=" + ((Button)sender).ClassId));
 			}
 			catch (ArgumentNullException)
 			{

@@ -1,26 +1,11 @@
+using Microsoft.Maui.Controls.Internals;
 using ZenvoNo.Mobile.ViewModels;
-using ZenvoNo.Mobile.ViewModels.Pickup;
-using Xamarin.Forms;
 using Xamarin.Forms.Bootstrap.Icons;
-using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PickupPage : ContentPage
     {
-        public PickupPage()
-        {
-            InitializeComponent();
-        }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            (this.BindingContext as PickupPageViewModel)?.LoadItemsCommand.Execute(null);
-        }
-
         private ViewCell CreatePickupItemCell()
         {
             var cell = new ViewCell();
@@ -59,29 +44,29 @@ namespace ZenvoNo.Mobile.Views
             var statusGrid = new Grid();
             Grid.SetRow(statusGrid, 1);
             Grid.SetColumn(statusGrid, 0);
-            statusGrid.Children.Add(new BoxView { Color = Color.Silver, Margin = new Thickness(15, 0, 50, 0) });
+            statusGrid.Children.Add(new BoxView { Color = Colors.Silver, Margin = new Thickness(15, 0, 50, 0) });
 
             var statusIcons = new StackLayout
             {
                 Padding = new Thickness(0),
                 Margin = new Thickness(5, 0, 0, 0),
                 Orientation = StackOrientation.Vertical,
-                BackgroundColor = Color.Transparent
+                BackgroundColor = Colors.Transparent
             };
             statusIcons.Children.Add(CreateStatusImage("ShowPickup", (Icon)0xF125, 20, Color.FromHex("#2196F3")));
-            statusIcons.Children.Add(CreateStatusImage("ShowWarehouse", (Icon)0xF424, 20, Color.Black));
-            statusIcons.Children.Add(CreateStatusImage("ShowConsignee", (Icon)0xF4DA, 20, Color.Black));
-            statusIcons.Children.Add(CreateStatusImage("ShowDelivery", (Icon)0xF146, 20, Color.Red));
-            statusIcons.Children.Add(CreateStatusImage("ShowWithDriver", (Icon)0xF5EA, 20, Color.Green));
-            statusIcons.Children.Add(CreateStatusImage("ShowDone", (Icon)0xF26E, 30, Color.Green));
-            statusIcons.Children.Add(CreateStatusImage("ShowDoneAll", (Icon)0xF269, 30, Color.Green));
+            statusIcons.Children.Add(CreateStatusImage("ShowWarehouse", (Icon)0xF424, 20, Colors.Black));
+            statusIcons.Children.Add(CreateStatusImage("ShowConsignee", (Icon)0xF4DA, 20, Colors.Black));
+            statusIcons.Children.Add(CreateStatusImage("ShowDelivery", (Icon)0xF146, 20, Colors.Red));
+            statusIcons.Children.Add(CreateStatusImage("ShowWithDriver", (Icon)0xF5EA, 20, Colors.Green));
+            statusIcons.Children.Add(CreateStatusImage("ShowDone", (Icon)0xF26E, 30, Colors.Green));
+            statusIcons.Children.Add(CreateStatusImage("ShowDoneAll", (Icon)0xF269, 30, Colors.Green));
             statusGrid.Children.Add(statusIcons);
             itemGrid.Children.Add(statusGrid);
 
             var detailsFrame = new Frame
             {
                 CornerRadius = 8,
-                BackgroundColor = Color.White,
+                BackgroundColor = Colors.White,
                 Margin = new Thickness(0, 5, 5, 5),
                 Padding = new Thickness(5)
             };
@@ -91,7 +76,7 @@ namespace ZenvoNo.Mobile.Views
 
             var detailsGrid = new Grid
             {
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 RowDefinitions =
                 {
                     new RowDefinition { Height = GridLength.Auto },
@@ -152,7 +137,7 @@ namespace ZenvoNo.Mobile.Views
             {
                 Spacing = 25,
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent
+                BackgroundColor = Colors.Transparent
             };
             Grid.SetRow(contactLayout, 3);
             var mobileNumberLabel = new Label();
@@ -162,7 +147,7 @@ namespace ZenvoNo.Mobile.Views
 
             var btnCall = new Button
             {
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 WidthRequest = 20,
                 HeightRequest = 20,
                 ImageSource = CreateIcon((Icon)0xF5B4, 25, Color.FromHex("#3699FF"))
@@ -174,10 +159,10 @@ namespace ZenvoNo.Mobile.Views
 
             var btnChat = new Button
             {
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 WidthRequest = 20,
                 HeightRequest = 20,
-                ImageSource = CreateIcon((Icon)0xF24B, 25, Color.Green)
+                ImageSource = CreateIcon((Icon)0xF24B, 25, Colors.Green)
             };
             btnChat.SetBinding(Element.ClassIdProperty, "ShipperContactMobileNumber");
             btnChat.Clicked += btnChat_Clicked;
@@ -202,7 +187,7 @@ namespace ZenvoNo.Mobile.Views
             var actionsLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Padding = new Thickness(0)
             };
             Grid.SetRow(actionsLayout, 5);
@@ -226,7 +211,7 @@ namespace ZenvoNo.Mobile.Views
             RegisterName(nameScope, "btnRejectTask", btnRejectTask);
             actionsLayout.Children.Add(btnRejectTask);
 
-            var btnScanTask = CreateActionButton("Scan", Color.Black, (Icon)0xF601);
+            var btnScanTask = CreateActionButton("Scan", Colors.Black, (Icon)0xF601);
             btnScanTask.Clicked += btnScanTask_Clicked;
             btnScanTask.SetBinding(VisualElement.IsVisibleProperty, "ShowScan");
             RegisterName(nameScope, "btnScanTask", btnScanTask);
@@ -278,7 +263,7 @@ namespace ZenvoNo.Mobile.Views
                 Text = text,
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button)),
                 CornerRadius = 8,
-                ImageSource = CreateIcon(icon, 18, Color.White)
+                ImageSource = CreateIcon(icon, 18, Colors.White)
             };
         }
 

@@ -1,16 +1,11 @@
 using System;
-using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using ZenvoNo.Mobile.Helpers;
 using ZenvoNo.Mobile.ViewModels;
 using Newtonsoft.Json;
-using Plugin.DeviceInfo;
 using Plugin.SimpleAudioPlayer;
 using Syncfusion.SfChart.XForms;
-using Xamarin.Forms;
 using Xamarin.Forms.Bootstrap.Icons;
-using Xamarin.Forms.Xaml;
-using ZXing.Mobile;
 using ZXing.Net.Mobile;
 
 namespace ZenvoNo.Mobile.Views
@@ -21,6 +16,8 @@ namespace ZenvoNo.Mobile.Views
 public RtsPage ()
 {
 	InitializeComponent ();
+	ListViewPickupDeliveryGroup.ItemTemplate = new DataTemplate(CreateTaskGroupCell);
+	ListViewItems.ItemTemplate = new DataTemplate(new qr { root = this }.LoadDataTemplate);
   IPlatform platform = DependencyService.Get<IPlatform>();
   if(string.Compare(platform.GetPlatformname(), "Android", true) == 0){
     var toolbarItem4 = new ToolbarItem();
@@ -49,7 +46,7 @@ public RtsPage ()
 
                 var statusLine = new BoxView
                 {
-                    Color = Color.Silver,
+                    Color = Colors.Silver,
                     Margin = new Thickness(15, 0, 50, 0)
                 };
 
@@ -58,15 +55,15 @@ public RtsPage ()
                     Padding = new Thickness(0),
                     Margin = new Thickness(5, 0, 0, 0),
                     Orientation = StackOrientation.Vertical,
-                    BackgroundColor = Color.Transparent
+                    BackgroundColor = Colors.Transparent
                 };
                 statusStack.Children.Add(CreateStatusImage("ShowPickup", (Icon)61733, 20, Color.FromHex("#2196F3")));
-                statusStack.Children.Add(CreateStatusImage("ShowWarehouse", (Icon)62500, 20, Color.Black));
-                statusStack.Children.Add(CreateStatusImage("ShowConsignee", (Icon)62682, 20, Color.Black));
-                statusStack.Children.Add(CreateStatusImage("ShowDelivery", (Icon)61766, 20, Color.Red));
-                statusStack.Children.Add(CreateStatusImage("ShowWithDriver", (Icon)62954, 20, Color.Green));
-                statusStack.Children.Add(CreateStatusImage("ShowDone", (Icon)62062, 30, Color.Green));
-                statusStack.Children.Add(CreateStatusImage("ShowDoneAll", (Icon)62057, 30, Color.Green));
+                statusStack.Children.Add(CreateStatusImage("ShowWarehouse", (Icon)62500, 20, Colors.Black));
+                statusStack.Children.Add(CreateStatusImage("ShowConsignee", (Icon)62682, 20, Colors.Black));
+                statusStack.Children.Add(CreateStatusImage("ShowDelivery", (Icon)61766, 20, Colors.Red));
+                statusStack.Children.Add(CreateStatusImage("ShowWithDriver", (Icon)62954, 20, Colors.Green));
+                statusStack.Children.Add(CreateStatusImage("ShowDone", (Icon)62062, 30, Colors.Green));
+                statusStack.Children.Add(CreateStatusImage("ShowDoneAll", (Icon)62057, 30, Colors.Green));
 
                 var statusGrid = new Grid();
                 Grid.SetRow(statusGrid, 1);
@@ -118,7 +115,7 @@ public RtsPage ()
 
                 var codImage = new Image
                 {
-                    Source = CreateIcon((Icon)63030, 25, Color.Red)
+                    Source = CreateIcon((Icon)63030, 25, Colors.Red)
                 };
                 codImage.SetBinding(VisualElement.IsVisibleProperty, "ShowCODList");
                 orderStack.Children.Add(codImage);
@@ -160,7 +157,7 @@ public RtsPage ()
                 {
                     Spacing = 25,
                     Orientation = StackOrientation.Horizontal,
-                    BackgroundColor = Color.Transparent
+                    BackgroundColor = Colors.Transparent
                 };
                 Grid.SetRow(contactStack, 3);
 
@@ -178,7 +175,7 @@ public RtsPage ()
                 var buttonStack = new StackLayout
                 {
                     Orientation = StackOrientation.Horizontal,
-                    BackgroundColor = Color.Transparent,
+                    BackgroundColor = Colors.Transparent,
                     Padding = new Thickness(0)
                 };
                 Grid.SetRow(buttonStack, 6);
@@ -189,7 +186,7 @@ public RtsPage ()
                 var btnRejectTask = CreateTaskButton("btnRejectTask", "ShowReject", Color.FromHex("#F64E60"), "Reject", (Icon)63065, root.btnRejectTask_Clicked);
                 buttonStack.Children.Add(btnRejectTask);
 
-                var btnScanTask = CreateTaskButton("btnScanTask", "ShowScan", Color.Black, "Scan", (Icon)62977, root.btnScanTask_Clicked);
+                var btnScanTask = CreateTaskButton("btnScanTask", "ShowScan", Colors.Black, "Scan", (Icon)62977, root.btnScanTask_Clicked);
                 buttonStack.Children.Add(btnScanTask);
 
                 var failureStatusLabel = new Label
@@ -203,7 +200,7 @@ public RtsPage ()
 
                 var detailGrid = new Grid
                 {
-                    BackgroundColor = Color.Transparent,
+                    BackgroundColor = Colors.Transparent,
                     RowDefinitions =
                     {
                         new RowDefinition { Height = GridLength.Auto },
@@ -291,7 +288,7 @@ public RtsPage ()
                     RowHeight = 70,
                     HasUnevenRows = true,
                     SeparatorVisibility = SeparatorVisibility.None,
-                    SeparatorColor = Color.Transparent,
+                    SeparatorColor = Colors.Transparent,
                     SelectionMode = ListViewSelectionMode.None
                 };
                 Grid.SetRow(listView, row);
@@ -313,7 +310,7 @@ public RtsPage ()
                     Text = text,
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button)),
                     CornerRadius = 8,
-                    ImageSource = CreateIcon(icon, 18, Color.White)
+                    ImageSource = CreateIcon(icon, 18, Colors.White)
                 };
                 button.Clicked += clicked;
                 button.SetBinding(VisualElement.IsVisibleProperty, visibilityPath);

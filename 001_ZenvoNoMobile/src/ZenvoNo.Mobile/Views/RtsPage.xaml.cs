@@ -1,11 +1,8 @@
+using Microsoft.Maui.Controls.Shapes;
 using System;
 using ZenvoNo.Mobile.ViewModels;
 using ZenvoNo.Mobile.Views;
-using Xamarin.Essentials;
-using Xamarin.Forms;
 using Xamarin.Forms.Bootstrap.Icons;
-using Xamarin.Forms.Shapes;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
@@ -16,14 +13,14 @@ namespace ZenvoNo.Mobile.Views
         {
             var checkOutGrouping = new StackLayout { Orientation = StackOrientation.Horizontal };
             checkOutGrouping.SetBinding(VisualElement.IsVisibleProperty, "ShowCheckOutGrouping");
-            checkOutGrouping.Children.Add(CreateBoundLabel("Count", Color.Red));
+            checkOutGrouping.Children.Add(CreateBoundLabel("Count", Colors.Red));
             checkOutGrouping.Children.Add(CreateBoundLabel("ZoneName"));
             checkOutGrouping.Children.Add(new Label { Text = "-", FontAttributes = FontAttributes.Bold });
             checkOutGrouping.Children.Add(CreateBoundLabel("BinsName"));
 
             var deliveryGrouping = new StackLayout { Orientation = StackOrientation.Horizontal };
             deliveryGrouping.SetBinding(VisualElement.IsVisibleProperty, "ShowDeliveryGrouping");
-            deliveryGrouping.Children.Add(CreateBoundLabel("Count", Color.Red));
+            deliveryGrouping.Children.Add(CreateBoundLabel("Count", Colors.Red));
             deliveryGrouping.Children.Add(CreateBoundLabel("ShipperName"));
 
             var btnViewTaskGroup = CreateTaskGroupButton("btnViewTaskGroup", "Orders", Color.FromHex("#2196F3"), 40d, Icon.CardList, btnViewTaskGroup_Clicked);
@@ -34,7 +31,7 @@ namespace ZenvoNo.Mobile.Views
             var btnRejectTaskGroup = CreateTaskGroupButton("btnRejectTaskGroup", "Reject", Color.FromHex("#F64E60"), 35d, Icon.XLg, btnRejectTaskGroup_Clicked);
             btnRejectTaskGroup.SetBinding(VisualElement.IsVisibleProperty, "ShowReject");
 
-            var btnScanTaskGroup = CreateTaskGroupButton("btnScanTaskGroup", "Bulk Scan", Color.Black, 40d, Icon.UpcScan, btnScanTaskGroup_Clicked);
+            var btnScanTaskGroup = CreateTaskGroupButton("btnScanTaskGroup", "Bulk Scan", Colors.Black, 40d, Icon.UpcScan, btnScanTaskGroup_Clicked);
             btnScanTaskGroup.SetBinding(VisualElement.IsVisibleProperty, "ShowScan");
 
             var taskGroupActions = new StackLayout
@@ -51,7 +48,7 @@ namespace ZenvoNo.Mobile.Views
             var buttonRow = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Padding = new Thickness(0d)
             };
             Grid.SetRow(buttonRow, 5);
@@ -66,7 +63,7 @@ namespace ZenvoNo.Mobile.Views
             var frame = new Frame
             {
                 CornerRadius = 8f,
-                BackgroundColor = Color.White,
+                BackgroundColor = Colors.White,
                 Margin = new Thickness(2d),
                 Padding = new Thickness(5d),
                 Content = content
@@ -80,9 +77,9 @@ namespace ZenvoNo.Mobile.Views
         private static Label CreateBoundLabel(string path, Color? textColor = null)
         {
             var label = new Label { FontAttributes = FontAttributes.Bold };
-            if (textColor.HasValue)
+            if (textColor != null)
             {
-                label.TextColor = textColor.Value;
+                label.TextColor = textColor;
             }
             label.SetBinding(Label.TextProperty, path);
             return label;
@@ -103,7 +100,7 @@ namespace ZenvoNo.Mobile.Views
                 {
                     Icon = icon,
                     Size = 18d,
-                    Color = Color.White
+                    Color = Colors.White
                 }
             };
             button.Clicked += clicked;

@@ -1,3 +1,5 @@
+using Location = ZenvoNo.Mobile.Locations.Location;
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Classes;
 using System;
 using System.Collections.Generic;
@@ -5,10 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using ZXing;
-using Xamarin.Essentials;
 
 using Plugin.SimpleAudioPlayer;
 

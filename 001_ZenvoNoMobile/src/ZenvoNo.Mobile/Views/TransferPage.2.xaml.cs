@@ -1,11 +1,8 @@
-using Xamarin.Forms;
+using Microsoft.Maui.Controls.Shapes;
 using Xamarin.Forms.Bootstrap.Icons;
-using Xamarin.Forms.Shapes;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransferPage : ContentPage
     {
         private const Icon OrdersIcon = (Icon)61991;
@@ -17,7 +14,7 @@ namespace ZenvoNo.Mobile.Views
         {
             var headerLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
 
-            var countLabel = new Label { TextColor = Color.Red, FontAttributes = FontAttributes.Bold };
+            var countLabel = new Label { TextColor = Colors.Red, FontAttributes = FontAttributes.Bold };
             countLabel.SetBinding(Label.TextProperty, "Count");
             headerLayout.Children.Add(countLabel);
 
@@ -42,7 +39,7 @@ namespace ZenvoNo.Mobile.Views
                 Text = "Orders",
                 FontSize = smallFontSize,
                 CornerRadius = 8,
-                ImageSource = new IconSource { Icon = OrdersIcon, Size = 18, Color = Color.White }
+                ImageSource = new IconSource { Icon = OrdersIcon, Size = 18, Color = Colors.White }
             };
             btnViewTaskGroup.Clicked += btnViewTaskGroup_Clicked;
 
@@ -55,7 +52,7 @@ namespace ZenvoNo.Mobile.Views
                 Text = "Accept",
                 FontSize = smallFontSize,
                 CornerRadius = 8,
-                ImageSource = new IconSource { Icon = AcceptIcon, Size = 18, Color = Color.White }
+                ImageSource = new IconSource { Icon = AcceptIcon, Size = 18, Color = Colors.White }
             };
             btnAcceptTaskGroup.Clicked += btnAcceptTaskGroup_Clicked;
             btnAcceptTaskGroup.SetBinding(VisualElement.IsVisibleProperty, "ShowAccept");
@@ -69,7 +66,7 @@ namespace ZenvoNo.Mobile.Views
                 Text = "Reject",
                 FontSize = smallFontSize,
                 CornerRadius = 8,
-                ImageSource = new IconSource { Icon = RejectIcon, Size = 18, Color = Color.White }
+                ImageSource = new IconSource { Icon = RejectIcon, Size = 18, Color = Colors.White }
             };
             btnRejectTaskGroup.Clicked += btnRejectTaskGroup_Clicked;
             btnRejectTaskGroup.SetBinding(VisualElement.IsVisibleProperty, "ShowReject");
@@ -79,11 +76,11 @@ namespace ZenvoNo.Mobile.Views
                 StyleId = "btnScanTaskGroup",
                 HeightRequest = 40,
                 Margin = new Thickness(0, 2, 0, 2),
-                BackgroundColor = Color.Black,
+                BackgroundColor = Colors.Black,
                 Text = "Bulk Scan",
                 FontSize = smallFontSize,
                 CornerRadius = 8,
-                ImageSource = new IconSource { Icon = ScanIcon, Size = 18, Color = Color.White }
+                ImageSource = new IconSource { Icon = ScanIcon, Size = 18, Color = Colors.White }
             };
             btnScanTaskGroup.Clicked += btnScanTaskGroup_Clicked;
             btnScanTaskGroup.SetBinding(VisualElement.IsVisibleProperty, "ShowScan");
@@ -102,7 +99,7 @@ namespace ZenvoNo.Mobile.Views
             var buttonLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Padding = new Thickness(0)
             };
             Grid.SetRow(buttonLayout, 5);
@@ -116,7 +113,7 @@ namespace ZenvoNo.Mobile.Views
             var frame = new Frame
             {
                 CornerRadius = 8,
-                BackgroundColor = Color.White,
+                BackgroundColor = Colors.White,
                 Margin = new Thickness(2),
                 Padding = new Thickness(5),
                 Content = contentLayout

@@ -1,10 +1,9 @@
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Classes;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
@@ -26,6 +25,8 @@ namespace ZenvoNo.Mobile.Views
             InitializeComponent();
 
             BindingContext = transferModel;
+            ListViewPickupDeliveryGroup.ItemTemplate = new DataTemplate(CreateTaskGroupCell);
+            ListViewItems.ItemTemplate = new DataTemplate(LoadOrderTemplate);
         }
 
         protected override void OnAppearing()
@@ -125,14 +126,14 @@ namespace ZenvoNo.Mobile.Views
             InternalMenu.IsVisible = false;
 
             btnNew.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-            btnNew.TextColor = Color.White;
-            iconNew.Color = Color.White;
+            btnNew.TextColor = Colors.White;
+            iconNew.Color = Colors.White;
 
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckIn.BackgroundColor = Color.White;
+            btnCheckIn.BackgroundColor = Colors.White;
             btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
 
@@ -185,15 +186,15 @@ namespace ZenvoNo.Mobile.Views
             btnBulkScan.IsVisible = false;
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
             btnCheckOut.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-            btnCheckOut.TextColor = Color.White;
-            iconCheckOut.Color = Color.White;
+            btnCheckOut.TextColor = Colors.White;
+            iconCheckOut.Color = Colors.White;
 
-            btnCheckIn.BackgroundColor = Color.White;
+            btnCheckIn.BackgroundColor = Colors.White;
             btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
 
@@ -253,15 +254,15 @@ namespace ZenvoNo.Mobile.Views
             btnRejectAllTasks.IsVisible = false;
             btnFailedAllTasks.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckIn.BackgroundColor = Color.White;
+            btnCheckIn.BackgroundColor = Colors.White;
             btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
 
@@ -301,17 +302,17 @@ namespace ZenvoNo.Mobile.Views
             btnRejectAllTasks.IsVisible = false;
             btnFailedAllTasks.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
 
             btnCheckIn.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-            btnCheckIn.TextColor = Color.White;
-            iconCheckIn.Color = Color.White;
+            btnCheckIn.TextColor = Colors.White;
+            iconCheckIn.Color = Colors.White;
 
             transferModel.Last = "";
             transferModel.StatusId = 3;
@@ -347,15 +348,15 @@ namespace ZenvoNo.Mobile.Views
             btnBulkScan.IsVisible = false;
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckOut.BackgroundColor = Color.White;
+            btnCheckOut.BackgroundColor = Colors.White;
             btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnCheckIn.BackgroundColor = Color.White;
+            btnCheckIn.BackgroundColor = Colors.White;
             btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
             iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
 

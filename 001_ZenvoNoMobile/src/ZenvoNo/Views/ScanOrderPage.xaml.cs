@@ -1,20 +1,19 @@
-using Xamarin.Forms;
+using Microsoft.Maui.Layouts;
+using Rectangle = Microsoft.Maui.Graphics.Rect;
 using Xamarin.Forms.Bootstrap.Icons;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ScanOrderPage : ContentPage
     {
         private void InitializeComponent()
         {
-            var accentColor = new Color(0.21176470816135406, 0.6000000238418579, 1.0, 1.0);
-            var dangerColor = new Color(0.9647058844566345, 0.30588236451148987, 0.3764705955982208, 1.0);
-            var successColor = new Color(0.10588235408067703, 0.772549033164978, 0.7411764860153198, 1.0);
+            var accentColor = Color.FromRgba(0.21176470816135406, 0.6000000238418579, 1.0, 1.0);
+            var dangerColor = Color.FromRgba(0.9647058844566345, 0.30588236451148987, 0.3764705955982208, 1.0);
+            var successColor = Color.FromRgba(0.10588235408067703, 0.772549033164978, 0.7411764860153198, 1.0);
 
             Shell.SetNavBarIsVisible(this, false);
-            SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
+            SetValue(Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
 
             var grdMain = new Grid
             {
@@ -83,7 +82,7 @@ namespace ZenvoNo.Mobile.Views
                 FontAttributes = FontAttributes.Bold,
                 FontSize = 18.0,
                 IsVisible = false,
-                TextColor = Color.Red
+                TextColor = Colors.Red
             };
             stkMain.Children.Add(lblErrorMessage);
 
@@ -95,7 +94,7 @@ namespace ZenvoNo.Mobile.Views
             var stkOrderLayout = new Frame
             {
                 CornerRadius = 8f,
-                BackgroundColor = new Color(1.0, 1.0, 1.0, 1.0),
+                BackgroundColor = Color.FromRgba(1.0, 1.0, 1.0, 1.0),
                 Margin = new Thickness(5.0, 5.0, 5.0, 5.0),
                 Padding = new Thickness(5.0)
             };
@@ -155,14 +154,14 @@ namespace ZenvoNo.Mobile.Views
             {
                 Spacing = 25.0,
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent
+                BackgroundColor = Colors.Transparent
             };
             ShipperContactMobileNumber = new Label();
             ShipperContactMobileNumber.SetDynamicResource(VisualElement.StyleProperty, "ListItemDetailTextStyle");
             stkShipperContactInfoLayout.Children.Add(ShipperContactMobileNumber);
             btnCall = new Button
             {
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 WidthRequest = 20.0,
                 HeightRequest = 20.0,
                 ImageSource = new IconSource
@@ -176,14 +175,14 @@ namespace ZenvoNo.Mobile.Views
             stkShipperContactInfoLayout.Children.Add(btnCall);
             btnChat = new Button
             {
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 WidthRequest = 20.0,
                 HeightRequest = 20.0,
                 ImageSource = new IconSource
                 {
                     Icon = (Icon)62027,
                     Size = 25.0,
-                    Color = Color.Green
+                    Color = Colors.Green
                 }
             };
             btnChat.Clicked += btnChat_Clicked;
@@ -241,14 +240,14 @@ namespace ZenvoNo.Mobile.Views
             {
                 Spacing = 25.0,
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent
+                BackgroundColor = Colors.Transparent
             };
             ConsigneeContactMobileNumber = new Label();
             ConsigneeContactMobileNumber.SetDynamicResource(VisualElement.StyleProperty, "ListItemDetailTextStyle");
             stkConsigneeContactInfoLayout.Children.Add(ConsigneeContactMobileNumber);
             btnCallConsignee = new Button
             {
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 WidthRequest = 20.0,
                 HeightRequest = 20.0,
                 ImageSource = new IconSource
@@ -262,14 +261,14 @@ namespace ZenvoNo.Mobile.Views
             stkConsigneeContactInfoLayout.Children.Add(btnCallConsignee);
             btnChatConsignee = new Button
             {
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 WidthRequest = 20.0,
                 HeightRequest = 20.0,
                 ImageSource = new IconSource
                 {
                     Icon = (Icon)62027,
                     Size = 25.0,
-                    Color = Color.Green
+                    Color = Colors.Green
                 }
             };
             btnChatConsignee.Clicked += btnChat_Clicked;
@@ -292,7 +291,7 @@ namespace ZenvoNo.Mobile.Views
             var stkPickupNavButton = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Padding = new Thickness(0.0)
             };
 
@@ -310,7 +309,7 @@ namespace ZenvoNo.Mobile.Views
                 {
                     Icon = (Icon)63052,
                     Size = 18.0,
-                    Color = Color.White
+                    Color = Colors.White
                 }
             };
             btnGeoLocation.Clicked += btnGeoLocation_Clicked;
@@ -328,7 +327,7 @@ namespace ZenvoNo.Mobile.Views
                 {
                     Icon = (Icon)63027,
                     Size = 18.0,
-                    Color = Color.White
+                    Color = Colors.White
                 }
             };
             stkPickupNavButton.Children.Add(btnAcceptTask);
@@ -345,7 +344,7 @@ namespace ZenvoNo.Mobile.Views
                 {
                     Icon = (Icon)63065,
                     Size = 18.0,
-                    Color = Color.White
+                    Color = Colors.White
                 }
             };
             stkPickupNavButton.Children.Add(btnRejectTask);
@@ -354,7 +353,7 @@ namespace ZenvoNo.Mobile.Views
             {
                 HeightRequest = 40.0,
                 Margin = new Thickness(0.0, 2.0, 0.0, 2.0),
-                BackgroundColor = Color.Black,
+                BackgroundColor = Colors.Black,
                 Text = "Scan",
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button)),
                 CornerRadius = 8,
@@ -362,7 +361,7 @@ namespace ZenvoNo.Mobile.Views
                 {
                     Icon = (Icon)62977,
                     Size = 18.0,
-                    Color = Color.White
+                    Color = Colors.White
                 }
             };
             btnScanTask.Clicked += btnScanTask_Clicked;
@@ -380,7 +379,7 @@ namespace ZenvoNo.Mobile.Views
                 {
                     Icon = (Icon)63015,
                     Size = 18.0,
-                    Color = Color.White
+                    Color = Colors.White
                 }
             };
             btnFailedTask.Clicked += btnFailedTask_Clicked;
@@ -427,7 +426,7 @@ namespace ZenvoNo.Mobile.Views
             Loading.Children.Add(contentView);
             var activity = new ActivityIndicator
             {
-                Color = Color.Red,
+                Color = Colors.Red,
                 IsRunning = true
             };
             AbsoluteLayout.SetLayoutBounds(activity, new Rectangle(0.5, 0.5, 50.0, 50.0));

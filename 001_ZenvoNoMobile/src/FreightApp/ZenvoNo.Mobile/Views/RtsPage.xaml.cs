@@ -1,12 +1,9 @@
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Models;
 using Plugin.SimpleAudioPlayer;
-using SharedLib;
+using Enums = SharedLib.Enums;
 using System;
 using System.Linq;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {

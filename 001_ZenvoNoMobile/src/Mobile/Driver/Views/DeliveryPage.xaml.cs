@@ -3,9 +3,6 @@ using ZenvoNo.Mobile.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {

@@ -1,19 +1,11 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TransferPage : ContentPage
 	{
-		private static readonly DataTemplate RedAmountTemplate = CreateAmountTemplate(Color.Red);
+		private static readonly DataTemplate RedAmountTemplate = CreateAmountTemplate(Colors.Red);
 
-		private static readonly DataTemplate BlueAmountTemplate = CreateAmountTemplate(Color.Blue);
-
-		public TransferPage()
-		{
-			InitializeComponent();
-		}
+		private static readonly DataTemplate BlueAmountTemplate = CreateAmountTemplate(Colors.Blue);
 
 		private static DataTemplate CreateAmountTemplate(Color textColor)
 		{

@@ -1,15 +1,8 @@
 using System;
-using Xamarin.Essentials;
-using Xamarin.Forms;
 using System.Collections.Generic;
 using ZenvoNo.Mobile.ViewModels;
-using ZenvoNo.Models;
-using ZXing.Mobile;
-using ZenvoNo.Common;
 using ZenvoNo.Mobile.Services;
-using Xamarin.Forms.Maps;
-using ZenvoNo.Services;
-using Map = Xamarin.Forms.Maps.Map;
+using Map = Microsoft.Maui.Controls.Maps.Map;
 
 namespace ZenvoNo.Mobile.Views
 {

@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Networking;
 using ZenvoNo.Mobile.Classes;
-using ZenvoNo.Mobile.Dependancies;
 using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Views;
 using System.Resources;

@@ -1,165 +1,17 @@
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Bootstrap.Icons;
-using ZXing.Mobile;
 using ZXing.Net.Mobile.Forms;
 using ZenvoNo.Mobile.ViewModels;
 using ZenvoNo.Mobile.Services;
-using Plugin.DeviceInfo;
 using System.Linq;
-using Xamarin.Essentials;
 using ZXing;
-using ZenvoNo.Models.DatabasesModels.TransferModel;
 using Newtonsoft.Json.Linq;
 using Debug = System.Diagnostics.Debug;
-using ZenvoNo.Models.DatabasesModels.UserModel;
-using ZenvoNo.Models;
-using ZenvoNo.Models.HelpersModels.AppNotification;
-using ZenvoNo.Mobile.Utils;
 
 namespace ZenvoNo.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransferPage : ContentPage
     {
-        public Group<OrderResponseModel> Groups { get; set; }
-
-        public TransferPage()
-        {
-            InitializeComponent();
-        }
-        private async void btnScanTask_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                var customScanPage = new CustomScanPage();
-
-                customScanPage.SetScanHandler(OnScanAddNoteResult);
-
-                var scanPage = new ZXingScannerPage(customScanPage: customScanPage);
-
-                var navPage = new NavigationPage(scanPage);
-
-                await Device.InvokeOnMainThreadAsync(async () => await Navigation.PushModalAsync(navPage));
-            }
-            catch (Exception exc)
-            {
-                Debug.WriteLine(exc);
-            }
-        }
-        private async void OnScanAddNoteResult(ZXing.Result result)
-        {
-            try
-            {
-                NotificationModel notificationModel = new NotificationModel { Active = true, PrimaryText = "OrderId Not Found!", ActiveText = "", ActiveTextClass = "textBlue" };
-
-                var isInt = int.TryParse(result.Text, out int result_value);
-
-                if (!isInt)
-                {
-                    NotificationService.SetNotification(notificationModel);
-
-                    await Device.InvokeOnMainThreadAsync(async () => await Navigation.PopModalAsync());
-
-                    return;
-                }
-
-                await Device.InvokeOnMainThreadAsync(async () => await Navigation.PopModalAsync());
-
-                var orderModel = await GetTransfer(result.Text, 44);
-
-                if (orderModel != null)
-                {
-                    GetTransferByReferenceNumberViewModel transferByReferenceModel = new GetTransferByReferenceNumberViewModel { Transfer = orderModel, };
-                    await Navigation.PushAsync(new TransferDetailPage(transferByReferenceModel));
-                    return;
-                }
-
-                NotificationService.SetNotification(notificationModel);
-            }
-            catch (Exception exc)
-            {
-                Debug.WriteLine(exc);
-            }
-        }
-
-        private async void btnAcceptTask_Clicked(object sender, EventArgs e)
-        {
-            var workButton = sender as Button;
-
-            var orderId = Convert.ToInt32(workButton.StyleId);
-
-            if (StorageService.CurrentStorage.ShowWorkOffline)
-            {
-                var getOrder = GroupOrders.FirstOrDefault(x => x.Key.Id == orderId);
-
-                if (getOrder == null)
-                {
-                    return;
-                }
-
-                getOrder.Key.CurrentTaskStatus = OrderStatus.InProgress;
-                getOrder.Key.OriginalTaskStatus = OrderTaskStatus.InProgress;
-
-                await _orderOfflineService.InsertUpdateOrderRecord(getOrder.Key);
-
-                await GetOrderOfflineAll();
-            }
-            else
-            {
-                Dialogs.Dialogs.ActivityIndicatorDialog();
-
-                await ChangeTaskStatus(orderId, OrderTaskStatus.InProgress);
-
-                await GetOrderOnlineAll();
-            }
-        }
-        private async void btnRejectTask_Clicked(object sender, EventArgs e)
-        {
-            var workButton = sender as Button;
-            var orderId = Convert.ToInt32(workButton.StyleId);
-
-            if (StorageService.CurrentStorage.ShowWorkOffline)
-            {
-                var popup = new PopupReasons();
-
-                popup.OkButtonClicked += async (s, args) =>
-                {
-                    var getOrder = GroupOrders.FirstOrDefault(x => x.Key.Id == orderId);
-
-                    if (getOrder == null)
-                    {
-                        return;
-                    }
-
-                    getOrder.Key.Notes = popup.Reason;
-                    await _orderOfflineService.InsertUpdateOrderRecord(getOrder.Key);
-
-                    getOrder.Key.CurrentTaskStatus = OrderStatus.Rejected;
-                    getOrder.Key.OriginalTaskStatus = OrderTaskStatus.Rejected;
-                    await _orderOfflineService.InsertUpdateOrderRecord(getOrder.Key);
-
-                    await GetOrderOfflineAll();
-                };
-                await Navigation.PushModalAsync(popup, false);
-            }
-            else
-            {
-                var popup = new PopupReasons();
-
-                popup.OkButtonClicked += async (s, args) =>
-                {
-                    Dialogs.Dialogs.ActivityIndicatorDialog();
-
-                    var taskStatus = await ChangeTaskStatus(orderId, OrderTaskStatus.Rejected, true, popup.Reason);
-
-                    await GetOrderOnlineAll();
-                };
-                await Navigation.PushModalAsync(popup, false);
-            }
-        }
-
         private ViewCell LoadOrderTemplate()
         {
             IconSource CreateIcon(Icon icon, double size, Color color)
@@ -209,7 +61,7 @@ namespace ZenvoNo.Mobile.Views
                     Text = text,
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button)),
                     CornerRadius = 8,
-                    ImageSource = CreateIcon(icon, 18, Color.White)
+                    ImageSource = CreateIcon(icon, 18, Colors.White)
                 };
                 taskButton.SetBinding(VisualElement.IsVisibleProperty, visiblePath);
                 return taskButton;
@@ -224,7 +76,7 @@ namespace ZenvoNo.Mobile.Views
                     RowHeight = 70,
                     HasUnevenRows = true,
                     SeparatorVisibility = SeparatorVisibility.None,
-                    SeparatorColor = Color.Transparent,
+                    SeparatorColor = Colors.Transparent,
                     SelectionMode = ListViewSelectionMode.None,
                     ItemTemplate = itemTemplate
                 };
@@ -253,26 +105,26 @@ namespace ZenvoNo.Mobile.Views
                 Padding = new Thickness(0),
                 Margin = new Thickness(5, 0, 0, 0),
                 Orientation = StackOrientation.Vertical,
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Children =
                 {
                     CreateStatusImage("ShowPickup", Icon.ArrowDownSquareFill, 20, Color.FromHex("#2196F3")),
-                    CreateStatusImage("ShowWarehouse", Icon.HouseFill, 20, Color.Black),
-                    CreateStatusImage("ShowConsignee", Icon.PersonFill, 20, Color.Black),
-                    CreateStatusImage("ShowDelivery", Icon.ArrowUpSquareFill, 20, Color.Red),
-                    CreateStatusImage("ShowWithDriver", Icon.Truck, 20, Color.Green),
-                    CreateStatusImage("ShowDone", Icon.Check, 30, Color.Green),
-                    CreateStatusImage("ShowDoneAll", Icon.CheckAll, 30, Color.Green)
+                    CreateStatusImage("ShowWarehouse", Icon.HouseFill, 20, Colors.Black),
+                    CreateStatusImage("ShowConsignee", Icon.PersonFill, 20, Colors.Black),
+                    CreateStatusImage("ShowDelivery", Icon.ArrowUpSquareFill, 20, Colors.Red),
+                    CreateStatusImage("ShowWithDriver", Icon.Truck, 20, Colors.Green),
+                    CreateStatusImage("ShowDone", Icon.Check, 30, Colors.Green),
+                    CreateStatusImage("ShowDoneAll", Icon.CheckAll, 30, Colors.Green)
                 }
             };
 
             var statusGrid = new Grid();
             Grid.SetRow(statusGrid, 1);
             Grid.SetColumn(statusGrid, 0);
-            statusGrid.Children.Add(new BoxView { Color = Color.Silver, Margin = new Thickness(15, 0, 50, 0) });
+            statusGrid.Children.Add(new BoxView { Color = Colors.Silver, Margin = new Thickness(15, 0, 50, 0) });
             statusGrid.Children.Add(statusStack);
 
-            var codImage = new Image { Source = CreateIcon(Icon.Coin, 25, Color.Red) };
+            var codImage = new Image { Source = CreateIcon(Icon.Coin, 25, Colors.Red) };
             codImage.SetBinding(VisualElement.IsVisibleProperty, "ShowCODList");
 
             var returnImage = new Image { Source = CreateIcon(Icon.ArrowCounterclockwise, 25, Color.FromHex("#3699FF")) };
@@ -315,7 +167,7 @@ namespace ZenvoNo.Mobile.Views
             {
                 Spacing = 25,
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Children = { consigneeMobileLabel }
             };
             Grid.SetRow(contactStack, 3);
@@ -329,13 +181,13 @@ namespace ZenvoNo.Mobile.Views
             var btnRejectTask = CreateTaskButton("btnRejectTask", "ShowReject", Color.FromHex("#F64E60"), "Reject", Icon.XLg);
             btnRejectTask.Clicked += btnRejectTask_Clicked;
 
-            var btnScanTask = CreateTaskButton("btnScanTask", "ShowScan", Color.Black, "Scan", Icon.UpcScan);
+            var btnScanTask = CreateTaskButton("btnScanTask", "ShowScan", Colors.Black, "Scan", Icon.UpcScan);
             btnScanTask.Clicked += btnScanTask_Clicked;
 
             var buttonsStack = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Padding = new Thickness(0),
                 Children = { btnAcceptTask, btnRejectTask, btnScanTask }
             };
@@ -348,7 +200,7 @@ namespace ZenvoNo.Mobile.Views
 
             var detailGrid = new Grid
             {
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 RowDefinitions =
                 {
                     new RowDefinition { Height = GridLength.Auto },
@@ -373,7 +225,7 @@ namespace ZenvoNo.Mobile.Views
             var detailFrame = new Frame
             {
                 CornerRadius = 8,
-                BackgroundColor = Color.White,
+                BackgroundColor = Colors.White,
                 Margin = new Thickness(0, 5, 5, 5),
                 Padding = new Thickness(5),
                 Content = detailGrid

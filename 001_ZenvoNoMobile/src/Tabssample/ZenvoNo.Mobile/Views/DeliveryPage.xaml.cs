@@ -1,11 +1,6 @@
-using Xamarin.Essentials;
-using Xamarin.Forms;
 using Xamarin.Forms.Bootstrap.Icons;
-using Xamarin.Forms.Xaml;
-using static ZenvoNo.Mobile.ViewModels.AppViewModel;
 namespace ZenvoNo.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeliveryPage : ContentPage
     {
         private ViewCell CreateTaskGroupCell()
@@ -13,7 +8,7 @@ namespace ZenvoNo.Mobile.Views
             var cell = new ViewCell();
             cell.SetBinding(Element.ClassIdProperty, "ShipperId");
 
-            var countLabel = new Label { TextColor = Color.Red, FontAttributes = FontAttributes.Bold };
+            var countLabel = new Label { TextColor = Colors.Red, FontAttributes = FontAttributes.Bold };
             countLabel.SetBinding(Label.TextProperty, "Count");
 
             var zoneLabel = new Label { FontAttributes = FontAttributes.Bold };
@@ -41,7 +36,7 @@ namespace ZenvoNo.Mobile.Views
             btnRejectTaskGroup.Clicked += btnRejectTaskGroup_Clicked;
             btnRejectTaskGroup.SetBinding(VisualElement.IsVisibleProperty, "ShowReject");
 
-            var btnScanTaskGroup = CreateTaskGroupButton("btnScanTaskGroup", "Bulk Scan", 40d, Color.Black, Icon.UpcScan);
+            var btnScanTaskGroup = CreateTaskGroupButton("btnScanTaskGroup", "Bulk Scan", 40d, Colors.Black, Icon.UpcScan);
             btnScanTaskGroup.Clicked += btnScanTaskGroup_Clicked;
             btnScanTaskGroup.SetBinding(VisualElement.IsVisibleProperty, "ShowScan");
 
@@ -56,8 +51,8 @@ namespace ZenvoNo.Mobile.Views
                 Children =
                 {
                     btnAcceptTaskGroup,
-                    new Xamarin.Forms.Shapes.Line(),
-                    new Xamarin.Forms.Shapes.Line(),
+                    new Microsoft.Maui.Controls.Shapes.Line(),
+                    new Microsoft.Maui.Controls.Shapes.Line(),
                     btnRejectTaskGroup,
                     btnScanTaskGroup,
                     btnFailedTaskGroup
@@ -67,7 +62,7 @@ namespace ZenvoNo.Mobile.Views
             var buttonsLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
-                BackgroundColor = Color.Transparent,
+                BackgroundColor = Colors.Transparent,
                 Padding = new Thickness(0),
                 Children = { btnViewTaskGroup, actionButtonsLayout }
             };
@@ -76,7 +71,7 @@ namespace ZenvoNo.Mobile.Views
             var frame = new Frame
             {
                 CornerRadius = 8,
-                BackgroundColor = Color.White,
+                BackgroundColor = Colors.White,
                 Margin = new Thickness(2),
                 Padding = new Thickness(5),
                 Content = new StackLayout
@@ -104,7 +99,7 @@ namespace ZenvoNo.Mobile.Views
                 {
                     Icon = icon,
                     Size = 18,
-                    Color = Color.White
+                    Color = Colors.White
                 }
             };
         }

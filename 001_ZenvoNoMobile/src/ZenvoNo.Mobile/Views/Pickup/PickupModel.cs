@@ -4,7 +4,6 @@ using System.Text;
 using System.Text.Json;
 using Newtonsoft.Json;
 using ZenvoNo.Mobile.Classes;
-using Type = ZenvoNo.Mobile.Classes.Type;
 namespace ZenvoNo.Mobile.PageModels;
 
 public class PickupModel : BaseViewModel

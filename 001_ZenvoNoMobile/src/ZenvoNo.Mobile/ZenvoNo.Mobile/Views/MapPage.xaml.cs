@@ -1,13 +1,12 @@
+using Microsoft.Maui.Controls.Maps;
+using Microsoft.Maui.Maps;
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Geo;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
 using System.Threading;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Maps;
-using Xamarin.Forms.Xaml;
 
 namespace ZenvoNo.Mobile.Views
 {
@@ -68,26 +67,26 @@ namespace ZenvoNo.Mobile.Views
             var MyPin = new Pin
             {
                 Type = PinType.Generic,
-                Position = new Position(MyLocation.Latitude, MyLocation.Longitude),
+                Location = new Location(MyLocation.Latitude, MyLocation.Longitude),
                 Label = SharedClass.CurrentEmployee.EmployeeName,
             };
             var Pin = new Pin
             {
                 Type = PinType.Place,
-                Position = new Position(DestinationLocation.Latitude, DestinationLocation.Longitude),
+                Location = new Location(DestinationLocation.Latitude, DestinationLocation.Longitude),
                 Label = DestinationName,
                 Address = DestinationAddress
             };
 
             
 
-            DrawPolyline(myMap, new Position(MyLocation.Latitude, MyLocation.Longitude), new Position(DestinationLocation.Latitude, DestinationLocation.Longitude));
+            DrawPolyline(myMap, new Location(MyLocation.Latitude, MyLocation.Longitude), new Location(DestinationLocation.Latitude, DestinationLocation.Longitude));
             
 
             myMap.Pins.Add(MyPin);
             myMap.Pins.Add(Pin);
 
-            myMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(DestinationLocation.Latitude, DestinationLocation.Longitude), Distance.FromKilometers(1)));
+            myMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Location(DestinationLocation.Latitude, DestinationLocation.Longitude), Distance.FromKilometers(1)));
         }
 
         async System.Threading.Tasks.Task<Location> GetCurrentLocation()
@@ -137,7 +136,7 @@ namespace ZenvoNo.Mobile.Views
             Navigation.PopModalAsync();
         }
 
-        public async void DrawPolyline(Xamarin.Forms.Maps.Map MyMap, Position MyLocation, Position DestinationLocation)
+        public async void DrawPolyline(Map MyMap, Location MyLocation, Location DestinationLocation)
         {
             var MyLugitude = MyLocation.Latitude;
             var MyLigitude = MyLocation.Longitude;
@@ -149,7 +148,7 @@ namespace ZenvoNo.Mobile.Views
 
             try
             {
-                var ResponseResultString = (await GeoService.GetGeoPath(new Position(MyLugitude, MyLigitude), new Position(DestinationLugitude, DestinationLigitude))).Content.ReadAsStringAsync().Result;
+                var ResponseResultString = (await GeoService.GetGeoPath(new Location(MyLugitude, MyLigitude), new Location(DestinationLugitude, DestinationLigitude))).Content.ReadAsStringAsync().Result;
                 ResponseResult = JsonConvert.DeserializeObject<GeoPathRes>(ResponseResultString);
             }
             catch (Exception) { }
@@ -170,7 +169,7 @@ namespace ZenvoNo.Mobile.Views
 
             var polyline = new Polyline
             {
-                StrokeColor = Xamarin.Forms.Color.Blue,
+                StrokeColor = Colors.Blue,
                 StrokeWidth = 12
             };
 
@@ -178,7 +177,7 @@ namespace ZenvoNo.Mobile.Views
             {
                 for (int i = 0; i < ResponseResult.routes[0].legs[0].steps.Count; i++)
                 {
-                    foreach (Position item in GeoPathRes.DecodePolyline(ResponseResult.routes[0].legs[0].steps[i].polyline.points))
+                    foreach (Location item in GeoPathRes.DecodePolyline(ResponseResult.routes[0].legs[0].steps[i].polyline.points))
                     {
                         polyline.Geopath.Add(item);
                     }

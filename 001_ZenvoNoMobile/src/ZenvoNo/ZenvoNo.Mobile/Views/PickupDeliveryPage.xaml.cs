@@ -1,6 +1,5 @@
-using Xamarin.Forms;
+using Microsoft.Maui.Controls.Internals;
 using Xamarin.Forms.Bootstrap.Icons;
-using Xamarin.Forms.Internals;
 
 namespace ZenvoNo.Mobile.Views {
     public partial class PickupDeliveryPage : ContentPage {
@@ -55,7 +54,7 @@ namespace ZenvoNo.Mobile.Views {
                 Grid.SetRow(statusGrid, 1);
                 Grid.SetColumn(statusGrid, 0);
                 statusGrid.Children.Add(new BoxView {
-                    Color = Color.Silver,
+                    Color = Colors.Silver,
                     Margin = new Thickness(15, 0, 50, 0)
                 });
 
@@ -63,21 +62,21 @@ namespace ZenvoNo.Mobile.Views {
                     Padding = new Thickness(0),
                     Margin = new Thickness(5, 0, 0, 0),
                     Orientation = StackOrientation.Vertical,
-                    BackgroundColor = Color.Transparent
+                    BackgroundColor = Colors.Transparent
                 };
                 statusIcons.Children.Add(StatusImage("ShowPickup", Icon.GeoAlt, 20, Color.FromHex("#2196F3")));
-                statusIcons.Children.Add(StatusImage("ShowWarehouse", Icon.BoxSeam, 20, Color.Black));
-                statusIcons.Children.Add(StatusImage("ShowConsignee", Icon.PersonXFill, 20, Color.Black));
-                statusIcons.Children.Add(StatusImage("ShowDelivery", Icon.BoxArrowUpRight, 20, Color.Red));
-                statusIcons.Children.Add(StatusImage("ShowWithDriver", Icon.HandThumbsUp, 20, Color.Green));
-                statusIcons.Children.Add(StatusImage("ShowDone", Icon.Check, 30, Color.Green));
-                statusIcons.Children.Add(StatusImage("ShowDoneAll", Icon.CheckAll, 30, Color.Green));
+                statusIcons.Children.Add(StatusImage("ShowWarehouse", Icon.BoxSeam, 20, Colors.Black));
+                statusIcons.Children.Add(StatusImage("ShowConsignee", Icon.PersonXFill, 20, Colors.Black));
+                statusIcons.Children.Add(StatusImage("ShowDelivery", Icon.BoxArrowUpRight, 20, Colors.Red));
+                statusIcons.Children.Add(StatusImage("ShowWithDriver", Icon.HandThumbsUp, 20, Colors.Green));
+                statusIcons.Children.Add(StatusImage("ShowDone", Icon.Check, 30, Colors.Green));
+                statusIcons.Children.Add(StatusImage("ShowDoneAll", Icon.CheckAll, 30, Colors.Green));
                 statusGrid.Children.Add(statusIcons);
                 cellGrid.Children.Add(statusGrid);
 
                 var card = new Frame {
                     CornerRadius = 8,
-                    BackgroundColor = Color.White,
+                    BackgroundColor = Colors.White,
                     Margin = new Thickness(0, 5, 5, 5),
                     Padding = new Thickness(5)
                 };
@@ -86,7 +85,7 @@ namespace ZenvoNo.Mobile.Views {
                 Grid.SetColumn(card, 1);
 
                 var details = new Grid {
-                    BackgroundColor = Color.Transparent,
+                    BackgroundColor = Colors.Transparent,
                     RowDefinitions = {
                         new RowDefinition { Height = GridLength.Auto },
                         new RowDefinition { Height = GridLength.Auto },
@@ -112,7 +111,7 @@ namespace ZenvoNo.Mobile.Views {
                     }
                 });
                 orderHeader.Children.Add(orderLabel);
-                orderHeader.Children.Add(IconImage("ShowCOD", Icon.CurrencyDollar, 25, Color.Red));
+                orderHeader.Children.Add(IconImage("ShowCOD", Icon.CurrencyDollar, 25, Colors.Red));
                 orderHeader.Children.Add(IconImage("ShowWithReturn", Icon.ArrowUpCircle, 25, Color.FromHex("#3699FF")));
                 details.Children.Add(orderHeader);
 
@@ -140,7 +139,7 @@ namespace ZenvoNo.Mobile.Views {
                 var contactStack = new StackLayout {
                     Spacing = 25,
                     Orientation = StackOrientation.Horizontal,
-                    BackgroundColor = Color.Transparent
+                    BackgroundColor = Colors.Transparent
                 };
                 Grid.SetRow(contactStack, 3);
 
@@ -149,7 +148,7 @@ namespace ZenvoNo.Mobile.Views {
                 mobileLabel.SetDynamicResource(VisualElement.StyleProperty, "ListItemDetailTextStyle");
                 contactStack.Children.Add(mobileLabel);
 
-                btnCall.BackgroundColor = Color.Transparent;
+                btnCall.BackgroundColor = Colors.Transparent;
                 btnCall.WidthRequest = 20;
                 btnCall.HeightRequest = 20;
                 btnCall.SetBinding(Element.ClassIdProperty, "ShipperContactMobileNumber");
@@ -157,16 +156,16 @@ namespace ZenvoNo.Mobile.Views {
                 btnCall.ImageSource = CreateIcon(Icon.TelephoneFill, 25, Color.FromHex("#3699FF"));
                 contactStack.Children.Add(btnCall);
 
-                btnChat.BackgroundColor = Color.Transparent;
+                btnChat.BackgroundColor = Colors.Transparent;
                 btnChat.WidthRequest = 20;
                 btnChat.HeightRequest = 20;
                 btnChat.SetBinding(Element.ClassIdProperty, "ShipperContactMobileNumber");
                 btnChat.Clicked += root.btnChat_Clicked;
-                btnChat.ImageSource = CreateIcon(Icon.ChatTextFill, 25, Color.Green);
+                btnChat.ImageSource = CreateIcon(Icon.ChatTextFill, 25, Colors.Green);
                 contactStack.Children.Add(btnChat);
                 details.Children.Add(contactStack);
 
-                var codLabel = new Label { TextColor = Color.Red };
+                var codLabel = new Label { TextColor = Colors.Red };
                 Grid.SetRow(codLabel, 4);
                 codLabel.SetBinding(VisualElement.IsVisibleProperty, "ShowCOD");
                 codLabel.SetDynamicResource(VisualElement.StyleProperty, "ListItemTextStyle");
@@ -195,7 +194,7 @@ namespace ZenvoNo.Mobile.Views {
 
                 var actions = new StackLayout {
                     Orientation = StackOrientation.Horizontal,
-                    BackgroundColor = Color.Transparent,
+                    BackgroundColor = Colors.Transparent,
                     Padding = new Thickness(0)
                 };
                 Grid.SetRow(actions, 6);
@@ -209,7 +208,7 @@ namespace ZenvoNo.Mobile.Views {
                 btnGeoLocation.Text = "";
                 btnGeoLocation.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button));
                 btnGeoLocation.CornerRadius = 8;
-                btnGeoLocation.ImageSource = CreateIcon(Icon.GeoAltFill, 18, Color.White);
+                btnGeoLocation.ImageSource = CreateIcon(Icon.GeoAltFill, 18, Colors.White);
                 actions.Children.Add(btnGeoLocation);
 
                 btnAcceptTask.Clicked += root.btnAcceptTask_Clicked;
@@ -221,7 +220,7 @@ namespace ZenvoNo.Mobile.Views {
                 actions.Children.Add(btnRejectTask);
 
                 btnScanTask.Clicked += root.btnScanTask_Clicked;
-                ConfigureTaskButton(btnScanTask, "ShowScan", Color.Black, "Scan", Icon.UpcScan);
+                ConfigureTaskButton(btnScanTask, "ShowScan", Colors.Black, "Scan", Icon.UpcScan);
                 actions.Children.Add(btnScanTask);
 
                 btnFailedTask.Clicked += root.btnFailedTask_Clicked;
@@ -282,7 +281,7 @@ namespace ZenvoNo.Mobile.Views {
                 button.Text = text;
                 button.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button));
                 button.CornerRadius = 8;
-                button.ImageSource = CreateIcon(icon, 18, Color.White);
+                button.ImageSource = CreateIcon(icon, 18, Colors.White);
             }
         }
     }

@@ -1,3 +1,4 @@
+using ZenvoNo.Models;
 using ZenvoNo.Mobile.Classes;
 using Newtonsoft.Json;
 using System.Net.Http.Headers;

@@ -1,10 +1,8 @@
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.ViewModels;
 using System;
 using System.Collections.ObjectModel;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Plugin.SimpleAudioPlayer;
-using Xamarin.Essentials;
 using ZXing;
 
 namespace ZenvoNo.Mobile.Views
@@ -25,6 +23,7 @@ namespace ZenvoNo.Mobile.Views
         {
             InitializeComponent();
             BindingContext = pickupDeliveryModel;
+            ListViewItems.ItemTemplate = new DataTemplate(new os { root = this }.LoadDataTemplate);
         }
 
         protected override async void OnAppearing()
@@ -190,90 +189,90 @@ namespace ZenvoNo.Mobile.Views
             if (date.Date == monday.Date)
             {
                 btnMonday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtMonday.TextColor = Color.White;
-                intMonday.TextColor = Color.White;
+                txtMonday.TextColor = Colors.White;
+                intMonday.TextColor = Colors.White;
             }
             else
             {
-                btnMonday.BackgroundColor = Color.White;
-                txtMonday.TextColor = Color.Gray;
+                btnMonday.BackgroundColor = Colors.White;
+                txtMonday.TextColor = Colors.Gray;
                 intMonday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == tuesday.Date)
             {
                 btnTuesday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtTuesday.TextColor = Color.White;
-                intTuesday.TextColor = Color.White;
+                txtTuesday.TextColor = Colors.White;
+                intTuesday.TextColor = Colors.White;
             }
             else
             {
-                btnTuesday.BackgroundColor = Color.White;
-                txtTuesday.TextColor = Color.Gray;
+                btnTuesday.BackgroundColor = Colors.White;
+                txtTuesday.TextColor = Colors.Gray;
                 intTuesday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == wednesday.Date)
             {
                 btnWednesday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtWednesday.TextColor = Color.White;
-                intWednesday.TextColor = Color.White;
+                txtWednesday.TextColor = Colors.White;
+                intWednesday.TextColor = Colors.White;
             }
             else
             {
-                btnWednesday.BackgroundColor = Color.White;
-                txtWednesday.TextColor = Color.Gray;
+                btnWednesday.BackgroundColor = Colors.White;
+                txtWednesday.TextColor = Colors.Gray;
                 intWednesday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == thursday.Date)
             {
                 btnThursday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtThursday.TextColor = Color.White;
-                intThursday.TextColor = Color.White;
+                txtThursday.TextColor = Colors.White;
+                intThursday.TextColor = Colors.White;
             }
             else
             {
-                btnThursday.BackgroundColor = Color.White;
-                txtThursday.TextColor = Color.Gray;
+                btnThursday.BackgroundColor = Colors.White;
+                txtThursday.TextColor = Colors.Gray;
                 intThursday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == friday.Date)
             {
                 btnFriday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtFriday.TextColor = Color.White;
-                intFriday.TextColor = Color.White;
+                txtFriday.TextColor = Colors.White;
+                intFriday.TextColor = Colors.White;
             }
             else
             {
-                btnFriday.BackgroundColor = Color.White;
-                txtFriday.TextColor = Color.Gray;
+                btnFriday.BackgroundColor = Colors.White;
+                txtFriday.TextColor = Colors.Gray;
                 intFriday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == saturday.Date)
             {
                 btnSaturday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtSaturday.TextColor = Color.White;
-                intSaturday.TextColor = Color.White;
+                txtSaturday.TextColor = Colors.White;
+                intSaturday.TextColor = Colors.White;
             }
             else
             {
-                btnSaturday.BackgroundColor = Color.White;
-                txtSaturday.TextColor = Color.Gray;
+                btnSaturday.BackgroundColor = Colors.White;
+                txtSaturday.TextColor = Colors.Gray;
                 intSaturday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
             if (date.Date == sunday.Date)
             {
                 btnSunday.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-                txtSunday.TextColor = Color.White;
-                intSunday.TextColor = Color.White;
+                txtSunday.TextColor = Colors.White;
+                intSunday.TextColor = Colors.White;
             }
             else {
-                btnSunday.BackgroundColor = Color.White;
-                txtSunday.TextColor = Color.Gray;
+                btnSunday.BackgroundColor = Colors.White;
+                txtSunday.TextColor = Colors.Gray;
                 intSunday.TextColor = (Color)Application.Current.Resources["Primary"];
             }
 
@@ -284,14 +283,14 @@ namespace ZenvoNo.Mobile.Views
             InternalMenu.IsVisible = false;
 
             btnNew.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-            btnNew.TextColor = Color.White;
-            iconNew.Color = Color.White;
+            btnNew.TextColor = Colors.White;
+            iconNew.Color = Colors.White;
 
-            btnJobs.BackgroundColor = Color.White;
+            btnJobs.BackgroundColor = Colors.White;
             btnJobs.TextColor = (Color)Application.Current.Resources["Primary"];
             iconJobs.Color = (Color)Application.Current.Resources["Primary"];
 
-            btnOnMyWay.BackgroundColor = Color.White;
+            btnOnMyWay.BackgroundColor = Colors.White;
             btnOnMyWay.TextColor = (Color)Application.Current.Resources["Primary"];
             iconOnMyWay.Color = (Color)Application.Current.Resources["Primary"];
 
@@ -332,15 +331,15 @@ namespace ZenvoNo.Mobile.Views
 
             InternalMenu.IsVisible = false;
 
-            btnNew.BackgroundColor = Color.White;
+            btnNew.BackgroundColor = Colors.White;
             btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
             iconNew.Color = (Color)Application.Current.Resources["Primary"];
 
             btnJobs.BackgroundColor = (Color)Application.Current.Resources["Primary"];
-            btnJobs.TextColor = Color.White;
-            iconJobs.Color = Color.White;
+            btnJobs.TextColor = Colors.White;
+            iconJobs.Color = Colors.White;
 
-            btnOnMyWay.BackgroundColor = Color.White;
+            btnOnMyWay.BackgroundColor = Colors.White;
             btnOnMyWay.TextColor = (Color)Application.Current.Resources["Primary"];
             iconOnMyWay.Color = (Color)Application.Current.Resources["Primary"];
 

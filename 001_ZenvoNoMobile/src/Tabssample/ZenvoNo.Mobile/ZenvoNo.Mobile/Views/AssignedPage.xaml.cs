@@ -1,6 +1,3 @@
-using Xamarin.Essentials;
-using Xamarin.Forms.Xaml;
-using static ZenvoNo.Mobile.ViewModels.AppViewModel;
 namespace ZenvoNo.Mobile.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Xamarin.Forms.Maps;
+using Microsoft.Maui.Controls.Maps;
 namespace CustomRenderer
 {
     public class CustomMap : Map

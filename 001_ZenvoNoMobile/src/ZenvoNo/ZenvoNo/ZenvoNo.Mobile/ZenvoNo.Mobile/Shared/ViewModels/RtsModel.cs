@@ -1,5 +1,4 @@
 using ZenvoNo.Mobile.Classes;
-using ZenvoNo.Mobile.Services.Rest;
 using ZenvoNo.Mobile.ViewModels;
 using Newtonsoft.Json;
 using System;
@@ -10,7 +9,6 @@ using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Xamarin.Forms;
 
 public class RtsModel : BaseViewModel
 {

@@ -1,0 +1,10 @@
+namespace ZenvoNo.Mobile.Views;
+
+public partial class PickupDeliveryPage
+{
+    // The page whose handlers the task cell's buttons call.
+    private sealed partial class os
+    {
+        internal PickupDeliveryPage root;
+    }
+}
