@@ -364,7 +364,7 @@ namespace ZenvoNo.Mobile.Views
 
             var mapPage = new MapPage();
             mapPage.PickupDelivery = pickupDeliveryTemp;
-            if (pickupDeliveryTemp.PickupDeliveryTypeId == 2)
+            if (pickupDeliveryTemp.PickupDeliveryTypeId == 1)
             {
                 mapPage.DestinationAddress = pickupDeliveryTemp.ShipperAddressCity + ", " + pickupDeliveryTemp.ShipperAddressStreet + ", " + pickupDeliveryTemp.ShipperAddressBuilding;
                 mapPage.DestinationName = pickupDeliveryTemp.ShipperName + ": " + pickupDeliveryTemp.ShipperContactName;
