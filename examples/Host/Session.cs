@@ -7,6 +7,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 using BarcodeScanning;
+using Syncfusion.Maui.SignaturePad;
 using Syncfusion.Maui.Toolkit.SegmentedControl;
 using Syncfusion.SfChart.XForms;
 using ZenvoNo.Backend;
@@ -43,9 +44,9 @@ public sealed class Session : IAsyncDisposable
         await Test.DisposeAsync();
     }
 
-    public const string Help = "commands: show | tap <name or text> | type <name or placeholder> <text> | select <name> <index> | " +
+    public const string Help = "commands: show | tap <name or text> | type <name or placeholder> <text> | select <name> <index (a date: days from today)> | " +
         "scan <code> | wait <seconds> | search <name> <text> | refresh | answer <button or text> | back | network on|off | permission granted|denied | " +
-        "location <latitude> <longitude> [name of a place the geocoder finds there] | quit";
+        "location <latitude> <longitude> [name of a place the geocoder finds there] | photo <file>|none | draw <x,y> <x,y> ... | quit";
 
     // Carries out one command line and returns what the screen shows afterwards.
     public string Execute(string line)
@@ -63,7 +64,7 @@ public sealed class Session : IAsyncDisposable
                 break;
             case "select":
                 var (name, index) = Split(arg);
-                Ui.Run(() => Select(Find(name, e => e is SfSegmentedControl or Picker or ListView), int.Parse(index)));
+                Ui.Run(() => Select(Find(name, e => e is SfSegmentedControl or Picker or ListView or DatePicker), int.Parse(index)));
                 break;
             case "scan": Scan(arg); break;
             case "wait": Ui.RunFor(TimeSpan.FromSeconds(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture))); break;
@@ -83,6 +84,11 @@ public sealed class Session : IAsyncDisposable
                 if (place == "") DeviceState.Location = at;
                 else lock (DeviceState.Places) DeviceState.Places[place] = at;
                 break;
+            case "photo": DeviceState.PhotoFile = arg == "none" ? null : Path.GetFullPath(arg); break;
+            case "draw":
+                var stroke = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(',')).Select(p => new Microsoft.Maui.Graphics.Point(Number(p[0]), Number(p[1]))).ToArray();
+                Ui.Run(() => Visible(Ui.CurrentPage).OfType<SfSignaturePad>().First().Draw(stroke));
+                break;
             default: return Help;
         }
         return Show();
@@ -101,6 +107,7 @@ public sealed class Session : IAsyncDisposable
         if (element is SfSegmentedControl segments) segments.SelectedIndex = index;
         if (element is Picker picker) picker.SelectedIndex = index;
         if (element is ListView list) list.NotifyRowTapped(index);
+        if (element is DatePicker date) date.Date = DateTime.Today.AddDays(index);
     }
 
     // A code read the way the page reads codes: its camera when one is on and shown, else the scanner typing into its (scanner) entry.
@@ -151,10 +158,14 @@ public sealed class Session : IAsyncDisposable
             ?? throw new InvalidOperationException($"Nothing called '{target}' on this page.");
     }
 
-    static Dictionary<string, Element> Names(Page page) =>
-        page.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-            .Where(f => typeof(Element).IsAssignableFrom(f.FieldType) && f.GetValue(page) != null)
-            .GroupBy(f => f.GetValue(page)).ToDictionary(g => g.First().Name, g => (Element)g.Key);
+    // The x:Name fields of the page (of the popup a popup page shows).
+    static Dictionary<string, Element> Names(Page page)
+    {
+        object owner = page is PopupPage p ? p.Popup : page;
+        return owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+            .Where(f => typeof(Element).IsAssignableFrom(f.FieldType) && f.GetValue(owner) != null)
+            .GroupBy(f => f.GetValue(owner)).ToDictionary(g => g.First().Name, g => (Element)g.Key);
+    }
 
     static IEnumerable<Element> Visible(Element element)
     {
@@ -214,6 +225,9 @@ public sealed class Session : IAsyncDisposable
             Picker p => $"[picker {name ?? p.Title}] {p.Title}: " + string.Join(" | ", p.Items.Select((t, i) => i == p.SelectedIndex ? $"*{t}*" : t)),
             SfChart c => $"[chart] {c.Title?.Text}" + string.Concat(c.Series.Select(x => "\n  " + string.Join(", ", x.Points.Select(p => $"{p.X}: {p.Y:N2}")))),
             CameraView c => $"[camera {name}] {(c.CameraEnabled ? "on" : "off")}",
+            SfSignaturePad s => $"[signature pad {name}] {s.Strokes.Count} strokes",
+            DatePicker d => $"[date {name}] {d.Date:yyyy-MM-dd}",
+            TextCell c when !string.IsNullOrEmpty(c.Text) => c.Text,
             _ => null,
         };
         if (line != null) sb.AppendLine(line);

@@ -55,6 +55,7 @@ public sealed partial class BackendServer : IAsyncDisposable
         MapTasks(api);
         MapDashboard(api);
         MapLegacy(api);
+        MapFlow(api);
     }
 
     public static async Task<BackendServer> StartAsync(string seedPath = null, TimeSpan? tokenLifetime = null)

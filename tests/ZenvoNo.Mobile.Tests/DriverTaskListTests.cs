@@ -104,7 +104,7 @@ public class DriverTaskListTests : AppSession
     public void QuickScanAndReturnButtonsOpenTheirPages()
     {
         LogIn("driver.delivery", "Delivery#1");
-        Assert.Contains("QuickScan is not built yet", Run("tap icon F0072"));
+        Assert.Contains("== QuickScan: Quick Scan ==", Run("tap icon F0072"));
         Run("back");
         Run("tap Check In", "tap ReturnButton");
         Assert.IsType<ReturnPage>(Ui.CurrentPage);

@@ -82,9 +82,14 @@ public partial class SignaturePage : ContentPage
     // Method to export the signature as an image stream
     private Task<Stream> ExportSignatureAsImage()
     {
+#if ANDROID
         return ExportSignatureAsImageAndroid(); // Call the Android-specific version
+#else
+        return ExportSignatureAsImageStandIn();
+#endif
             }
 
+#if ANDROID
     #region Android Spscific implementation
     private Task<Stream> ExportSignatureAsImageAndroid()
     {
@@ -112,6 +117,7 @@ public partial class SignaturePage : ContentPage
         return Task.FromResult<Stream>(outputStream);
     }
     #endregion 
+#endif
 
     private void OnClearClicked(object sender, EventArgs e)
     {

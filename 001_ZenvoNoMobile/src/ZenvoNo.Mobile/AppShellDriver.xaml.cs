@@ -5,5 +5,6 @@ public partial class AppShellDriver : Shell
     public AppShellDriver()
     {
         InitializeComponent();
+        Routing.RegisterRoute("QuickScan", typeof(Pages.Driver.QuickScan));
     }
 }

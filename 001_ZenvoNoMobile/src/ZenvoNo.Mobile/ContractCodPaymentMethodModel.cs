@@ -1,3 +1,4 @@
+using ZenvoNo.Mobile.Models;
 using System.Net.Http;
 using System.Text;
 using ZenvoNo.Mobile.Classes;

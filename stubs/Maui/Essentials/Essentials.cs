@@ -140,6 +140,11 @@ namespace Microsoft.Maui.ApplicationModel
         public static Task<bool> CanOpenAsync(string uri) => Task.FromResult(true);
     }
 
+    public static class LauncherExtensions
+    {
+        public static Task<bool> OpenAsync(this ILauncher launcher, string uri) => launcher.OpenAsync(new Uri(uri));
+    }
+
     public static class Browser
     {
         public static Task<bool> OpenAsync(string uri) => OpenAsync(new Uri(uri));

@@ -351,13 +351,15 @@ public class Window : NavigableElement, IWindow
             yield return p;
     }
 
-    // The pages shown now, from the window's page (or the top modal page) down to the one the user sees.
-    internal IReadOnlyList<Page> VisiblePages() => (Modal.Count > 0 ? Chain(Modal[^1]) : Chain(Page)).ToList();
+    // The pages shown now, from the window's page (or the top modal page) down to the one the user sees; a popup over a page
+    // (Maui.StandIn.PopupPage) leaves the page's lifecycle alone.
+    internal IReadOnlyList<Page> VisiblePages(bool popups = true) =>
+        (Modal.LastOrDefault(m => popups || m is not PopupPage) is { } top ? Chain(top) : Chain(Page)).ToList();
 
     internal void UpdateLifecycle()
     {
         if (Parent == null) return;
-        var now = VisiblePages().ToList();
+        var now = VisiblePages(false).ToList();
         var old = appeared;
         appeared = now;
         Page from = old.LastOrDefault(), to = now.LastOrDefault();

@@ -80,7 +80,8 @@ public static class Ui
 
     static string Busy() => $"The UI did not become idle within {Timeout}: {Context.Outstanding} async operation(s) still running.";
 
-    static bool Idle(Func<Task> task) => Context.Empty && (Dialogs.Pending != null || (Context.Outstanding <= 0 && task?.Invoke() is null or { IsCompleted: true }));
+    // Idle also while a dialog or a popup waits for the user.
+    static bool Idle(Func<Task> task) => Context.Empty && (Dialogs.Pending != null || CurrentPage is PopupPage || (Context.Outstanding <= 0 && task?.Invoke() is null or { IsCompleted: true }));
 
     static bool Pump(Action first, Func<Task> task, TimeSpan timeout, DateTime notBefore = default)
     {

@@ -1,4 +1,3 @@
-using ZenvoNo.Mobile.Pages.Shared;
 
 namespace ZenvoNo.Mobile.Pages.Driver;
 

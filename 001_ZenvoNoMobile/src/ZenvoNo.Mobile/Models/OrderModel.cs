@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 using System.Net.Http;
 using Newtonsoft.Json;
 
-public class Order 
+public partial class Order 
 {
     public int OrderId { get; set; }
     public int OrderTypeId { get; set; }

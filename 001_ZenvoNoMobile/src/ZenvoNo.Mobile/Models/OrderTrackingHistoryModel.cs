@@ -1,3 +1,4 @@
+using ZenvoNo.Mobile;
 using ZenvoNo.Mobile.Classes;
 using System.Collections.Generic;
 using Newtonsoft.Json;

@@ -7,6 +7,8 @@ namespace ZenvoNo.Mobile.PageModels;
 // The delivery list: Check Out by bin; "Check In" (103) holds the returns not delivered (pickups of category 2 with the driver).
 public partial class DeliveryPageModel(INavigation navigation, ModalErrorHandler errorHandler) : DriverPageModel<DeliveryGroup, Delivery>(navigation, errorHandler)
 {
+    public DeliveryPageModel() : this(null, new ModalErrorHandler()) { }
+
     protected override string Kind => "Delivery";
     protected override string[] CountKeys => ["TotalPending", "TotalCheckOut", "TotalDelivery", "TotalNotDelivered", "TotalDone", "TotalRejected", "TotalFailed"];
     protected override int TypeId => 2;

@@ -6,6 +6,8 @@ using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZenvoNo.Mobile.Classes;
+using ZenvoNo.Mobile.Models;
+using ZenvoNo.Mobile.Pages.Driver;
 using ZenvoNo.Mobile.Services;
 
 namespace ZenvoNo.Mobile.PageModels;
@@ -117,6 +119,36 @@ public abstract partial class DriverPageModel<TGroup, TItem> : ObservableObject
         catch (Exception ex)
         {
             errorHandler.HandleError(ex);
+        }
+    }
+
+    // Bulk scan of the tile's tasks (those of the open group, else all) into the next status; the page reloads when it shows again.
+    [RelayCommand]
+    async Task ScanBarcodeBulk()
+    {
+        try
+        {
+            var items = IsItemsVisible ? ListItems.ToList() : (await Rows(false, false)).Select(r => r.ToObject<TItem>()).ToList();
+            await Shell.Current.Navigation.PushModalAsync(new BulkScanPage(SelectedStatusId + 1, TypeId, CategoryId, items.OfType<Delivery>().ToList(),
+                items.OfType<Pickup>().ToList(), items.OfType<RTS>().ToList(), items.OfType<Transfer>().ToList()));
+        }
+        catch (Exception ex)
+        {
+            errorHandler.HandleError(ex);
+        }
+    }
+
+    // A scanned piece of the bulk scan moves into the status (from the one before it); the changed task, or null when it can't.
+    public async Task<PickupDelivery> Update(string barcode, int employeeId, int statusId)
+    {
+        try
+        {
+            var reply = await Send<ApiResponse>(HttpMethod.Post, $"mobileapp/UpdatePickup/{Uri.EscapeDataString(barcode)}/{employeeId}/{TypeId}/{statusId - 1}/{statusId}", null);
+            return reply.Success ? JsonConvert.DeserializeObject<PickupDelivery>(reply.Object) : null;
+        }
+        catch (HttpRequestException)
+        {
+            return null;
         }
     }
 

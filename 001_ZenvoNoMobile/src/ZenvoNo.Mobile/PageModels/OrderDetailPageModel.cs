@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
-using ZenvoNo.Exeptions;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Pages;
 using ZenvoNo.Mobile.Pages.Driver;
@@ -18,7 +17,6 @@ using System.Windows.Input;
 using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Maui.Views;
 using static ZenvoNo.Mobile.Pages.OrderDetailPage;
-using Order = global::Order;
 
 namespace ZenvoNo.Mobile.PageModels;
 
@@ -834,7 +832,7 @@ public partial class OrderDetailPageModel : ObservableObject
                             .FirstOrDefault(c => c.OrderId == order.ParentId);
                             var vm = new CodItemViewModel(
                                 parentCod,
-                                order: [.. Order.OrderCod],
+                                [.. Order.OrderCod],
                                 _orderCodModel,
                                 order.CompanyId,
                                 order.ParentId,
@@ -932,7 +930,7 @@ public partial class OrderDetailPageModel : ObservableObject
 
                         var vm = new CodItemViewModel(
                             parentCod,
-                            order: [.. Order.OrderCod],
+                            [.. Order.OrderCod],
                             _orderCodModel,
                             order.CompanyId,
                             order.ParentId,

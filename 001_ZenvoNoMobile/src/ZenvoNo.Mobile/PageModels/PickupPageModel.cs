@@ -7,6 +7,8 @@ namespace ZenvoNo.Mobile.PageModels;
 // The pickup list: New, Pickup, Done, Rejected and Failed by shipper; Check In (picked up, to hand in) as a list.
 public partial class PickupPageModel(INavigation navigation, ModalErrorHandler errorHandler) : DriverPageModel<PickupGroup, Pickup>(navigation, errorHandler)
 {
+    public PickupPageModel() : this(null, new ModalErrorHandler()) { }
+
     protected override string Kind => "Pickup";
     protected override string[] CountKeys => ["TotalPending", "TotalPickup", null, "TotalCheckIn", "TotalDone", "TotalRejected", "TotalFailed"];
     protected override int TypeId => 1;

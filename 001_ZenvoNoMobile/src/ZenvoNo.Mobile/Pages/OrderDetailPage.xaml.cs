@@ -3,12 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
 using ZenvoNo.Mobile.PageModels;
-using ZenvoNo.Mobile.Resources.Strings;
 using ZenvoNo.Mobile.Services;
-using ZenvoNo.Mobile.Views.Popups;
-using ZenvoNo.Repository;
-using ZenvoNo.Utilities;
-using ZenvoNo.Utilities.Mvvm.Models;
 using System;
 using System.Collections.Generic;
 

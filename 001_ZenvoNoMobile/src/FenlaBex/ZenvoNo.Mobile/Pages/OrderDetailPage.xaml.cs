@@ -1,8 +1,6 @@
 using ZenvoNo.Mobile.Models;
 using ZenvoNo.Mobile.ViewModels;
-using ZenvoNo.UI.Localization;
 using Microsoft.Maui.Controls;
-using ZenvoNo.Mobile.Printing;
 
 namespace ZenvoNo.Mobile.Pages;
 

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using ZenvoNo.Mobile.Pages.Classes;
 using SkiaSharp;
 using Image = Microsoft.Maui.Controls.Image;
 using MediaPickerOptions = Microsoft.Maui.Media.MediaPickerOptions;

@@ -11,6 +11,8 @@ public partial class DatePickerPage : ContentPage
 
     public event Action<DateTime> DateSelected;
 
+    public DatePickerPage() => InitializeComponent();
+
     private async void Done_Clicked(object sender, EventArgs e)
     {
         SelectedDate = FailureDatePicker.Date;

@@ -1,12 +1,9 @@
-using ZenvoNo.CallApi.Models;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Helpers;
 using ZenvoNo.Mobile.Models;
 using ZenvoNo.Mobile.PageModels;
-using ZenvoNo.Mobile.Pages.Common;
 using BarcodeScanning;
 using CommunityToolkit.Mvvm.Messaging;
-using ZenvoNo.CallApi.Classes;
 using static ZenvoNo.Mobile.Pages.OrderDetailPage;
 
 namespace ZenvoNo.Mobile.Pages.Driver;

@@ -1,6 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
-using ZenvoNo.Mobile.MessagingCenterMessages;
+using ZenvoNo.Models;
 using ZenvoNo.Mobile.Models;
 using ZenvoNo.Mobile.Pages.Driver;
 using ZenvoNo.Mobile.ViewModels;
