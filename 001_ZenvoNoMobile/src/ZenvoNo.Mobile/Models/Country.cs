@@ -1,0 +1,6 @@
+namespace ZenvoNo.Mobile.Models;
+
+public class Country
+{
+    public string CountryName { get; set; }
+}
