@@ -245,7 +245,7 @@ abstract class BindingExpression
 
     protected object Finish(BindingBase b, bool ok, object value)
     {
-        if (!ok || value == BindableProperty.UnsetValue) return b.FallbackValue ?? Property.DefaultValue;
+        if (!ok || value == BindableProperty.UnsetValue) return b.FallbackValue ?? Property.DefaultCreator?.Invoke(Target) ?? Property.DefaultValue;
         if (value == null) return b.TargetNullValue;
         return value;
     }
