@@ -144,7 +144,7 @@ public class OrderFlowTests : AppSession
     public void CancellingTheDeliveryPartWayLeavesTheOrderAsItWas()
     {
         Open("driver.delivery", "Delivery#1", "SKY2003-1");
-        Run("tap ScanButton", "type ReceiverEntry Joelle Karam", "tap Save", "scan SKY2003-1", "tap Cash", "tap Save");
+        Run("tap ScanButton", "type ReceiverEntry Joelle Karam", "tap Save", "scan SKY2003-1", "wait 1", "tap Cash", "tap Save");
         Assert.IsType<PoDPage>(Ui.CurrentPage);
         Run("tap Cancel", "answer Yes");
         Assert.IsType<QuickScan>(Ui.CurrentPage);

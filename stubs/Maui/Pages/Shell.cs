@@ -38,14 +38,11 @@ public static class Routing
     internal static string Implicit(string name) => $"D_FAULT_{name}{Interlocked.Increment(ref implicitCount)}";
     internal static bool IsImplicit(string route) => route == null || route.StartsWith("D_FAULT_") || route.StartsWith("IMPL_");
 
-    // The page of a route; a route nobody registered that names a page of the app's XAML whose class is not built yet gives
-    // an empty page that says so (the app's pages come into the build step by step).
+    // The page of a registered route, or null.
     internal static Page Create(string route)
     {
         RouteFactory f;
         lock (routes) routes.TryGetValue(route, out f);
-        if (f == null && Application.Current?.GetType().Assembly.GetManifestResourceNames().Any(n => n.EndsWith($".{route}.xaml")) == true)
-            return new ContentPage { Title = $"{route} is not built yet" };
         return f?.GetOrCreate() as Page;
     }
 }

@@ -175,8 +175,7 @@ namespace Microsoft.Maui.Controls.Xaml
         object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
     }
 
-    // {DataTemplate ns:Type}: the type is looked up when the template makes its content; a type that is not built yet
-    // gives an empty page that says so (the app's pages come into the build step by step).
+    // {DataTemplate ns:Type}: the type is looked up when the template makes its content.
     [ContentProperty(nameof(TypeName))]
     public sealed class DataTemplateExtension : IMarkupExtension<DataTemplate>
     {
@@ -186,8 +185,8 @@ namespace Microsoft.Maui.Controls.Xaml
         {
             var resolver = serviceProvider.Get<IXamlTypeResolver>();
             var name = TypeName;
-            return new DataTemplate(() => resolver != null && resolver.TryResolve(name, out var t) ? ElementTemplate.Create(t)
-                : new ContentPage { Title = $"{name} is not built yet" });
+            return new DataTemplate(() => ElementTemplate.Create(resolver != null && resolver.TryResolve(name, out var t) ? t
+                : throw new XamlParseException($"DataTemplate: type {name} not found.")));
         }
 
         object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
