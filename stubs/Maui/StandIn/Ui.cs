@@ -1,4 +1,5 @@
 // Stand-in control surface (no MAUI counterpart): the app's UI thread, app start, current page, back and tab selection for the host and tests.
+using System.Diagnostics;
 using System.Runtime.ExceptionServices;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
@@ -45,6 +46,36 @@ sealed class UiContext : SynchronizationContext
     internal void Wake() { lock (queue) Monitor.PulseAll(queue); }
 }
 
+// HTTP requests in flight (System.Net.Http's diagnostics): a call the app does not await keeps the UI busy while it runs
+// and for a moment after, while its continuation is on its way to the UI thread.
+sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+{
+    internal static int InFlight;
+    internal static long LastEnd;
+    static IDisposable subscription;
+
+    internal static void Start() => subscription ??= DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+    internal static bool Quiet => Volatile.Read(ref InFlight) <= 0 && Environment.TickCount64 - Interlocked.Read(ref LastEnd) > 50;
+
+    public void OnNext(DiagnosticListener listener)
+    {
+        if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this);
+    }
+
+    public void OnNext(KeyValuePair<string, object> e)
+    {
+        if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref InFlight);
+        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+        {
+            Interlocked.Exchange(ref LastEnd, Environment.TickCount64);
+            Interlocked.Decrement(ref InFlight);
+        }
+    }
+
+    public void OnCompleted() { }
+    public void OnError(Exception error) { }
+}
+
 public static class Ui
 {
     internal static readonly UiContext Context = new();
@@ -81,7 +112,7 @@ public static class Ui
     static string Busy() => $"The UI did not become idle within {Timeout}: {Context.Outstanding} async operation(s) still running.";
 
     // Idle also while a dialog or a popup waits for the user.
-    static bool Idle(Func<Task> task) => Context.Empty && (Dialogs.Pending != null || CurrentPage is PopupPage || (Context.Outstanding <= 0 && task?.Invoke() is null or { IsCompleted: true }));
+    static bool Idle(Func<Task> task) => Context.Empty && (Dialogs.Pending != null || CurrentPage is PopupPage || (Context.Outstanding <= 0 && HttpWatch.Quiet && task?.Invoke() is null or { IsCompleted: true }));
 
     static bool Pump(Action first, Func<Task> task, TimeSpan timeout, DateTime notBefore = default)
     {
@@ -126,6 +157,7 @@ public static class Ui
     // Starts the app the way the platform does: the Application that UseMauiApp registered, its first window, its first page.
     public static Application StartApp(MauiApp app)
     {
+        HttpWatch.Start();
         Application result = null;
         Run(() =>
         {
