@@ -45,7 +45,7 @@ public sealed class Session : IAsyncDisposable
     }
 
     public const string Help = "commands: show | tap <name or text> | type <name or placeholder> <text> | select <name> <index (a date: days from today)> | " +
-        "scan <code> | wait <seconds> | search <name> <text> | refresh | answer <button or text> | back | network on|off | permission granted|denied | " +
+        "scan <code> | toggle <name> on|off | wait <seconds> | search <name> <text> | refresh | answer <button or text> | back | network on|off | permission granted|denied | " +
         "location <latitude> <longitude> [name of a place the geocoder finds there] | photo <file>|none | draw <x,y> <x,y> ... | quit";
 
     // Carries out one command line and returns what the screen shows afterwards.
@@ -67,6 +67,10 @@ public sealed class Session : IAsyncDisposable
                 Ui.Run(() => Select(Find(name, e => e is SfSegmentedControl or Picker or ListView or DatePicker), int.Parse(index)));
                 break;
             case "scan": Scan(arg); break;
+            case "toggle":
+                var (which, state) = Split(arg);
+                Ui.Run(() => ((Switch)Find(which, e => e is Switch)).IsToggled = state == "on");
+                break;
             case "wait": Ui.RunFor(TimeSpan.FromSeconds(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture))); break;
             case "search":
                 var (bar, words) = Split(arg);
@@ -181,7 +185,7 @@ public sealed class Session : IAsyncDisposable
         Button b => b.Text,
         Label l => l.Text,
         InputView i => string.IsNullOrEmpty(i.Text) ? (i as Entry)?.Placeholder : i.Text,
-        ImageButton ib => (ib.Source as FileImageSource)?.File,
+        ImageButton ib => ib.Source is FileImageSource f ? f.File : ib.Source?.ToString() is { } r && r.StartsWith("Resource: ") ? string.Join('.', r.Split('.')[^2..]) : null,
         _ => null,
     };
 
@@ -226,6 +230,7 @@ public sealed class Session : IAsyncDisposable
             SfChart c => $"[chart] {c.Title?.Text}" + string.Concat(c.Series.Select(x => "\n  " + string.Join(", ", x.Points.Select(p => $"{p.X}: {p.Y:N2}")))),
             CameraView c => $"[camera {name}] {(c.CameraEnabled ? "on" : "off")}",
             SfSignaturePad s => $"[signature pad {name}] {s.Strokes.Count} strokes",
+            Switch x => $"[switch {name}] {(x.IsToggled ? "on" : "off")}",
             DatePicker d => $"[date {name}] {d.Date:yyyy-MM-dd}",
             TextCell c when !string.IsNullOrEmpty(c.Text) => c.Text,
             _ => null,

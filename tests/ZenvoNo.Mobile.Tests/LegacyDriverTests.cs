@@ -69,9 +69,8 @@ public class LegacyDriverTests : AppSession
         Assert.Contains("Select Failure Reason\nConsignee not available\nShipment not ready\nReschedule", screen);
         Run("select FailureList 1");
         Assert.Equal((6, 3), (StatusOf(2), (int)Row("pickupdelivery", 2)["PickupDeliveryFailureStatusId"]));
-        Run("tap Check In", "tap Failed", "select FailureList 2");
-        Ui.Select(Ui.CurrentPage.FindByName<DatePicker>("ScheduleDate"), DatePicker.DateProperty, DateTime.Today.AddDays(2));
-        Run("tap Save");
+        Assert.Contains($"[date ScheduleDate] {DateTime.Today.AddDays(1):yyyy-MM-dd}", Run("tap Check In", "tap Failed", "select FailureList 2"));
+        Run("select ScheduleDate 2", "tap Save");
         Assert.Equal(DateTime.Today.AddDays(2), (DateTime)Row("pickupdelivery", 3)["RescheduleDate"]);
     }
 

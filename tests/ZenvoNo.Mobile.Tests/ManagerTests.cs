@@ -106,12 +106,21 @@ public class ManagerTests : AppSession
     }
 
     [Fact]
+    public void LoginPageLogoSwitchesToTheTestBackEndAndTheEyeShowsThePassword()
+    {
+        Run("tap Log out", "answer Yes");
+        Assert.Contains("Attention! you are working on Testing Environment.", Run(Enumerable.Repeat("tap logo.png", 10).ToArray()));
+        Assert.Equal(Session.Test.BaseUrl, SharedClass.apiUrl);
+        Assert.Contains("[entry txtPassword] Manager#1", Run("tap eye.png"));
+    }
+
+    [Fact]
     public void MyProfileShowsTheManagerAndTurnsOnCameraScanning()
     {
         var screen = Run("tap My Profile");
         Assert.Contains("Sami Azar", screen);
         Assert.Contains("Main Warehouse", screen);
-        Ui.Select(Ui.CurrentPage.FindByName<Switch>("ScanbyCamera"), Switch.IsToggledProperty, true);
+        Assert.Contains("[switch ScanbyCamera] on", Run("toggle ScanbyCamera on"));
         Assert.True(Preferences.Get("ScanByCamera", false));
         Assert.True(SharedClass.ScanByCamera);
     }

@@ -82,7 +82,8 @@ public class OrderFlowTests : AppSession
         Assert.Contains("You can only scan labels for the current order.", Run("tap ScanButton", "scan SKY1001-1"));
         Run("answer OK", "scan SKY1002-1");
         Assert.Equal(3, Status(2));
-        Assert.Contains("[button] Pickup\n0\n[button] Check In\n3\n", Run("tap Close"));
+        Assert.IsType<QuickScan>(Ui.CurrentPage);
+        Assert.Contains("[button] Pickup\n0\n[button] Check In\n3\n", Run("back"));
     }
 
     [Fact]
@@ -120,8 +121,8 @@ public class OrderFlowTests : AppSession
         Run("select CurrencyPicker 0", "wait 1", "type txtAmount 10", "tap Cash", "select CurrencyPicker 1", "wait 1");
         Assert.Contains("[entry txtAmount] 600000.00", Session.Show());
         Assert.Contains("Please capture at least one image before finishing.", Run("tap CCM", "tap Save", "tap Done"));
-        Run("answer OK", "tap icon F0100", "tap Done", "tap Close", "draw 5,5 60,30", "tap Save Signature", "answer OK");
-        Assert.IsType<SuccessPage>(Ui.CurrentPage);
+        Run("answer OK", "tap icon F0100", "tap Done", "draw 5,5 60,30", "tap Save Signature", "answer OK");
+        Assert.IsType<QuickScan>(Ui.CurrentPage);
         Assert.Equal(new[] { 4, 4, 4 }, new[] { Status(9), Status(10), Status(11) });
         Assert.Equal("Georges Aoun", (string)Store.Get("order", 16)["ReceiverName"]);
         Assert.Equal(new[] { "10 USD Cash", "600000 LBP CCM" }, Rows("ordercod", 16).Select(c => $"{c["Amount"]} {c["CurrencyCode"]} {c["PaymentMethodName"]}"));
@@ -135,7 +136,7 @@ public class OrderFlowTests : AppSession
         Assert.Contains("Collect the old phone in its box", Run("tap ScanButton", "type ReceiverEntry Hiba Mansour", "tap Save", "scan SKY2012-1"));
         Assert.Contains("Order Reference already exists", Run("scan REF-2002"));
         Assert.Contains("Refund Amount: 20.00  USD", Run("answer OK", "scan RET-7001"));
-        Run("tap Confirm", "tap icon F0100", "tap Done", "tap Close", "draw 1,1 9,9", "tap Save Signature", "answer OK");
+        Run("tap Confirm", "tap icon F0100", "tap Done", "draw 1,1 9,9", "tap Save Signature", "answer OK");
         Assert.Equal("RET-7001", (string)Store.Get("order", 60)["OrderReference"]);
         Assert.Equal(4, Status(34));
     }
@@ -147,9 +148,9 @@ public class OrderFlowTests : AppSession
         Run("tap ScanButton", "type ReceiverEntry Joelle Karam", "tap Save", "scan SKY2003-1", "wait 1", "tap Cash", "tap Save");
         Assert.IsType<PoDPage>(Ui.CurrentPage);
         Run("tap Cancel", "answer Yes");
-        Assert.IsType<QuickScan>(Ui.CurrentPage);
+        Assert.IsType<OrderDetailPage>(Ui.CurrentPage);
         Assert.Equal(3, Status(12));
-        Assert.Contains("Scanned Barcodes: 0", Run("scan SKY2003-1", "tap ScanButton"));
+        Assert.Contains("Scanned Barcodes: 0", Run("tap ScanButton"));
     }
 
     [Fact]
@@ -159,7 +160,7 @@ public class OrderFlowTests : AppSession
         Assert.Contains("Consignee not available\nWrong address\nReschedule", Run("tap FailedButton"));
         Assert.Contains("Proceed with 'Reschedule' on", Run("select FailureStatusListView 2", "select FailureDatePicker 2", "tap Done"));
         Assert.Contains("Please capture at least one image before finishing.", Run("answer Yes", "tap Done"));
-        Run("answer OK", "tap icon F0100", "tap Done");
+        Assert.DoesNotContain("dialog", Run("answer OK", "tap icon F0100", "tap Done"));
         var task = Store.Get("pickupdelivery", 12);
         Assert.Equal((6, 19), ((int)task["PickupDeliveryStatusId"], (int)task["PickupDeliveryFailureStatusId"]));
         Assert.StartsWith(DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"), (string)task["RescheduleDate"]);

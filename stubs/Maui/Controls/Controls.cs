@@ -399,9 +399,13 @@ public class DatePicker : View
 {
     public static readonly BindableProperty DateProperty = BindableProperty.Create(nameof(Date), typeof(DateTime), typeof(DatePicker), null, BindingMode.TwoWay,
         propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)),
+        coerceValue: (b, v) => ((DateTime)v).Date is var d && d > ((DatePicker)b).MaximumDate ? ((DatePicker)b).MaximumDate : d < ((DatePicker)b).MinimumDate ? ((DatePicker)b).MinimumDate : d,
         defaultValueCreator: _ => DateTime.Today);
-    public static readonly BindableProperty MinimumDateProperty = Bp.Of<DateTime>(nameof(MinimumDate), typeof(DatePicker), new DateTime(1900, 1, 1));
-    public static readonly BindableProperty MaximumDateProperty = Bp.Of<DateTime>(nameof(MaximumDate), typeof(DatePicker), new DateTime(2100, 12, 31));
+    // A new minimum or maximum moves a date outside it onto it.
+    public static readonly BindableProperty MinimumDateProperty = BindableProperty.Create(nameof(MinimumDate), typeof(DateTime), typeof(DatePicker), new DateTime(1900, 1, 1),
+        coerceValue: (b, v) => ((DateTime)v).Date is var d && ((DatePicker)b).Date < d ? ((DatePicker)b).Date = d : d);
+    public static readonly BindableProperty MaximumDateProperty = BindableProperty.Create(nameof(MaximumDate), typeof(DateTime), typeof(DatePicker), new DateTime(2100, 12, 31),
+        coerceValue: (b, v) => ((DateTime)v).Date is var d && ((DatePicker)b).Date > d ? ((DatePicker)b).Date = d : d);
     public static readonly BindableProperty FormatProperty = Bp.Of<string>(nameof(Format), typeof(DatePicker), "d");
     public static readonly BindableProperty TextColorProperty = Bp.Of<Color>(nameof(TextColor), typeof(DatePicker));
     public static readonly BindableProperty FontSizeProperty = Bp.Of<double>(nameof(FontSize), typeof(DatePicker), 14.0);

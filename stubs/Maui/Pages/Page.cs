@@ -122,14 +122,23 @@ sealed class PageNavigation(Element element) : INavigation
     public IReadOnlyList<Page> ModalStack => Window?.Modal.ToList() ?? new List<Page>();
     public IReadOnlyList<Page> NavigationStack => Stack?.All ?? (element is Page p ? new[] { p } : Array.Empty<Page>());
     public void InsertPageBefore(Page page, Page before) => Need.Insert(page, before);
-    public Task<Page> PopAsync() => Need.Pop();
-    public Task<Page> PopAsync(bool animated) => Need.Pop();
+    public Task<Page> PopAsync() => Pop();
+    public Task<Page> PopAsync(bool animated) => Pop();
     public Task PopToRootAsync() => Need.PopToRoot();
     public Task PopToRootAsync(bool animated) => Need.PopToRoot();
     public Task PushAsync(Page page) => Need.Push(page);
     public Task PushAsync(Page page, bool animated) => Need.Push(page);
     public void RemovePage(Page page) => Need.Remove(page);
     public Task PushModalAsync(Page page) => PushModalAsync(page, true);
+
+    // In a Shell, PopAsync is GoToAsync(".."), which works on the stack flattened with the modal stack: the top modal page goes first.
+    async Task<Page> Pop()
+    {
+        if (Need.Owner is not ShellSection { Parent.Parent: Shell shell } || Window is not { Modal.Count: > 0 } w) return await Need.Pop();
+        var page = w.Modal[^1];
+        await shell.GoToAsync("..");
+        return page;
+    }
     public Task<Page> PopModalAsync() => PopModalAsync(true);
 
     public Task PushModalAsync(Page page, bool animated)

@@ -435,7 +435,7 @@ public class Shell : Page
         var segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
         var current = CurrentState;
         ShellContent target = null;
-        int pops = 0;
+        int pops = 0, modalPops = 0, modal = Window.Of(this)?.Modal.Count ?? 0;
         var pushes = new List<string>();
         var section = CurrentItem?.CurrentItem;
         ShellNavigationSource source;
@@ -467,6 +467,7 @@ public class Shell : Page
                 if (s == "..")
                 {
                     if (pushes.Count > 0) pushes.RemoveAt(pushes.Count - 1);
+                    else if (modalPops < modal) modalPops++;
                     else if (pops < stack) pops++;
                     else throw new InvalidOperationException($"Cannot go back from the root page ({text}).");
                 }
@@ -479,7 +480,7 @@ public class Shell : Page
         if (!await AskNavigating(state, source, current)) return;
 
         foreach (var (r, p) in pages) Routing.SetRoute(p, r);
-        var last = pages.Count > 0 ? pages[^1].Item2 : target?.GetOrCreatePage() ?? (pops < section.Stack.Pages.Count ? section.Stack.Pages[^(pops + 1)] : section.Stack.Root);
+        var last = pages.Count > 0 ? pages[^1].Item2 : target?.GetOrCreatePage() ?? (modalPops < modal ? Window.Of(this).Modal[modal - modalPops - 1] : pops < section.Stack.Pages.Count ? section.Stack.Pages[^(pops + 1)] : section.Stack.Root);
         if (query.Count > 0 && last != null) ApplyQuery(last, query);
 
         var gone = new List<Page>();
@@ -491,6 +492,12 @@ public class Shell : Page
                 section.Stack.Pages.Clear();
                 Select(target);
             }
+            var modals = Window.Of(this)?.Modal;
+            for (int i = 0; i < modalPops; i++)
+            {
+                gone.Add(modals[^1]);
+                modals.RemoveAt(modals.Count - 1);
+            }
             for (int i = 0; i < pops; i++)
             {
                 gone.Add(section.Stack.Pages[^1]);
@@ -498,7 +505,7 @@ public class Shell : Page
             }
             foreach (var (_, p) in pages) { section.Stack.Pages.Add(p); p.Parent = section; }
         });
-        foreach (var p in gone) if (p.Parent == section) p.Parent = null;
+        foreach (var p in gone) if (p.Parent == section || p.Parent is Window) p.Parent = null;
         Navigated_(current, source);
     }
 

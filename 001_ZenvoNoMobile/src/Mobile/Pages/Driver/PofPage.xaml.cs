@@ -360,7 +360,7 @@ public partial class PoFPage : ContentPage
                 await _onCompleted();
             }
 
-            await Application.Current.MainPage.Navigation.PopModalAsync(); 
+            await Application.Current.MainPage.Navigation.PopAsync(); 
         }
         catch (Exception ex)
         {
