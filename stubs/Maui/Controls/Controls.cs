@@ -399,7 +399,7 @@ public class DatePicker : View
 {
     public static readonly BindableProperty DateProperty = BindableProperty.Create(nameof(Date), typeof(DateTime), typeof(DatePicker), null, BindingMode.TwoWay,
         propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)),
-        coerceValue: (b, v) => ((DateTime)v).Date is var d && d > ((DatePicker)b).MaximumDate ? ((DatePicker)b).MaximumDate : d < ((DatePicker)b).MinimumDate ? ((DatePicker)b).MinimumDate : d,
+        coerceValue: (b, v) => Clamp((DatePicker)b, ((DateTime)v).Date),
         defaultValueCreator: _ => DateTime.Today);
     // A new minimum or maximum moves a date outside it onto it.
     public static readonly BindableProperty MinimumDateProperty = BindableProperty.Create(nameof(MinimumDate), typeof(DateTime), typeof(DatePicker), new DateTime(1900, 1, 1),
@@ -417,6 +417,7 @@ public class DatePicker : View
     public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
     public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
     public event EventHandler<DateChangedEventArgs> DateSelected;
+    static DateTime Clamp(DatePicker p, DateTime d) => d > p.MaximumDate ? p.MaximumDate : d < p.MinimumDate ? p.MinimumDate : d;
 }
 
 public class TimePicker : View

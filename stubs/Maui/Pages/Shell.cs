@@ -435,7 +435,8 @@ public class Shell : Page
         var segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
         var current = CurrentState;
         ShellContent target = null;
-        int pops = 0, modalPops = 0, modal = Window.Of(this)?.Modal.Count ?? 0;
+        var modals = Window.Of(this)?.Modal;
+        int pops = 0, modalPops = 0, modal = modals?.Count ?? 0;
         var pushes = new List<string>();
         var section = CurrentItem?.CurrentItem;
         ShellNavigationSource source;
@@ -480,7 +481,7 @@ public class Shell : Page
         if (!await AskNavigating(state, source, current)) return;
 
         foreach (var (r, p) in pages) Routing.SetRoute(p, r);
-        var last = pages.Count > 0 ? pages[^1].Item2 : target?.GetOrCreatePage() ?? (modalPops < modal ? Window.Of(this).Modal[modal - modalPops - 1] : pops < section.Stack.Pages.Count ? section.Stack.Pages[^(pops + 1)] : section.Stack.Root);
+        var last = pages.Count > 0 ? pages[^1].Item2 : target?.GetOrCreatePage() ?? (modalPops < modal ? modals[modal - modalPops - 1] : pops < section.Stack.Pages.Count ? section.Stack.Pages[^(pops + 1)] : section.Stack.Root);
         if (query.Count > 0 && last != null) ApplyQuery(last, query);
 
         var gone = new List<Page>();
@@ -492,7 +493,6 @@ public class Shell : Page
                 section.Stack.Pages.Clear();
                 Select(target);
             }
-            var modals = Window.Of(this)?.Modal;
             for (int i = 0; i < modalPops; i++)
             {
                 gone.Add(modals[^1]);
