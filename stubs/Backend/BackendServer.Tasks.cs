@@ -19,6 +19,11 @@ public sealed partial class BackendServer
         static int Status(JObject t) => Int(t, "PickupDeliveryStatusId");
         static int Type(JObject t) => Int(t, "PickupDeliveryTypeId");
         static int Category(JObject t) => Int(t, "PickupDeliveryCategoryId");
+        // What a list holds and counts: tasks of the type and category (2: every category but 1) that are no virtual parent;
+        // deliveries, transfers and returns to the shipper (category 3) only once sorted into a bin.
+        static bool Holds(JObject t, int type, int category) => Type(t) == type && (category == 2 ? Category(t) != 1 : Category(t) == category)
+            && !Flag(t, "IsVirtualParent") && (type == 1 && category != 3 || Int(t, "BinsId") > 0);
+        static bool HoldsOf(JObject t, JObject parameter) => Holds(t, Int(parameter, "PickupDeliveryTypeId"), Int(parameter, "PickupDeliveryCategoryId"));
 
         // The body is a dictionary of strings; "Parameter" holds the ExcuteParameter as JSON text.
         static async Task<(JObject Body, JObject Parameter)> Read(HttpRequest request)
@@ -39,12 +44,11 @@ public sealed partial class BackendServer
                 && (Str(parameter, "Type") == "COD" ? cod.Contains(Int(t, "MainParentId")) : Str(t, "AssignDateTime").StartsWith(day))).ToList();
         }
 
-        // Category 2 stands for every category but 1; BinsId or ShipperId ≠ 0 keeps that bin or shipper; GroupByParent keeps one task per shipment.
+        // BinsId or ShipperId ≠ 0 keeps that bin or shipper; GroupByParent keeps one task per shipment.
         IResult List(JObject body, JObject parameter)
         {
-            int category = Int(parameter, "PickupDeliveryCategoryId"), bin = Int(body, "BinsId"), shipper = Int(body, "ShipperId");
-            var rows = Mine(body, parameter).Where(t => (category == 2 ? Category(t) != 1 : Category(t) == category) && (bin == 0 || Int(t, "BinsId") == bin)
-                && (shipper == 0 || Int(t, "ShipperId") == shipper));
+            int bin = Int(body, "BinsId"), shipper = Int(body, "ShipperId");
+            var rows = Mine(body, parameter).Where(t => HoldsOf(t, parameter) && (bin == 0 || Int(t, "BinsId") == bin) && (shipper == 0 || Int(t, "ShipperId") == shipper));
             if (Str(body, "GroupByParent") == "True") rows = rows.GroupBy(t => Int(t, "MainParentId")).Select(g => g.First());
             return Paged(body, rows.ToList());
         }
@@ -54,9 +58,9 @@ public sealed partial class BackendServer
         api.MapPost($"{pd}/LoadItemsMobilePickup", async (HttpRequest request) =>
         {
             var (body, parameter) = await Read(request);
-            int city = Int(parameter, "PickupDeliveryShipperAddressCityId"), category = Int(parameter, "PickupDeliveryCategoryId"), shipper = Int(body, "ShipperId");
+            int city = Int(parameter, "PickupDeliveryShipperAddressCityId"), shipper = Int(body, "ShipperId");
             bool ofShipper = shipper != 0 || Str(body, "shipperRequired") == "True";
-            return Paged(body, Mine(body, parameter).Where(t => !Flag(t, "IsVirtualParent") && Category(t) == category
+            return Paged(body, Mine(body, parameter).Where(t => HoldsOf(t, parameter)
                 && (city == 0 || Int(t, "ShipperAddressCityId") == city) && (!ofShipper || Int(t, "ShipperId") == shipper)).ToList());
         });
 
@@ -72,22 +76,20 @@ public sealed partial class BackendServer
         api.MapPost($"{pd}/LoadItemsMobilePickupGrouped", async (HttpRequest request) =>
         {
             var (body, parameter) = await Read(request);
-            return Groups(body, Mine(body, parameter).Where(t => !Flag(t, "IsVirtualParent") && Type(t) == 1), byShipper);
+            return Groups(body, Mine(body, parameter).Where(t => HoldsOf(t, parameter)), byShipper);
         });
         api.MapPost($"{pd}/LoadItemsMobileDeliveryGrouped", async (HttpRequest request) =>
         {
             var (body, parameter) = await Read(request);
-            return Groups(body, Mine(body, parameter).Where(t => Int(t, "BinsId") > 0 && Type(t) == 2), byBin);
+            return Groups(body, Mine(body, parameter).Where(t => HoldsOf(t, parameter)), byBin);
         });
         api.MapPost($"{pd}/LoadItemsMobileRTSGrouped", async (HttpRequest request) =>
         {
             var (body, parameter) = await Read(request);
-            bool checkOut = Str(body, "PageName") == "CheckOut";
-            return Groups(body, Mine(body, parameter).Where(t => Category(t) == Int(parameter, "PickupDeliveryCategoryId") && (!checkOut || Int(t, "BinsId") > 0)), checkOut ? byBin : byShipper);
+            return Groups(body, Mine(body, parameter).Where(t => HoldsOf(t, parameter)), Str(body, "PageName") == "CheckOut" ? byBin : byShipper);
         });
 
-        // Counts: the tasks of "Expression" per status (keys in status order 1, 2, …). Pickup: category 1;
-        // the others: sorted tasks (BinsId > 0) of the parameter's type and category.
+        // Counts: the tasks of "Expression" that the parameter's list holds, per status (keys in status order 1, 2, …).
         static Dictionary<string, int> Counts(IEnumerable<JObject> rows, params string[] keys) =>
             keys.Select((key, i) => (key, n: rows.Count(t => Status(t) == i + 1))).ToDictionary(x => x.key, x => x.n);
         async Task<(JObject Parameter, List<JObject> Rows)> Counted(HttpRequest request)
@@ -95,22 +97,24 @@ public sealed partial class BackendServer
             var (body, parameter) = await Read(request);
             return (parameter, Store.Filter(Tasks(), Str(body, "Expression")));
         }
-        static IEnumerable<JObject> Sorted((JObject Parameter, List<JObject> Rows) c) => c.Rows.Where(t => Int(t, "BinsId") > 0
-            && Type(t) == Int(c.Parameter, "PickupDeliveryTypeId") && Category(t) == Int(c.Parameter, "PickupDeliveryCategoryId"));
-        api.MapPost($"{pd}/GetCountMobilePickup", async (HttpRequest request) => Json(Counts((await Counted(request)).Rows
-            .Where(t => !Flag(t, "IsVirtualParent") && Category(t) == 1), "TotalPending", "TotalPickup", "TotalCheckIn", "TotalDone", "TotalRejected", "TotalFailed")));
+        static IEnumerable<JObject> Held((JObject Parameter, List<JObject> Rows) c) => c.Rows.Where(t => HoldsOf(t, c.Parameter));
+        // Pickup (the earlier generation sends no parameter): the pickups of category 1.
+        api.MapPost($"{pd}/GetCountMobilePickup", async (HttpRequest request) =>
+            Json(Counts((await Counted(request)).Rows.Where(t => Holds(t, 1, 1)), "TotalPending", "TotalPickup", "TotalCheckIn", "TotalDone", "TotalRejected", "TotalFailed")));
         api.MapPost($"{pd}/GetCountMobileDelivery", async (HttpRequest request) =>
         {
             var c = await Counted(request);
-            var counts = Counts(Sorted(c), "TotalPending", "TotalCheckOut", "TotalDelivery", "TotalDone", "TotalRejected", "TotalFailed");
-            counts["TotalNotDelivered"] = c.Rows.Count(t => Type(t) == 1 && Category(t) is 2 or 3 or 4 && Status(t) == 3);
-            counts["TotalReturned"] = c.Rows.Count(t => Type(t) == 1 && Category(t) == 2 && Status(t) == 4);
+            var counts = Counts(Held(c), "TotalPending", "TotalCheckOut", "TotalDelivery", "TotalDone", "TotalRejected", "TotalFailed");
+            // The returns with the driver ("Check In") and handed in ("Returned"): pickups of every category but 1.
+            var returns = c.Rows.Where(t => Holds(t, 1, 2)).ToList();
+            counts["TotalNotDelivered"] = returns.Count(t => Status(t) == 3);
+            counts["TotalReturned"] = returns.Count(t => Status(t) == 4);
             return Json(counts);
         });
         api.MapPost($"{pd}/GetCountMobileTransfer", async (HttpRequest request) =>
-            Json(Counts(Sorted(await Counted(request)), "TotalPending", "TotalCheckOut", "TotalCheckIn", "TotalDone", "TotalRejected", "TotalFailed")));
+            Json(Counts(Held(await Counted(request)), "TotalPending", "TotalCheckOut", "TotalCheckIn", "TotalDone", "TotalRejected", "TotalFailed")));
         api.MapPost($"{pd}/GetCountMobileRTS", async (HttpRequest request) =>
-            Json(Counts(Sorted(await Counted(request)), "TotalPending", "TotalCheckOut", "TotalDelivery", "TotalDone", "TotalRejected")));
+            Json(Counts(Held(await Counted(request)), "TotalPending", "TotalCheckOut", "TotalDelivery", "TotalDone", "TotalRejected")));
 
         api.MapPost($"{pd}/listwherepagination", async (HttpRequest request) =>
         {

@@ -104,6 +104,7 @@ public class OrderFlowTests : AppSession
         var screen = Run("tap Check Out", "tap ScanButton", "scan SKY2002-1", "scan SKY2001-1");
         Assert.Contains("Missing pieces: 2", screen);
         Assert.Contains("Delivery barcode not found SKY2001-1", screen);
+        Assert.Contains("Delivery barcode not found SKY2007-1", Run("answer OK", "scan SKY2007-1"));
         Assert.Contains("SKY2002-2\nREF-2002-2\nMissing\n", Run("answer OK", "tap Missing pieces: 2"));
         Run("tap Close", "scan SKY2002-2", "scan SKY2002-3", "tap Done");
         Assert.Equal(new[] { 3, 3, 3 }, new[] { Status(9), Status(10), Status(11) });

@@ -42,7 +42,7 @@ public class SorterTests : AppSession
         LogIn("sorter@skyline.example", "Sorter#1");
         Assert.Contains("Order not found!", Run("scan NOPE-1"));
         Assert.Contains("NOPE-1", Run("scan "));
-        Assert.Equal(20, Session.Live.Store.Rows("orderhistory").Count);
+        Assert.Equal(26, Session.Live.Store.Rows("orderhistory").Count);
     }
 
     [Fact]

@@ -470,7 +470,7 @@ public class Shell : Page
                     if (pushes.Count > 0) pushes.RemoveAt(pushes.Count - 1);
                     else if (modalPops < modal) modalPops++;
                     else if (pops < stack) pops++;
-                    else throw new InvalidOperationException($"Cannot go back from the root page ({text}).");
+                    else break; // as MAUI: past the root page the rest of the route is dropped
                 }
                 else if (s != ".") pushes.Add(s);
             }

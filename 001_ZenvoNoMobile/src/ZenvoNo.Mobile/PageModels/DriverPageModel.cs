@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Models;
+using ZenvoNo.Mobile.Pages;
 using ZenvoNo.Mobile.Pages.Driver;
 using ZenvoNo.Mobile.Services;
 
@@ -15,7 +16,7 @@ namespace ZenvoNo.Mobile.PageModels;
 /// <summary>
 /// A driver's list of one kind of task (the pickup, delivery, transfer and RTS pages): the tasks assigned to the driver on
 /// the selected day in the status of the selected tile, a count on each tile, groups (by shipper or bin) to drill into,
-/// search by order code, and accepting or rejecting the selected task, the open group or all tasks of the status.
+/// search by order code, accepting or rejecting the selected task, the open group or all tasks of the status, and failing a task.
 /// </summary>
 public abstract partial class DriverPageModel<TGroup, TItem> : ObservableObject
 {
@@ -25,7 +26,7 @@ public abstract partial class DriverPageModel<TGroup, TItem> : ObservableObject
     int loads;
 
     [ObservableProperty] int selectedStatusId = 1;
-    [ObservableProperty] int totalRecordsNew, totalRecordsAccepted, totalRecordsCheckOut, totalRecordsCheckIn, totalRecordsDone, totalRecordsRejected, totalRecordsFailed;
+    [ObservableProperty] int totalRecordsNew, totalRecordsAccepted, totalRecordsCheckOut, totalRecordsCheckIn, totalRecordsDone, totalRecordsRejected, totalRecordsFailed, totalRecordsMissing;
     [ObservableProperty] string searchText = "";
     [ObservableProperty] bool isLoading, isRefreshing, isRefreshingGroup, isItemsGroupVisible, isItemsVisible, isBackButtonVisible;
     [ObservableProperty] bool showAccept, showReject, showFailed, showScan, showReturn;
@@ -122,6 +123,20 @@ public abstract partial class DriverPageModel<TGroup, TItem> : ObservableObject
         }
     }
 
+    // Fails the selected task, else the listed task of that code, through the failure reasons (and the proof of failure where
+    // the reason asks for it); the page reloads when it shows again.
+    [RelayCommand]
+    async Task UpdateRecord(string code)
+    {
+        var task = SelectedItem != null ? JObject.FromObject(SelectedItem) : ListItems.Select(t => JObject.FromObject(t)).FirstOrDefault(t => CodeFields.Any(f => $"{t[f]}" == code));
+        if (task == null)
+        {
+            await Alert("Select the task that failed.");
+            return;
+        }
+        await Shell.Current.Navigation.PushModalAsync(new PickupDeliveryFailureStatuses((int)task["OrderId"], (int?)task["MainParentId"] ?? 0, TypeId));
+    }
+
     // Bulk scan of the tile's tasks (those of the open group, else all) into the next status; the page reloads when it shows again.
     [RelayCommand]
     async Task ScanBarcodeBulk()
@@ -129,7 +144,8 @@ public abstract partial class DriverPageModel<TGroup, TItem> : ObservableObject
         try
         {
             var items = IsItemsVisible ? ListItems.ToList() : (await Rows(false, false)).Select(r => r.ToObject<TItem>()).ToList();
-            await Shell.Current.Navigation.PushModalAsync(new BulkScanPage(SelectedStatusId + 1, TypeId, CategoryId, items.OfType<Delivery>().ToList(),
+            // The bulk scan page looks for RTS tasks (category 3) among the deliveries.
+            await Shell.Current.Navigation.PushModalAsync(new BulkScanPage(SelectedStatusId + 1, CategoryId == 3 ? 2 : TypeId, CategoryId, items.OfType<Delivery>().ToList(),
                 items.OfType<Pickup>().ToList(), items.OfType<RTS>().ToList(), items.OfType<Transfer>().ToList()));
         }
         catch (Exception ex)
@@ -162,12 +178,14 @@ public abstract partial class DriverPageModel<TGroup, TItem> : ObservableObject
             bool searching = !string.IsNullOrEmpty(SearchText), groups = Grouped(SelectedStatusId) && SelectedItemGroup == null && !searching;
             var counts = await Send<Dictionary<string, int>>(HttpMethod.Post, $"pickupdelivery/GetCountMobile{Kind}",
                 new Dictionary<string, string> { ["Expression"] = CountExpression, ["Parameter"] = Parameter(TypeId, CategoryId) });
-            var rows = await Rows(groups, !searching);
+            var missing = await MissingPieces();
+            var rows = SelectedStatusId == 50 ? missing : await Rows(groups, !searching);
             if (load != loads) return;
 
             int[] totals = CountKeys.Select(k => k != null && counts.TryGetValue(k, out var n) ? n : 0).ToArray();
             (TotalRecordsNew, TotalRecordsAccepted, TotalRecordsCheckOut, TotalRecordsCheckIn, TotalRecordsDone, TotalRecordsRejected, TotalRecordsFailed) =
                 (totals[0], totals[1], totals[2], totals[3], totals[4], totals[5], totals[6]);
+            TotalRecordsMissing = missing.Count;
             (ShowAccept, ShowReject, ShowFailed, ShowScan, ShowReturn) =
                 (SelectedStatusId is 1 or 5, SelectedStatusId == 1, SelectedStatusId is 2 or 3, SelectedStatusId is 2 or 3, SelectedStatusId == 103);
             (IsItemsGroupVisible, IsItemsVisible, IsBackButtonVisible) = (groups, !groups, SelectedItemGroup != null || searching);
@@ -191,6 +209,9 @@ public abstract partial class DriverPageModel<TGroup, TItem> : ObservableObject
             if (load == loads) IsLoading = IsRefreshing = IsRefreshingGroup = false;
         }
     }
+
+    // The pieces that the "Missing Pieces" tile (50) lists and counts; none but on the delivery list.
+    protected virtual Task<List<JObject>> MissingPieces() => Task.FromResult(new List<JObject>());
 
     // The tile's groups or tasks (of the open group when ofGroup) from the back end.
     async Task<List<JObject>> Rows(bool groups, bool ofGroup)

@@ -20,4 +20,14 @@ public partial class PickupPage : ContentPage
         }
         txtSearch.Unfocus();
     }
+
+    private async void TestAuto(object sender, EventArgs e)
+    {
+        txtSearch.Unfocus();
+        var code = "971-8-4-321365";
+        if (pageModel?.UpdateRecordCommand.CanExecute(code) ?? false)
+        {
+            await pageModel.UpdateRecordCommand.ExecuteAsync(code);
+        }
+    }
 }
