@@ -64,7 +64,7 @@ public partial class MyProfile : ContentPage
         string answer = await DisplayActionSheet("Log Out", "No", "Yes", "Are you sure you want to log out?");
         if (answer == "Yes")
         {
-            await SecureStorage.SetAsync("IsLoggedIn", "False");
+            Preferences.Set("IsLoggedIn", "False");
             await SecureStorage.SetAsync("token", "");
             Preferences.Set("tokenExpiry", "");
             Application.Current.Windows[0].Page = new AppShell();
@@ -76,8 +76,26 @@ public partial class MyProfile : ContentPage
         Preferences.Set("ScanByCamera", e.NewIndex == 1);
     }
 
-    void OnChangePasswordClicked(object sender, EventArgs e)
+    async void OnChangePasswordClicked(object sender, EventArgs e)
     {
+        string current = await DisplayPromptAsync("Change Password", "Enter your current password.");
+        if (current == null) return;
+        if (current != await SecureStorage.GetAsync("Password"))
+        {
+            await DisplayAlert("Change Password", "The current password is not correct.", "OK");
+            return;
+        }
+        string password = await DisplayPromptAsync("Change Password", "Enter your new password.");
+        if (string.IsNullOrEmpty(password)) return;
 
+        var user = JsonConvert.DeserializeObject<Users>(Preferences.Get("UserData", ""));
+        user.Password = password;
+        if (new UsersModel().Edit(user) == null)
+        {
+            await DisplayAlert("Change Password", "The password could not be changed.", "OK");
+            return;
+        }
+        await SecureStorage.SetAsync("Password", password);
+        await DisplayAlert("Change Password", "Your password has been changed.", "OK");
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the ZenvoNo REST back end (replacement, in-memory): POST login, which issues the session token
+// Stand-in for the ZenvoNo REST back end (replacement, in-memory): POST login, which issues the session token, and POST forgotpassword
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
@@ -48,5 +48,15 @@ public sealed partial class BackendServer
             CanAssignOrder = roleId != 0 && Can("AssignOrder"),
             CanChangeAddress = roleId != 0 && Can("ChangeAddress"),
         });
+    });
+
+    // A reset link for the account of the e-mail (body {Email}): the request is kept; an e-mail of no account is refused.
+    void MapForgotPassword(RouteGroupBuilder api) => api.MapPost("forgotpassword", async (HttpRequest request) =>
+    {
+        var email = Str(await Body(request) as JObject, "Email")?.Trim();
+        var user = Store.Rows("users").FirstOrDefault(u => string.Equals((string)u["Email"], email, StringComparison.OrdinalIgnoreCase));
+        if (user == null) return Json(new { Message = "The email address is not associated with any account." }, 404);
+        Store.Add("passwordreset", new JObject { ["PasswordResetId"] = 0, ["UsersId"] = user["UsersId"], ["Email"] = user["Email"], ["RequestDateTime"] = Iso(DateTime.Now) });
+        return Json(new { Message = "Success" });
     });
 }

@@ -36,7 +36,7 @@ public sealed partial class BackendServer : IAsyncDisposable
         app = builder.Build();
         app.Use(async (ctx, next) =>
         {
-            if (!ctx.Request.Path.Equals("/api/api/login", StringComparison.OrdinalIgnoreCase)
+            if (!ctx.Request.Path.Equals("/api/api/login", StringComparison.OrdinalIgnoreCase) && !ctx.Request.Path.Equals("/api/api/forgotpassword", StringComparison.OrdinalIgnoreCase)
                 && !(tokens.TryGetValue(ctx.Request.Headers["token"].ToString(), out var expiry) && expiry > DateTime.UtcNow))
             {
                 await Json(new { Message = "Token expired or invalid." }, 401).ExecuteAsync(ctx);
@@ -50,6 +50,7 @@ public sealed partial class BackendServer : IAsyncDisposable
         });
         var api = app.MapGroup("/api/api");
         MapLogin(api);
+        MapForgotPassword(api);
         MapCrud(api);
         MapSorter(api);
         MapTasks(api);

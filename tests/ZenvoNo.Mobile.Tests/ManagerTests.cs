@@ -97,6 +97,13 @@ public class ManagerTests : AppSession
     }
 
     [Fact]
+    public void LoginPageOpensForgotPassword()
+    {
+        Run("tap Log out", "answer Yes", "tap Forgot Password");
+        Assert.IsType<ZenvoNo.Mobile.Pages.ForgotPasswordPage>(Ui.CurrentPage);
+    }
+
+    [Fact]
     public void LoginPageShowsWrongPasswordAndNoNetwork()
     {
         Run("tap Log out", "answer Yes");

@@ -122,7 +122,8 @@ public class OrderFlowTests : AppSession
         Run("select CurrencyPicker 0", "wait 1", "type txtAmount 10", "tap Cash", "select CurrencyPicker 1", "wait 1");
         Assert.Contains("[entry txtAmount] 600000.00", Session.Show());
         Assert.Contains("Please capture at least one image before finishing.", Run("tap CCM", "tap Save", "tap Done"));
-        Run("answer OK", "tap icon F0100", "tap Done", "draw 5,5 60,30", "tap Save Signature", "answer OK");
+        Assert.Contains("No signature to save.", Run("answer OK", "tap icon F0100", "tap Done", "tap Save Signature"));
+        Run("answer OK", "draw 5,5 60,30", "tap Save Signature", "answer OK");
         Assert.IsType<QuickScan>(Ui.CurrentPage);
         Assert.Equal(new[] { 4, 4, 4 }, new[] { Status(9), Status(10), Status(11) });
         Assert.Equal("Georges Aoun", (string)Store.Get("order", 16)["ReceiverName"]);

@@ -12,8 +12,10 @@ public class ProfileTests : AppSession
     public void ForgotPasswordAsksForTheEmailThenConfirmsAndReturns()
     {
         Assert.Contains("Please enter your email address.", Run("tap Forgot Password?", "tap Send Reset Link"));
+        Assert.Contains("The email address is not associated with any account.", Run("type EmailEntry nobody@example.com", "tap Send Reset Link"));
         var screen = Run("type EmailEntry sorter@skyline.example", "tap Send Reset Link");
         Assert.Contains("A password reset link has been sent to your email.", screen);
+        Assert.Equal(5, (int)Assert.Single(Session.Live.Store.Rows("passwordreset"))["UsersId"]);
         Run("answer OK");
         Assert.IsType<LoginPage>(Ui.CurrentPage);
     }
@@ -31,18 +33,36 @@ public class ProfileTests : AppSession
         Assert.Equal(AppTheme.Dark, Application.Current.UserAppTheme);
         Assert.Equal("Dark", Preferences.Get("AppTheme", ""));
         Assert.True(Preferences.Get("ScanByCamera", false));
+        Assert.Contains("[camera BarcodeView] on", Run("tap Change Address"));
     }
 
     [Fact]
-    public async Task LogOutAsksFirstThenReturnsToTheLoginScreen()
+    public void ChangePasswordRefusesAWrongCurrentPasswordAndTheNewOneLogsIn()
     {
-        LogIn("sorter@skyline.example", "Sorter#1");
+        LogIn("driver.delivery", "Delivery#1");
+        Assert.Contains("The current password is not correct.", Run("tap My Profile", "tap Change Password", "answer Wrong#1"));
+        Assert.Contains("Your password has been changed.", Run("answer OK", "tap Change Password", "answer Delivery#1", "answer NewPass#2"));
+        Run("answer OK", "tap Log out", "answer Yes");
+        Assert.Contains("Invalid email or password.", LogIn("driver.delivery", "Delivery#1"));
+        Assert.Contains("tabs: *Delivery* | RTS | My Profile", LogIn("driver.delivery", "NewPass#2"));
+    }
+
+    [Fact]
+    public async Task LogOutAsksFirstThenEndsTheSavedLogin()
+    {
+        Preferences.Set("IsLoggedIn", "True");
+        Preferences.Set("Username", "sorter@skyline.example");
+        Preferences.Set("Password", "Sorter#1");
+        await Session.DisposeAsync();
+        await InitializeAsync();
         Assert.Contains("Are you sure you want to log out?", Run("tap My Profile", "tap Log out"));
         Run("answer No");
         Assert.IsType<MyProfile>(Ui.CurrentPage);
         Run("tap Log out", "answer Yes");
         Assert.IsType<AppShell>(Ui.CurrentShell);
         Assert.IsType<LoginPage>(Ui.CurrentPage);
-        Assert.Equal("False", await SecureStorage.GetAsync("IsLoggedIn"));
+        await Session.DisposeAsync();
+        await InitializeAsync();
+        Assert.IsType<LoginPage>(Ui.CurrentPage);
     }
 }

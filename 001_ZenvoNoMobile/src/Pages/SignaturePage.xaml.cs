@@ -3,12 +3,14 @@ namespace ZenvoNo.Mobile.Pages;
 public partial class SignaturePage : ContentPage
 {
     private int _orderId;
+    private bool _signed;
     private readonly Func<Task>? _onCompleted;
 
 
     public SignaturePage(int orderId, Func<Task>? onCompleted)
     {
         InitializeComponent();
+        SignaturePad.DrawCompleted += (sender, e) => _signed = true;
         _orderId = orderId;
         _onCompleted = onCompleted;
     }
@@ -76,7 +78,7 @@ public partial class SignaturePage : ContentPage
     private bool HasSignature()
     {
 
-        return true;
+        return _signed;
     }
 
     // Method to export the signature as an image stream
@@ -122,6 +124,7 @@ public partial class SignaturePage : ContentPage
     private void OnClearClicked(object sender, EventArgs e)
     {
         SignaturePad.Clear();
+        _signed = false;
     }
 
     private async void OnCancelClicked(object sender, EventArgs e)

@@ -46,7 +46,6 @@ public class LoginModel
             await SecureStorage.SetAsync("token", reply.Token);
             await SecureStorage.SetAsync("Username", username);
             await SecureStorage.SetAsync("Password", password);
-            await SecureStorage.SetAsync("IsLoggedIn", "True");
             return true;
         }
         catch (Exception ex)

@@ -14,8 +14,15 @@ namespace Syncfusion.Maui.SignaturePad
         // The strokes drawn so far, each a line through its points (pad coordinates).
         public IReadOnlyList<IReadOnlyList<Point>> Strokes => strokes.ToList();
 
+        public event EventHandler<EventArgs> DrawCompleted;
+
         // A finger drawing one stroke through the points.
-        public void Draw(params Point[] stroke) { if (stroke.Length > 0) strokes.Add(stroke); }
+        public void Draw(params Point[] stroke)
+        {
+            if (stroke.Length == 0) return;
+            strokes.Add(stroke);
+            DrawCompleted?.Invoke(this, EventArgs.Empty);
+        }
 
         public void Clear() => strokes.Clear();
     }

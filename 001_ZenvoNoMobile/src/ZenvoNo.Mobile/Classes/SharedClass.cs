@@ -14,7 +14,8 @@ public static class SharedClass
     public static List<EmployeeEmployeeTask> CurrentListEmployeeEmployeeTask { get; set; } = new();
     public static string FcmToken { get; set; } = "";
 
-    public static bool ScanByCamera { get; set; } = Preferences.Get("ScanByCamera", false);
+    // My Profile's camera choice, kept in the preference "ScanByCamera".
+    public static bool ScanByCamera { get => Preferences.Get("ScanByCamera", false); set => Preferences.Set("ScanByCamera", value); }
     public static string ScannedAction { get; set; } = "";
     public static string ScannedCode { get; set; } = "";
     public static string ScannedCodeFormat { get; set; } = "";

@@ -36,6 +36,11 @@ namespace ZenvoNo.Mobile.Views
 			}
 		}
 
+		private async void ForgotPassword_Clicked(object sender, System.EventArgs e)
+		{
+			await Navigation.PushAsync(new Pages.ForgotPasswordPage());
+		}
+
 		private void Logo_Clicked(object sender, System.EventArgs e)
 		{
 			NumberOfClicks++;

@@ -1,3 +1,7 @@
+using System.Text;
+using Newtonsoft.Json;
+using ZenvoNo.Mobile.Classes;
+
 namespace ZenvoNo.Mobile.Pages;
 
 public partial class ForgotPasswordPage : ContentPage
@@ -51,9 +55,11 @@ public partial class ForgotPasswordPage : ContentPage
         IsEnabled = true;
     }
 
-    private Task<bool> SendPasswordResetEmail(string email)
+    // The back end sends the reset link when an account has this e-mail.
+    private async Task<bool> SendPasswordResetEmail(string email)
     {
-        // For now, assume all emails are valid.
-        return Task.FromResult(true);
+        using var httpClient = new HttpClient(SharedClass.GetInsecureHandler()) { BaseAddress = new Uri(SharedClass.apiUrl ?? "") };
+        var response = await httpClient.PostAsync("forgotpassword", new StringContent(JsonConvert.SerializeObject(new { Email = email }), Encoding.UTF8, "application/json"));
+        return response.IsSuccessStatusCode;
     }
 }
