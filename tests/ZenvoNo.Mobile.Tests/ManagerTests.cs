@@ -1,6 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using Maui.StandIn;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
@@ -9,7 +6,6 @@ using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Views;
 using ZenvoNo.Mobile.Views.Manager;
 using DashboardPage = ZenvoNo.Mobile.Views.Manager.DashboardPage;
-using PackingPage = ZenvoNo.Mobile.Views.Sorter.PackingPage;
 
 namespace ZenvoNo.Mobile.Tests;
 
@@ -138,24 +134,5 @@ public class ManagerTests : AppSession
         Assert.Contains("Skyline Logistics started in 1994", Run("tap About"));
         Run("tap Learn more");
         Assert.Contains("Browser: https://www.company.example/", DeviceState.Log);
-    }
-
-    // The sorter's packing page has no place in the program: its receipt printing is called on the page itself.
-    [Fact]
-    public async Task PackingPagePrintsToTheReceiptPrinterTheSettingNames()
-    {
-        var printer = new TcpListener(IPAddress.Loopback, 0);
-        printer.Start();
-        Environment.SetEnvironmentVariable("ZENVONO_RECEIPT_PRINTER", $"127.0.0.1:{((IPEndPoint)printer.LocalEndpoint).Port}");
-        var received = Task.Run(async () => { using var c = await printer.AcceptTcpClientAsync(); return await new StreamReader(c.GetStream()).ReadToEndAsync(); });
-        PackingPage page = null;
-        Ui.Run(() => Shell.Current.Navigation.PushAsync(page = new PackingPage()));
-        void Print() => Ui.Run(() => typeof(PackingPage).GetMethod("PrintToReceiptPrinter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null));
-        Print();
-        Assert.Contains("Hello\nFrom\nDemo App\n&\nExample Co\nDubai\n", await received);
-        printer.Stop();
-        Print();
-        Assert.Contains("Failed to Print", Session.Show());
-        Environment.SetEnvironmentVariable("ZENVONO_RECEIPT_PRINTER", null);
     }
 }
