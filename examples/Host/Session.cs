@@ -4,6 +4,7 @@ using Maui.StandIn;
 using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Maps;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 using BarcodeScanning;
@@ -22,6 +23,9 @@ public sealed class Session : IAsyncDisposable
 {
     public BackendServer Live { get; private set; }
     public BackendServer Test { get; private set; }
+    // The directions stand-in, unless the setting ZENVONO_DIRECTIONS_URL names a service already.
+    public DirectionsServer Directions { get; private set; }
+    static readonly string givenDirectionsUrl = Environment.GetEnvironmentVariable("ZENVONO_DIRECTIONS_URL");
     int logSeen, dialogSeen;
 
     public static async Task<Session> StartAsync(string appData = null)
@@ -29,6 +33,8 @@ public sealed class Session : IAsyncDisposable
         var session = new Session { Live = await BackendServer.StartAsync(), Test = await BackendServer.StartAsync() };
         Environment.SetEnvironmentVariable("ZENVONO_API_URL", session.Live.BaseUrl);
         Environment.SetEnvironmentVariable("ZENVONO_API_URL_TEST", session.Test.BaseUrl);
+        if (string.IsNullOrEmpty(givenDirectionsUrl))
+            Environment.SetEnvironmentVariable("ZENVONO_DIRECTIONS_URL", (session.Directions = await DirectionsServer.StartAsync()).BaseUrl);
         if (appData != null) Environment.SetEnvironmentVariable("ZENVONO_APPDATA", appData);
         SharedClass.ChangeMasterConnection(Preferences.Get("isDev", "") == "True");
         session.logSeen = DeviceState.Log.Count;
@@ -42,6 +48,7 @@ public sealed class Session : IAsyncDisposable
         while (Dialogs.Pending != null) Dialogs.Cancel();
         await Live.DisposeAsync();
         await Test.DisposeAsync();
+        if (Directions != null) await Directions.DisposeAsync();
     }
 
     public const string Help = "commands: show | tap <name or text> | type <name or placeholder> <text> | select <name> <index (a date: days from today)> | " +
@@ -232,6 +239,8 @@ public sealed class Session : IAsyncDisposable
             SfSignaturePad s => $"[signature pad {name}] {s.Strokes.Count} strokes",
             Switch x => $"[switch {name}] {(x.IsToggled ? "on" : "off")}",
             DatePicker d => $"[date {name}] {d.Date:yyyy-MM-dd}",
+            Map m => $"[map {name}] pins: " + string.Join(" | ", m.Pins.Select(p => $"{p.Label} ({p.Location.Latitude}, {p.Location.Longitude})"))
+                + string.Concat(m.MapElements.OfType<Polyline>().Select(l => "\n  line: " + string.Join(" -> ", l.Geopath.Select(g => $"({g.Latitude}, {g.Longitude})")))),
             TextCell c when !string.IsNullOrEmpty(c.Text) => c.Text,
             _ => null,
         };

@@ -83,13 +83,16 @@ public class LegacyDriverTests : AppSession
     }
 
     [Fact]
-    public void TheMapPinsTheDriverAndTheShippersAddress()
+    public void TheMapPinsTheDriverAndTheShippersAddressAndShowsTheWay()
     {
         Start("driver.pickup", "Pickup#1");
         Run("location 33.8938 35.5018", "location 33.8959 35.4784 Hamra Street");
-        Assert.Contains("Cedar Books: Nadim Saba\nBeirut, Hamra Street, Cedar Building", Run("tap Orders", "tap btnGeoLocation"));
-        var pins = Ui.CurrentPage.FindByName<Map>("myMap").Pins;
-        Assert.Equal(new[] { 33.8938, 33.8959 }, pins.Select(p => p.Location.Latitude));
+        var page = Run("tap Orders", "tap btnGeoLocation");
+        Assert.Contains("Cedar Books: Nadim Saba\nBeirut, Hamra Street, Cedar Building", page);
+        Assert.Contains("Distance: 2.2 km", page);
+        var map = Ui.CurrentPage.FindByName<Map>("myMap");
+        Assert.Equal(new[] { 33.8938, 33.8959 }, map.Pins.Select(p => p.Location.Latitude));
+        Assert.Equal(new[] { 33.8938, 33.8959 }, map.MapElements.OfType<Polyline>().Single().Geopath.Select(p => p.Latitude));
     }
 
     [Fact]
