@@ -24,7 +24,7 @@ public sealed class Session : IAsyncDisposable
     public BackendServer Live { get; private set; }
     public BackendServer Test { get; private set; }
     // The directions stand-in, unless the setting ZENVONO_DIRECTIONS_URL names a service already.
-    public DirectionsServer Directions { get; private set; }
+    DirectionsServer directions;
     static readonly string givenDirectionsUrl = Environment.GetEnvironmentVariable("ZENVONO_DIRECTIONS_URL");
     int logSeen, dialogSeen;
 
@@ -34,7 +34,7 @@ public sealed class Session : IAsyncDisposable
         Environment.SetEnvironmentVariable("ZENVONO_API_URL", session.Live.BaseUrl);
         Environment.SetEnvironmentVariable("ZENVONO_API_URL_TEST", session.Test.BaseUrl);
         if (string.IsNullOrEmpty(givenDirectionsUrl))
-            Environment.SetEnvironmentVariable("ZENVONO_DIRECTIONS_URL", (session.Directions = await DirectionsServer.StartAsync()).BaseUrl);
+            Environment.SetEnvironmentVariable("ZENVONO_DIRECTIONS_URL", (session.directions = await DirectionsServer.StartAsync()).BaseUrl);
         if (appData != null) Environment.SetEnvironmentVariable("ZENVONO_APPDATA", appData);
         SharedClass.ChangeMasterConnection(Preferences.Get("isDev", "") == "True");
         session.logSeen = DeviceState.Log.Count;
@@ -48,7 +48,7 @@ public sealed class Session : IAsyncDisposable
         while (Dialogs.Pending != null) Dialogs.Cancel();
         await Live.DisposeAsync();
         await Test.DisposeAsync();
-        if (Directions != null) await Directions.DisposeAsync();
+        if (directions != null) await directions.DisposeAsync();
     }
 
     public const string Help = "commands: show | tap <name or text> | type <name or placeholder> <text> | select <name> <index (a date: days from today)> | " +

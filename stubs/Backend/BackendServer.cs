@@ -30,10 +30,7 @@ public sealed partial class BackendServer : IAsyncDisposable
     {
         Store = new Store(seedJson);
         this.tokenLifetime = tokenLifetime;
-        var builder = WebApplication.CreateSlimBuilder();
-        builder.Logging.ClearProviders();
-        builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, 0));
-        app = builder.Build();
+        app = LoopbackApp();
         app.Use(async (ctx, next) =>
         {
             if (!ctx.Request.Path.Equals("/api/api/login", StringComparison.OrdinalIgnoreCase) && !ctx.Request.Path.Equals("/api/api/forgotpassword", StringComparison.OrdinalIgnoreCase)
@@ -62,10 +59,23 @@ public sealed partial class BackendServer : IAsyncDisposable
     public static async Task<BackendServer> StartAsync(string seedPath = null, TimeSpan? tokenLifetime = null)
     {
         var server = new BackendServer(File.ReadAllText(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json")), tokenLifetime ?? TimeSpan.FromHours(8));
-        await server.app.StartAsync();
-        var address = server.app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
-        server.BaseUrl = address.TrimEnd('/') + "/api/api/";
+        server.BaseUrl = await StartedAt(server.app) + "/api/api/";
         return server;
+    }
+
+    // A web app served by Kestrel on 127.0.0.1 at a free port, without logging; and, once started, its address.
+    internal static WebApplication LoopbackApp()
+    {
+        var builder = WebApplication.CreateSlimBuilder();
+        builder.Logging.ClearProviders();
+        builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, 0));
+        return builder.Build();
+    }
+
+    internal static async Task<string> StartedAt(WebApplication app)
+    {
+        await app.StartAsync();
+        return app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First().TrimEnd('/');
     }
 
     public async ValueTask DisposeAsync()

@@ -1,15 +1,8 @@
 // Stand-in for the driving-directions service of the driver's map (Google-Directions-like JSON): Kestrel on 127.0.0.1; the route is the
 // straight line between the two points, its distance the great-circle distance, its duration that distance at an average speed of 40 km/h.
 using System.Globalization;
-using System.Net;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Hosting.Server;
-using Microsoft.AspNetCore.Hosting.Server.Features;
-using Microsoft.AspNetCore.Http;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
 
 namespace ZenvoNo.Backend;
 
@@ -22,10 +15,7 @@ public sealed class DirectionsServer : IAsyncDisposable
 
     DirectionsServer()
     {
-        var builder = WebApplication.CreateSlimBuilder();
-        builder.Logging.ClearProviders();
-        builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, 0));
-        app = builder.Build();
+        app = BackendServer.LoopbackApp();
         app.MapGet("/directions", (string origin, string destination) =>
         {
             double[] from = Point(origin), to = Point(destination);
@@ -44,8 +34,7 @@ public sealed class DirectionsServer : IAsyncDisposable
     public static async Task<DirectionsServer> StartAsync()
     {
         var server = new DirectionsServer();
-        await server.app.StartAsync();
-        server.BaseUrl = server.app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First().TrimEnd('/') + "/directions";
+        server.BaseUrl = await BackendServer.StartedAt(server.app) + "/directions";
         return server;
     }
 
