@@ -46,9 +46,14 @@ namespace ZenvoNo.Mobile
                 {
                     objList = JsonConvert.DeserializeObject<List<Bins>>(content);
                 }
+                else
+                {
+                    objList = null;
+                }
             }
             catch (Exception)
             {
+                objList = null;
             }
             return objList;
         }
