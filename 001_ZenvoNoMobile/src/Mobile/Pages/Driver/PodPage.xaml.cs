@@ -146,11 +146,18 @@ public partial class PoDPage : ContentPage
                             if (response != null)
                             {
                                 var serverId = response.OrderPODId;
-                                _imageItems[_currentIndex].OrderPodId = serverId;
+                                newItem.OrderPodId = serverId;
+                            }
+                            else
+                            {
+                                await MainThread.InvokeOnMainThreadAsync(() =>
+                                    DisplayAlert("Error", "Failed to upload image", "OK"));
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            await MainThread.InvokeOnMainThreadAsync(() =>
+                                DisplayAlert("Error", $"Failed to upload image: {ex.Message}", "OK"));
                         }
                     });
                 }
