@@ -151,10 +151,17 @@ public partial class PoFPage : ContentPage
 
                                 imageItem.OrderPofId = OrderPofId;
                             }
+                            else
+                            {
+                                await MainThread.InvokeOnMainThreadAsync(() =>
+                                    DisplayAlert("Error", "Failed to upload image", "OK"));
+                            }
 
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            await MainThread.InvokeOnMainThreadAsync(() =>
+                                DisplayAlert("Error", $"Failed to upload image: {ex.Message}", "OK"));
                         }
                     });
                 }
@@ -226,10 +233,17 @@ public partial class PoFPage : ContentPage
 
                                 imageItem.OrderPofId = OrderPofId;
                             }
+                            else
+                            {
+                                await MainThread.InvokeOnMainThreadAsync(() =>
+                                    DisplayAlert("Error", "Failed to upload image", "OK"));
+                            }
 
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            await MainThread.InvokeOnMainThreadAsync(() =>
+                                DisplayAlert("Error", $"Failed to upload image: {ex.Message}", "OK"));
                         }
                     });
                 }
