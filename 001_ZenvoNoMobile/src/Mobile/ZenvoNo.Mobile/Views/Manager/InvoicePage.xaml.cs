@@ -20,9 +20,16 @@ namespace ZenvoNo.Mobile.Views.Manager
         /// </summary>
         async void FillList()
         {
-            DashboardModel _model = new DashboardModel();
-            var results = await _model.GetInvoices();
-            ListViewItems.ItemsSource = results;
+            try
+            {
+                DashboardModel _model = new DashboardModel();
+                var results = await _model.GetInvoices();
+                ListViewItems.ItemsSource = results;
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Error", ex.Message, "OK");
+            }
         }
         /// <summary>
         /// User selects an invoice row. Show the chart for its year, company and currency.
