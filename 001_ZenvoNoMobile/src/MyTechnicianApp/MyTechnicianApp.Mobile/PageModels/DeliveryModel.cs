@@ -452,7 +452,7 @@ namespace ZenvoNo.Mobile.PageModels
             }
 
             var data1 = PickupDeliveryList.Where(d => d.BinsId > 0);
-            var dataList = data1.Where(x => x.PickupDeliveryTypeId == parameter.PickupDeliveryTypeId && x.PickupDeliveryCategoryId == parameter.PickupDeliveryCategoryId).Select(a => a);
+            var dataList = data1.Where(x => parameter == null || (x.PickupDeliveryTypeId == parameter.PickupDeliveryTypeId && x.PickupDeliveryCategoryId == parameter.PickupDeliveryCategoryId)).Select(a => a);
             List<PickupDeliveryCount> PickupDeliveryCountList = dataList.GroupBy(x => new { x.EmployeeId, x.PickupDeliveryStatusId, x.PickupDeliveryCategoryId }).Select(x => new PickupDeliveryCount
             {
                 EmployeeId = x.Key.EmployeeId,
