@@ -69,7 +69,9 @@ public partial class AddAddressModal : ContentPage
         if (cityPicker.SelectedItem is City selected)
         {
             _selectedCity = selected;
+            citySearchEntry.TextChanged -= citySearchEntry_TextChanged;
             citySearchEntry.Text = selected.CityName;
+            citySearchEntry.TextChanged += citySearchEntry_TextChanged;
             cityPicker.IsVisible = false;
         }
     }
