@@ -276,12 +276,12 @@ public partial class SortingPage : ContentPage
                     }
 
 
-                    orderHistory.ZoneName = orderZoneBin.Zone.ZoneName;
+                    orderHistory.ZoneName = orderZoneBin.Zone?.ZoneName ?? "";
                     orderHistory.BinName = orderZoneBin.Bins.BinsName;
                     lblLabelCode.Text = ScannedCode;
-                    lblBinName.Text = warehouse + ": " + orderZoneBin.Zone.ZoneName + " - " + orderZoneBin.Bins.BinsName;
+                    lblBinName.Text = warehouse + ": " + orderZoneBin.Zone?.ZoneName + " - " + orderZoneBin.Bins.BinsName;
                     lblBinName.TextColor = Colors.Green;
-                    lblEmployeeName.Text = "Driver: " + orderZoneBin.Employee.EmployeeName;
+                    lblEmployeeName.Text = "Driver: " + orderZoneBin.Employee?.EmployeeName;
                     lblDate.Text = "Delivery: " + orderZoneBin.Order.DeliveryDate.ToString("dd-MM-yyyy");
 
                 }
