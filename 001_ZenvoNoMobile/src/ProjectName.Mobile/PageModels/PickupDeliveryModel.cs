@@ -176,8 +176,10 @@ namespace ZenvoNo.Mobile.PageModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Diagnostics.Debug.WriteLine(ex);
+                _ = Application.Current?.MainPage?.DisplayAlert("Error", ex.Message, "OK");
             }
             finally
             {
