@@ -228,7 +228,15 @@ public partial class DeliveryPage : ContentPage
         itemsRefresh.SetBinding(RefreshView.CommandProperty, "RefreshDataCommand");
         listStack.Children.Add(itemsRefresh);
 
-        var contentGrid = new Grid { Padding = new Thickness(5) };
+        var contentGrid = new Grid
+        {
+            Padding = new Thickness(5),
+            RowDefinitions =
+            {
+                new RowDefinition(GridLength.Star),
+                new RowDefinition(GridLength.Auto)
+            }
+        };
         Grid.SetRow(contentGrid, 1);
         contentGrid.Children.Add(listStack);
 
@@ -263,6 +271,7 @@ public partial class DeliveryPage : ContentPage
         returnButton.SetBinding(VisualElement.IsVisibleProperty, "ShowReturn");
         actionStack.Children.Add(returnButton);
 
+        Grid.SetRow(actionStack, 1);
         contentGrid.Children.Add(actionStack);
 
         // Loading indicator
