@@ -140,8 +140,8 @@ public class LegacyDriverTests : AppSession
     public void TheMissingPiecesListReturnsAPieceToTheWarehouse()
     {
         Start("driver.delivery", "Delivery#1");
-        Run("tap Check Out", "tap Orders", "tap Scan", "scan SKY2002-1");
-        var screen = Run("tap More", "tap Missing Pieces");
+        Assert.Contains("2 Missing Pieces", Run("tap Check Out", "tap Orders", "tap Scan", "scan SKY2002-1"));
+        var screen = Run("back", "tap More", "tap Missing Pieces");
         Assert.Contains("Checked Out: 1 of 3\n- SKY2002-1 / REF-2002-1 (Checked Out) | B-01\n- SKY2002-2 / REF-2002-2 (Missing) | B-01", screen);
         Run("tap Return", "scan SKY2002-1");
         Assert.Equal(1, StatusOf(9));

@@ -95,7 +95,7 @@ namespace ZenvoNo.Mobile.Views
                 Task.Run(async () =>
                 {
                     await Task.Delay(400);
-                    txtCode.Focus();
+                    MainThread.BeginInvokeOnMainThread(() => txtCode.Focus());
                 });
             }
             Loading.IsVisible = false;
@@ -245,7 +245,7 @@ namespace ZenvoNo.Mobile.Views
                         {
                             if (SharedClass.OrderIdsShared != null && orders.Where(d => SharedClass.OrderIdsShared.Contains(d.OrderId)).Count() > 0)
                             {
-                                pickupDeliveries = await pickupDeliveryModel.Get("OrderId = " + orders.FirstOrDefault().OrderId + " And EmployeeId=" + SharedClass.CurrentEmployee.EmployeeId);
+                                pickupDeliveries = await pickupDeliveryModel.Get("OrderId = " + orders.First(d => SharedClass.OrderIdsShared.Contains(d.OrderId)).OrderId + " And EmployeeId=" + SharedClass.CurrentEmployee.EmployeeId);
                             }
                         }
                     }
@@ -415,7 +415,7 @@ namespace ZenvoNo.Mobile.Views
                                                 }
 
                                                 SharedClass.DoNotLoad = false;
-                                                if (Navigation.ModalStack.Count > 0 && SharedClass.OrderToReturnId == 0)
+                                                if (Navigation.ModalStack.Count > 0 && SharedClass.OrderToReturnId == 0 && ScannedAction != "CheckOut")
                                                 {
                                                     if (missingPiecesObjs == null || missingPiecesObjs.Count() == 0)
                                                     {
@@ -425,7 +425,7 @@ namespace ZenvoNo.Mobile.Views
                                                 SharedClass.DoNotLoad = false;
                                                 if (ScannedAction == "CheckOut")
                                                 {
-                                                    if (Navigation.ModalStack.Count > 0)
+                                                    if (Navigation.ModalStack.Count > 0 && (SharedClass.MissingOrders == null || SharedClass.MissingOrders.Sum(d => d.MissingPieces) == 0))
                                                     {
                                                         await Navigation.PopModalAsync();
                                                     }
