@@ -230,7 +230,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                 lstLocationsTransferred = new List<Order>();
             }
             lstLocationsTransferred = lstLocationsTransferred
-                .Join( PickupDeliveries, a => a.OrderId, b => b.OrderId, (a, b) => new { a, b })
+                .Join( PickupDeliveries ?? new List<PickupDelivery>(), a => a.OrderId, b => b.OrderId, (a, b) => new { a, b })
                 .Join(Locations, a => a.b.PickupLocationId, c => c.LocationId, (a, c) => new {a ,c })
                 .Join(Locations, a=>a.a.b.DeliveryLocationId, d=>d.LocationId, (a, d) => new Order
                 {
