@@ -17,7 +17,7 @@ public class PagesModel
     List<Pages> objList;
     public PagesModel()
     {
-        httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl);
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
         objList = new List<Pages>();
