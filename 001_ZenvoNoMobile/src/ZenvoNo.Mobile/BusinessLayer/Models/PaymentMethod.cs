@@ -16,7 +16,7 @@ public class PaymentMethodModel
     List<PaymentMethod> objList;
     public PaymentMethodModel()
     {
-        httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient(new HttpClientHandler());
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl);
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
         objList = new List<PaymentMethod>();
