@@ -41,7 +41,7 @@ public static class SharedClass
 
     public static HttpMessageHandler GetInsecureHandler()
     {
-        return new HttpClientHandler { ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => true };
+        return new HttpClientHandler { ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => errors == System.Net.Security.SslPolicyErrors.None };
     }
 
     // Logs in again with the saved credentials when the session token has expired, and puts the new token on the client.
