@@ -37,6 +37,7 @@ public class CurrencyModel
         }
         catch (Exception err)
         {
+            throw;
         }
 
         return objList;
@@ -55,6 +56,7 @@ public class CurrencyModel
         }
         catch (Exception err)
         {
+            throw;
         }
 
         return objList;
