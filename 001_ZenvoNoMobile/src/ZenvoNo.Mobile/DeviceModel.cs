@@ -38,6 +38,7 @@ public class DeviceModel
         }
         catch (Exception err)
         {
+            objList = null;
         }
 
         return objList;
