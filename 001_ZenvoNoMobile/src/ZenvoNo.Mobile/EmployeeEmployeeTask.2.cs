@@ -17,6 +17,7 @@ public class EmployeeEmployeeTaskModel
     }
     public async Task<List<EmployeeEmployeeTask>> GetList(string expression = "")
     {
+        objList = new List<EmployeeEmployeeTask>();
         try
         {
             HttpResponseMessage httpResponseMessage;
