@@ -34,9 +34,14 @@ public class EmployeeModel
             {
                 objList = JsonConvert.DeserializeObject<List<Employee>>(content);
             }
+            else
+            {
+                objList = null;
+            }
         }
         catch (Exception err)
         {
+            objList = null;
         }
 
         return objList;
