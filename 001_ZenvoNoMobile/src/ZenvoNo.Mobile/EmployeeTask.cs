@@ -15,7 +15,7 @@ public class EmployeeTaskModel
     List<EmployeeTask> objList;
     public EmployeeTaskModel()
     {
-        httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl ?? "");
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
         objList = new List<EmployeeTask>();
