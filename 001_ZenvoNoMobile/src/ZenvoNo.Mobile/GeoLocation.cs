@@ -25,7 +25,7 @@ public class GeoLocationModel
     List<GeoLocation> objList;
     public GeoLocationModel()
     {
-        httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl ?? "");
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
         objList = new List<GeoLocation>();
