@@ -168,7 +168,7 @@ public class DriverTaskListTests : AppSession
         LogIn("driver.delivery", "Delivery#1");
         Assert.Contains("== QuickScan: Quick Scan ==", Run("tap icon F0072"));
         Run("back");
-        Run("tap Check In", "tap ReturnButton");
+        Run("tap Check In", "tap ReturnButton", "wait 1");
         Assert.IsType<ReturnPage>(Ui.CurrentPage);
     }
 }

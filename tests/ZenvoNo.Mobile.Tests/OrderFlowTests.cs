@@ -177,6 +177,10 @@ public class OrderFlowTests : AppSession
         LogIn("driver.delivery", "Delivery#1");
         Assert.Contains("REF-2002-1\nSKY2002-1\n", Run("tap Check In", "tap ReturnButton", "wait 1"));
         Assert.Contains("Scanned label does not match expected label.", Run("tap SKY2002-1", "scan SKY2002-2"));
+        SetStatus(4, 9);
+        Assert.Contains("Order : SKY2002-1 was not returned", Run("answer Retry", "scan SKY2002-1"));
+        Assert.Equal(4, Status(9));
+        SetStatus(3, 9);
         Assert.Contains("Order : SKY2002-1 returned", Run("answer Retry", "scan SKY2002-1"));
         Assert.Equal(2, Status(9));
     }

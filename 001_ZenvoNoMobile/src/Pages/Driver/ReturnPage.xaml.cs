@@ -71,7 +71,16 @@ public partial class ReturnPage
             {
                 // Match found → auto-process
                 var deliveriesToCollect = new MissingPiecesModel();
-                await deliveriesToCollect.ReturnOrder(selectedDelivery.OrderId);
+                if (await deliveriesToCollect.ReturnOrder(selectedDelivery.OrderId) == null)
+                {
+                    await MainThread.InvokeOnMainThreadAsync(async () =>
+                    {
+                        _activeScanPage?.StopScanning();
+                        await Shell.Current.DisplayAlert("Error", $"Order : {selectedDelivery.Label} was not returned", "Retry");
+                        _activeScanPage?.ResumeScanning();
+                    });
+                    return;
+                }
 
                 await MainThread.InvokeOnMainThreadAsync(async () =>
                 {

@@ -151,9 +151,14 @@ public class MissingPiecesModel : BaseViewModel
                 }
                 ItemsGroup = Items;
             }
+            else
+            {
+                MissingPiecesList = null;
+            }
         }
-        catch (Exception ex)
+        catch (Exception)
         {
+            MissingPiecesList = null;
         }
         return MissingPiecesList;
     }
@@ -212,8 +217,9 @@ public class MissingPiecesModel : BaseViewModel
                 }
             }
         }
-        catch (Exception ex)
+        catch (Exception)
         {
+            throw;
         }
         return MissingPiecesList;
     }
