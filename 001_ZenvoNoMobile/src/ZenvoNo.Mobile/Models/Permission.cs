@@ -33,6 +33,7 @@ public class PermissionModel
     {
         try
         {
+            objList = new List<Permission>();
             HttpResponseMessage response;
             if (expression == "")
             {
