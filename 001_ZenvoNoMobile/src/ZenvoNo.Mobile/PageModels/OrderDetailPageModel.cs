@@ -1245,7 +1245,7 @@ public partial class OrderDetailPageModel : ObservableObject
         await SharedClass.CheckToken(httpClient);
 
         ApiResponse data = new ApiResponse();
-        PickupDelivery pickupDelivery = new PickupDelivery();
+        PickupDelivery pickupDelivery = null;
 
         Dictionary<string, string> FormBody = new Dictionary<string, string>();
         FormBody.Add("OrderId", JsonConvert.SerializeObject(OrderId));
