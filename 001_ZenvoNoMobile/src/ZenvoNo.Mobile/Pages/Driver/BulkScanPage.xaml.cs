@@ -401,6 +401,8 @@ public partial class BulkScanPage : ContentPage
     public Task<List<string>> ShowModalAsync()
     {
         _isNewSession = true;
+        if (_taskCompletionSource.Task.IsCompleted)
+            _taskCompletionSource = new();
         return _taskCompletionSource.Task;
     }
     private void ShowLoadingState()
@@ -494,7 +496,7 @@ public partial class BulkScanPage : ContentPage
     private async void btnClose(object sender, EventArgs e)
     {
 
-        _taskCompletionSource.SetResult(_scannedBarcodes);
+        _taskCompletionSource.TrySetResult(_scannedBarcodes.ToList());
         if (_scannedBarcodes.Count > 0)
             MessagingCenter.Send(this, "BulkScanCompleted");
 
