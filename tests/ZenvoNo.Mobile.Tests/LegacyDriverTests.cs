@@ -93,6 +93,9 @@ public class LegacyDriverTests : AppSession
         var map = Ui.CurrentPage.FindByName<Map>("myMap");
         Assert.Equal(new[] { 33.8938, 33.8959 }, map.Pins.Select(p => p.Location.Latitude));
         Assert.Equal(new[] { 33.8938, 33.8959 }, map.MapElements.OfType<Polyline>().Single().Geopath.Select(p => p.Latitude));
+        int task = ((MapPage)Ui.CurrentPage).PickupDelivery.PickupDeliveryId;
+        Run("tap On My Way");
+        Assert.Equal((int)SharedClass.PickupDeliveryStatus.OnMyWay, StatusOf(task));
     }
 
     [Fact]

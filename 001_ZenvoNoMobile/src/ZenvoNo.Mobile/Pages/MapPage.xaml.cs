@@ -259,8 +259,8 @@ public partial class MapPage : ContentPage
             tempList2.Add(d);
             if (tempList2.Count == 2)
             {
-                lat = tempList2[0];
-                lon = tempList2[1];
+                lon = tempList2[0];
+                lat = tempList2[1];
                 tempList2.Clear();
                 try
                 {
