@@ -68,6 +68,7 @@ public class SorterTests : AppSession
         Run("tap Assign Order", "select LocationPicker 0", "select EmployeePicker 3", "tap Scan");
         Assert.Contains("No barcodes scanned or employee not selected.", Run("scan ", "tap Done"));
         Assert.Contains("Failed to assign barcodes. Try again.", Run("answer OK", "tap Scan", "scan SKY2007-1", "scan NOPE-1", "tap Done"));
+        Assert.Contains("Scanned Barcodes: 2", Run("answer OK"));
         Assert.Equal(2, (int)Row("pickupdelivery", 16)["EmployeeId"]);
     }
 

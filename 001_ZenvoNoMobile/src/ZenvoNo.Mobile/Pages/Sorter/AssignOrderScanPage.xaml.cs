@@ -182,6 +182,7 @@ public partial class AssignOrderScanPage : ContentPage
             else
             {
                 await DisplayAlert("Error", "Failed to assign barcodes. Try again.", "OK");
+                return;
             }
         }
         else
@@ -189,6 +190,7 @@ public partial class AssignOrderScanPage : ContentPage
             await DisplayAlert("Error", "No barcodes scanned or employee not selected.", "OK");
         }
 
+        _taskCompletionSource.TrySetResult(new List<string>(_scannedBarcodes));
         await Navigation.PopModalAsync();
     }
 
@@ -197,6 +199,7 @@ public partial class AssignOrderScanPage : ContentPage
 
         _isNewSession = true;
 
+        _taskCompletionSource = new TaskCompletionSource<List<string>>();
         return _taskCompletionSource.Task;
     }
 }
