@@ -232,6 +232,13 @@ public partial class ChangeAddress : ContentPage
         }
         catch (Exception ex)
         {
+            _clientAddresses = new();
+            _clientContacts = new();
+            await RunOnMainThreadAsync(() =>
+            {
+                addressPicker.ItemsSource = null;
+                contactPicker.ItemsSource = null;
+            });
             await SafeAlert("Error", "Failed to load client data: " + ex.Message, "OK");
         }
     }
