@@ -39,6 +39,7 @@ namespace ZenvoNo.Mobile.Platforms.Android
 
             _touchHandler = (sender, e) =>
             {
+                e.Handled = false;
                 if (e.Event.Action == MotionEventActions.Up && virtualView.AllowKeyboardOnUserTap)
                 {
                     nativeView.Post(() =>
