@@ -234,7 +234,10 @@ public class TransferModel : BaseViewModel
     {
         Pagination.AdditionalSearch = "EmployeeId = " + EmployeeId.ToString() + " AND AssignDateTime.Date.ToString(\"dd-MM-yyyy\").StartsWith(\"" + (parameter == null ? Classes.SharedClass.SelectedDate.Date.ToString("dd-MM-yyyy") : parameter.Date.ToString("dd-MM-yyyy")) + "\") ";
         List<PickupDelivery> objList = new List<PickupDelivery>();
+        var savedPage = Pagination.page;
+        Pagination.page = 1;
         var pagination = await GetPagination(Pagination);
+        Pagination.page = savedPage;
         if (pagination != null && pagination.Count > 0 && pagination["meta"] != null)
         {
             if (pagination["data"] != null)
@@ -242,7 +245,7 @@ public class TransferModel : BaseViewModel
                 objList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<PickupDelivery>>(Newtonsoft.Json.JsonConvert.SerializeObject(pagination["data"]));
             }
         }
-        var objList1 = (from x in (from d in objList where d.BinsId > 0 where d.PickupDeliveryTypeId == parameter.PickupDeliveryTypeId && d.PickupDeliveryCategoryId == parameter.PickupDeliveryCategoryId select d)
+        var objList1 = (from x in (from d in objList where d.BinsId > 0 where parameter == null || (d.PickupDeliveryTypeId == parameter.PickupDeliveryTypeId && d.PickupDeliveryCategoryId == parameter.PickupDeliveryCategoryId) select d)
                         select x into x
                         group x by new
                         {
