@@ -159,6 +159,7 @@ namespace ZenvoNo.Mobile.Views
                                                         {
                                                             pickupDeliveryLocation = pickupDeliveryLocationList.Where(x => x.PickupDelivery.PickupDeliveryId == pickupDeliveryList[0].PickupDeliveryId).FirstOrDefault();
                                                             pickupDeliveryLocationList.Remove(pickupDeliveryLocation);
+                                                            pickupDeliveryLocationListOrderByNearest.Remove(pickupDeliveryLocation);
                                                         }
                                                         catch (Exception e)
                                                         { }
