@@ -129,6 +129,9 @@ namespace ZenvoNo.Mobile.Views
             {
                 string sResult = MyLib.ExceptionMessage(ex);
                 LoggingHelper.LogException(sResult);
+                IsBusy = false;
+                btnAcceptTask.IsEnabled = true;
+                await DisplayAlert(Constants.ERROR, sResult, Constants.CLOSE);
             }
         }
 
@@ -173,6 +176,9 @@ namespace ZenvoNo.Mobile.Views
             {
                 string sResult = MyLib.ExceptionMessage(ex);
                 LoggingHelper.LogException(sResult);
+                IsBusy = false;
+                btnRejectTask.IsEnabled = true;
+                await DisplayAlert(Constants.ERROR, sResult, Constants.CLOSE);
             }
         }
 
@@ -288,6 +294,7 @@ namespace ZenvoNo.Mobile.Views
                     }
                 }
 
+                if (iResult == 0)
                 if (merchant != null)
                 {
                     if (bCheckIfMainParentPickupDelivery == false)
