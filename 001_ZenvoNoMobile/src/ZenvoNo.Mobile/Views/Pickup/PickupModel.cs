@@ -34,7 +34,7 @@ public class PickupModel : BaseViewModel
     public string Search = "";
     public PickupModel()
     {
-        httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl ?? "");
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
 
