@@ -8,6 +8,7 @@ public partial class RtsPage
 {
     RtsModel rtsModel = new RtsModel();
     string SelectedTab = "New";
+    Enums.RtsStatus SelectedStatus = Enums.RtsStatus.Pending;
     PickupDelivery SelectedPickupDeliveryTemp = new PickupDelivery();
     bool isbtnScanTaskClicked, isbtnScanTaskGroupClicked;
 
@@ -21,13 +22,14 @@ public partial class RtsPage
         base.OnAppearing();
         BindingContext = rtsModel;
         if (SharedClass.DoNotLoad) SharedClass.DoNotLoad = false;
-        else { rtsModel.EmployeeId = SharedClass.CurrentEmployee.EmployeeId; Fill(SelectedTab, Enums.RtsStatus.Pending); }
+        else { rtsModel.EmployeeId = SharedClass.CurrentEmployee.EmployeeId; Fill(SelectedTab, SelectedStatus); }
     }
 
     // New and Check Out list shipper groups (by bin for Check Out); the other tabs list the tasks.
     async void Fill(string tab, Enums.RtsStatus status)
     {
         SelectedTab = tab;
+        SelectedStatus = status;
         lblTitle.Text = "RTS - " + tab;
         InternalMenu.IsVisible = false;
         bool grouped = tab is "New" or "CheckOut";
