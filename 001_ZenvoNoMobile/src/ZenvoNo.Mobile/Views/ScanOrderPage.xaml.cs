@@ -176,10 +176,7 @@ namespace ZenvoNo.Mobile.Views
                     MainView.IsVisible = true;
 
                     OrderNumber.Text = orderInfo.Order.OrderId.ToString() + " - " + orderInfo.Order.OrderReference + " - " + orderInfo.ShipmentType.ShipmentTypeName;
-                    if (orderInfo.Order.OrderTypeId == 2)
-                    {
-                        WithReturn.IsVisible = true;
-                    }
+                    WithReturn.IsVisible = orderInfo.Order.OrderTypeId == 2;
 
                     ShipperName.Text = orderInfo.Shipper.ClientName;
                     ShipperContactMobileNumber.Text = orderInfo.ShipperContact.MobileNumber;
