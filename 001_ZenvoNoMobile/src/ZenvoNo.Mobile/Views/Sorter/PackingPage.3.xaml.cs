@@ -77,6 +77,8 @@ namespace ZenvoNo.Mobile.Views.Sorter
 
             this.OrderNew = new Order();
 
+            WeekDate = DateTime.Today;
+
             CreateWeekDayPanels();
         }
 
@@ -254,7 +256,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                 {
                     ((Grid)wg).BackgroundColor = AppColors.White;
 
-                    DateTime item = DateTime.Today;
+                    DateTime item = WeekDate;
                     while (item.DayOfWeek.ToString() != wg.ClassId)
                     {
                         item = item.AddDays(1);
@@ -398,6 +400,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                         if (OrderNew.Customer == null || OrderNew.Customer.Id == 0 || OrderNew.ProcessingTask == null || OrderNew.ProcessingTask.Id == 0)
                         {
                             btnSave.Clicked -= btnSave_Clicked;
+                            btnSave.Clicked -= btnSave_Confirm_Clicked;
                             btnSave.Clicked += btnSave_Confirm_Clicked;
                             btnSave.Text = "Confirm";
                             this.txtReference.IsReadOnly = false;
@@ -618,10 +621,12 @@ namespace ZenvoNo.Mobile.Views.Sorter
                                     new OrderInputUpdate(null)
                                     {
                                         Id = Order.Id,
+                                        Customer = Order.Customer,
                                         ProcessingTask = Order.ProcessingTask,
                                         StartDateInput = Order.StartDateInput,
                                         Category = Order.Category,
                                         Priority = Order.Priority,
+                                        Reference = Order.Reference
                                     }
                             ));
 
@@ -716,6 +721,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
             grdNew.IsVisible = false;
 
             btnSave.Clicked -= btnSave_Confirm_Clicked;
+            btnSave.Clicked -= btnSave_Clicked;
             btnSave.Clicked += btnSave_Clicked;
         }
         private void BackTapped(object sender, EventArgs e)
