@@ -248,6 +248,10 @@ namespace ZenvoNo.Mobile.Views.Sorter
 
             OrderModel orderModel = new OrderModel();
             var ParentOrder = await orderModel.Get(OrderId);
+            if (ParentOrder == null)
+            {
+                return;
+            }
 
             var Result = await orderModel.GetPagination(Pagination);
             if (Result != null)
@@ -372,6 +376,11 @@ namespace ZenvoNo.Mobile.Views.Sorter
 
             OrderModel orderModel = new OrderModel();
             var SelectedOrderDetails = await orderModel.Get(SelectedOrder.OrderId);
+            if (SelectedOrderDetails == null)
+            {
+                Loading.IsVisible = false;
+                return;
+            }
             ListViewItems.IsVisible = false;
             ViewOrderDetails.IsVisible = true;
             WeekDays.IsVisible = false;
