@@ -87,9 +87,12 @@ namespace ZenvoNo.Mobile.Views.Sorter
                 Task.Run(async () =>
                 {
                     await Task.Delay(400);
-                    this.ScanArea.Focus();
-                    this.txtCode.Focus();
-                    DependencyService.Get<IForceKeyboardDismissalService>().DismissKeyboard();
+                    MainThread.BeginInvokeOnMainThread(() =>
+                    {
+                        this.ScanArea.Focus();
+                        this.txtCode.Focus();
+                        DependencyService.Get<IForceKeyboardDismissalService>().DismissKeyboard();
+                    });
                 });
 
 
@@ -135,6 +138,8 @@ namespace ZenvoNo.Mobile.Views.Sorter
                                 MainThread.BeginInvokeOnMainThread(async () =>
                                 {
                                     await this.UpdateOrder(ScannedCode);
+                                    this.BarcodeScanner.IsAnalyzing = true;
+                                    _isScanning = true;
                                 });
 
                             }
@@ -144,13 +149,13 @@ namespace ZenvoNo.Mobile.Views.Sorter
                                 MainThread.BeginInvokeOnMainThread(async () =>
                                 {
                                     await this.GetOrderHistory(ScannedCode);
+                                    this.BarcodeScanner.IsAnalyzing = true;
+                                    _isScanning = true;
                                 });
                             }
 
                             this.lblScannedCode.Text = ScannedCode;
                         }
-                        this.BarcodeScanner.IsAnalyzing = true;
-                        _isScanning = true;
                     });
                 }
             }
@@ -254,12 +259,12 @@ namespace ZenvoNo.Mobile.Views.Sorter
                                 orderHistory.OrderStatusId = 0;
                                 orderHistory.InOutStatusId = 1;
                             }
-                            orderHistory.ZoneName = orderZoneBin.Zone.ZoneName;
+                            orderHistory.ZoneName = orderZoneBin.Zone?.ZoneName;
                             orderHistory.BinName = orderZoneBin.Bins.BinsName;
                             this.lblLabelCode.Text = ScannedCode;
-                            this.lblBinName.Text = LastLocationName + ": " + orderZoneBin.Zone.ZoneName + " - " + orderZoneBin.Bins.BinsName;
+                            this.lblBinName.Text = LastLocationName + ": " + orderZoneBin.Zone?.ZoneName + " - " + orderZoneBin.Bins.BinsName;
                             this.lblBinName.TextColor = Colors.Green;
-                            this.lblEmployeeName.Text = "Driver: " + orderZoneBin.Employee.EmployeeName;
+                            this.lblEmployeeName.Text = "Driver: " + orderZoneBin.Employee?.EmployeeName;
                             this.lblDate.Text = "Delivery: " + orderZoneBin.Order.DeliveryDate.ToString("dd-MM-yyyy");
                         }
                         else
@@ -360,7 +365,15 @@ namespace ZenvoNo.Mobile.Views.Sorter
                     orderHistory.EmployeeId = SharedClass.CurrentEmployee.EmployeeId;
                     orderHistory.LocationId = SharedClass.CurrentCompany.LocationId;
                     orderHistory.CompanyId = SharedClass.CurrentCompany.CompanyId;
-                    OrderHistory _orderHistory = await orderHistoryModel.Add(orderHistory);
+                    OrderHistory _orderHistory = null;
+                    try
+                    {
+                        _orderHistory = await orderHistoryModel.Add(orderHistory);
+                    }
+                    catch (Exception)
+                    {
+                        _orderHistory = null;
+                    }
                     if (_orderHistory != null && _orderHistory.OrderHistoryId > 0)
                     {
                         this.IsScanningBin = false;
@@ -393,6 +406,10 @@ namespace ZenvoNo.Mobile.Views.Sorter
                         this.btnPutAway.IsVisible = false;
                         this.btnBack.IsVisible = false;
                         this.Loading.IsVisible = false;
+                    }
+                    else
+                    {
+                        ShowHideErrorMessage(true, "Saving failed!");
                     }
                 }
                 else
