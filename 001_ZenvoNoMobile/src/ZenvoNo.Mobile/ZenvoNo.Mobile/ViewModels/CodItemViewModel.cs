@@ -256,7 +256,7 @@ namespace ZenvoNo.Mobile.ViewModels
             {
                 totalAlreadyAedAmountInBase += await ConvertAmount(item.Amount, item.CurrencyId, baseCurrencyId, CompanyId, ClientId);
             }
-            if (totalAlreadyAedAmountInBase + enteredAmountInBase > remainingAmountInBase)
+            if (totalAlreadyAedAmountInBase + enteredAmountInBase - remainingAmountInBase > 0.01) // Small tolerance for floating-point
             {
                 await Application.Current.MainPage.DisplayAlert("Limit Exceeded", "You cannot collect more than the total COD amount.", "OK");
                 return;
