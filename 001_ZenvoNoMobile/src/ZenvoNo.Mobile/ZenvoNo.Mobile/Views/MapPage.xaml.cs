@@ -29,7 +29,7 @@ namespace ZenvoNo.Mobile.Views
         {
             base.OnAppearing();
 
-            btnOnMyWay.IsVisible = false;
+            btnOnMyWay.IsVisible = true;
             if (this.PickupDelivery.PickupDeliveryStatusId == (int)SharedClass.PickupDeliveryStatus.InProgress)
             {
                 btnOnMyWay.IsVisible = false;
@@ -96,7 +96,7 @@ namespace ZenvoNo.Mobile.Views
             {
                 var request = new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(0));
                 cts = new CancellationTokenSource();
-                location = await Geolocation.GetLocationAsync(request, cts.Token);
+                location = await Geolocation.GetLocationAsync(request, cts.Token) ?? new Location();
 
 
             }
@@ -155,7 +155,7 @@ namespace ZenvoNo.Mobile.Views
 
             string Distance = "";
             string Duration = "";
-            if (ResponseResult.routes.Count > 0)
+            if (ResponseResult?.routes?.Count > 0)
             {
                 try
                 {
@@ -173,7 +173,7 @@ namespace ZenvoNo.Mobile.Views
                 StrokeWidth = 12
             };
 
-            if (ResponseResult.routes.Count > 0)
+            if (ResponseResult?.routes?.Count > 0)
             {
                 for (int i = 0; i < ResponseResult.routes[0].legs[0].steps.Count; i++)
                 {
