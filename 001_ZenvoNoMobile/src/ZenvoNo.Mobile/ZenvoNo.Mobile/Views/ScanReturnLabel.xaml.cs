@@ -54,6 +54,7 @@ namespace ZenvoNo.Mobile.Views
                         if (oo != null)
                         {
                             pickupDeliveryList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<PickupDelivery>>(Newtonsoft.Json.JsonConvert.SerializeObject(oo));
+                            ListViewItems.ItemsSource = pickupDeliveryList;
                         }
 
 
