@@ -2,6 +2,7 @@ using Maui.StandIn;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
+using ZenvoNo.Mobile.Classes;
 using ZenvoNo.Mobile.Pages;
 
 namespace ZenvoNo.Mobile.Tests;
@@ -13,6 +14,13 @@ public class ProfileTests : AppSession
     {
         Assert.Contains("Please enter your email address.", Run("tap Forgot Password?", "tap Send Reset Link"));
         Assert.Contains("The email address is not associated with any account.", Run("type EmailEntry nobody@example.com", "tap Send Reset Link"));
+        var apiUrl = SharedClass.apiUrl;
+        var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        closed.Start();
+        SharedClass.apiUrl = $"http://127.0.0.1:{((System.Net.IPEndPoint)closed.LocalEndpoint).Port}/";
+        closed.Stop();
+        Assert.Contains("Unable to reach the server.", Run("tap Send Reset Link"));
+        SharedClass.apiUrl = apiUrl;
         var screen = Run("type EmailEntry sorter@skyline.example", "tap Send Reset Link");
         Assert.Contains("A password reset link has been sent to your email.", screen);
         Assert.Equal(5, (int)Assert.Single(Session.Live.Store.Rows("passwordreset"))["UsersId"]);

@@ -29,7 +29,16 @@ public partial class ForgotPasswordPage : ContentPage
         }
         else
         {
-            bool isEmailValid = await SendPasswordResetEmail(email);
+            bool isEmailValid = false;
+            bool serverReached = true;
+            try
+            {
+                isEmailValid = await SendPasswordResetEmail(email);
+            }
+            catch (HttpRequestException)
+            {
+                serverReached = false;
+            }
 
 
             await Task.Delay(3000);
@@ -43,7 +52,7 @@ public partial class ForgotPasswordPage : ContentPage
             }
             else
             {
-                ErrorLabel.Text = "The email address is not associated with any account.";
+                ErrorLabel.Text = serverReached ? "The email address is not associated with any account." : "Unable to reach the server. Please check your connection and try again.";
                 ErrorLabel.IsVisible = true;
             }
         }
