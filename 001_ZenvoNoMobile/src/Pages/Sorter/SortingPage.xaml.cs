@@ -366,6 +366,12 @@ public partial class SortingPage : ContentPage
 
 
                 }
+                else
+                {
+                    StopScanning();
+                    await DisplayAlert("Error", "Saving failed!", "OK");
+                    ResumeScanning();
+                }
             }
             else
             {
