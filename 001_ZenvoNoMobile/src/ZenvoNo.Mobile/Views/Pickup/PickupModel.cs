@@ -244,8 +244,11 @@ public class PickupModel : BaseViewModel
     }
     public async Task GetCountAll(ExcuteParameter parameter)
     {
-        Pagination.AdditionalSearch = "PickupDeliveryTypeId = " + parameter.PickupDeliveryTypeId.ToString() + " AND EmployeeId = " + EmployeeId.ToString() + " AND AssignDateTime.Date.ToString(\"dd-MM-yyyy\").StartsWith(\"" + (parameter == null ? SharedClass.SelectedDate.Date.ToString("dd-MM-yyyy") : parameter.Date.ToString("dd-MM-yyyy")) + "\") ";
+        Pagination.AdditionalSearch = (parameter == null ? "" : "PickupDeliveryTypeId = " + parameter.PickupDeliveryTypeId.ToString() + " AND ") + "EmployeeId = " + EmployeeId.ToString() + " AND AssignDateTime.Date.ToString(\"dd-MM-yyyy\").StartsWith(\"" + (parameter == null ? SharedClass.SelectedDate.Date.ToString("dd-MM-yyyy") : parameter.Date.ToString("dd-MM-yyyy")) + "\") ";
+        var savedPage = Pagination.page;
+        Pagination.page = 1;
         Dictionary<string, object> keyValuePairs = await this.GetPagination(Pagination);
+        Pagination.page = savedPage;
         if (keyValuePairs != null && keyValuePairs.Count > 0)
         {
             object dataObj = keyValuePairs["data"];
