@@ -76,7 +76,15 @@ private void InitializeComponent()
     rootGrid.Children.Add(statusScroll);
 
     // Body
-    var bodyGrid = new Grid { Padding = new Thickness(5) };
+    var bodyGrid = new Grid
+    {
+        Padding = new Thickness(5),
+        RowDefinitions =
+        {
+            new RowDefinition(GridLength.Star),
+            new RowDefinition(GridLength.Auto)
+        }
+    };
     Grid.SetRow(bodyGrid, 1);
 
     var listStack = new StackLayout();
@@ -170,6 +178,7 @@ private void InitializeComponent()
     scanButton.SetBinding(Button.CommandProperty, new Binding("ScanBarcodeBulkCommand"));
     actionStack.Children.Add(scanButton);
 
+    Grid.SetRow(actionStack, 1);
     bodyGrid.Children.Add(actionStack);
 
     var loadingIndicator = new ActivityIndicator
