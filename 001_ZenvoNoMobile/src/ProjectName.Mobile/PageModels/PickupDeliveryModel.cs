@@ -217,6 +217,7 @@ namespace ZenvoNo.Mobile.PageModels
         }
         public async Task<List<PickupDelivery>> Get(string expression = "")
         {
+            objList = new List<PickupDelivery>();
             try
             {
                 HttpResponseMessage response;

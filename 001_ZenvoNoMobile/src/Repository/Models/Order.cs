@@ -22,6 +22,7 @@ public class OrderModel
 
     public async Task<List<Order>> Get(string expression = "")
     {
+        objList = new List<Order>();
         try
         {
             HttpResponseMessage response;

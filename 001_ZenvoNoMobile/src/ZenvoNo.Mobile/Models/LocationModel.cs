@@ -25,6 +25,7 @@ public class LocationModel
 
         public async Task<List<Location>> Get(string expression = "")
         {
+            objList = new List<Location>();
             try
             {
                 HttpResponseMessage response;

@@ -278,6 +278,7 @@ public class PickupModel : BaseViewModel
     }
     public async Task<List<PickupDelivery>> Get(string expression = "")
     {
+        objList = new List<PickupDelivery>();
         try
         {
             HttpResponseMessage response;

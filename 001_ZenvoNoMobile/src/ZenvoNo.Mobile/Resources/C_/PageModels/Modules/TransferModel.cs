@@ -271,6 +271,7 @@ public class TransferModel : BaseViewModel
 
     public async Task<List<PickupDelivery>> Get(String expression = "")
     {
+        objList = new List<PickupDelivery>();
         try
         {
             HttpResponseMessage response = null;
