@@ -11,7 +11,7 @@ public class CurrencyRateModel
 
     public CurrencyRateModel()
     {
-        _httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        _httpClient = new HttpClient();
         _httpClient.BaseAddress = new Uri(SharedClass.apiUrl);
         _httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
     }

@@ -11,7 +11,7 @@ public class DeviceModel
 
     public DeviceModel()
     {
-        httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl ?? "");
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
         objList = new List<Device>();

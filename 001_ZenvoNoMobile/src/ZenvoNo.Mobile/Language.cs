@@ -17,7 +17,7 @@ public class LanguageModel
     List<Language> objList;
     public LanguageModel()
     {
-        httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl ?? "");
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
         objList = new List<Language>();

@@ -39,11 +39,6 @@ public static class SharedClass
         apiUrl = ApiUrlSetting(isDev);
     }
 
-    public static HttpMessageHandler GetInsecureHandler()
-    {
-        return new HttpClientHandler { ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => errors == System.Net.Security.SslPolicyErrors.None };
-    }
-
     // Logs in again with the saved credentials when the session token has expired, and puts the new token on the client.
     public static async Task CheckToken(HttpClient httpClient)
     {

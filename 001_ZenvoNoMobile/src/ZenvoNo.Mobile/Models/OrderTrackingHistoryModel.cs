@@ -13,7 +13,7 @@ public class OrderTrackingHistoryModel
     List<OrderTrackingHistory> objList;
     public OrderTrackingHistoryModel()
     {
-        httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl);
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
         objList = new List<OrderTrackingHistory>();

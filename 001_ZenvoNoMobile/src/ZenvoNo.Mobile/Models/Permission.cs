@@ -23,7 +23,7 @@ public class PermissionModel
     List<Permission> objList;
     public PermissionModel()
     {
-        httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl);
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
         objList = new List<Permission>();

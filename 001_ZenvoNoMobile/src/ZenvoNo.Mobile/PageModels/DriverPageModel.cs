@@ -39,7 +39,7 @@ public abstract partial class DriverPageModel<TGroup, TItem> : ObservableObject
     protected DriverPageModel(INavigation navigation, ModalErrorHandler errorHandler)
     {
         this.errorHandler = errorHandler;
-        httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl ?? "");
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
     }

@@ -256,7 +256,7 @@ public partial class OrderDetailPageModel : ObservableObject
 
     public async Task<Order> GetData(int OrderId)
     {
-        HttpClient httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        HttpClient httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl ?? "");
 
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
@@ -372,7 +372,7 @@ public partial class OrderDetailPageModel : ObservableObject
 
     private async Task<PickupDelivery> UpdateStatus(int OrderId, int EmployeeId, int pickupDeliveryStatusId, int pickupDeliveryTypeId, int SelectedStatusId)
     {
-        HttpClient httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        HttpClient httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl ?? "");
 
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
@@ -487,7 +487,7 @@ public partial class OrderDetailPageModel : ObservableObject
             if (Order?.OrderId == 0 || string.IsNullOrWhiteSpace(Order.ReceiverName))
                 return;
 
-            using var httpClient = new HttpClient(SharedClass.GetInsecureHandler())
+            using var httpClient = new HttpClient()
             {
                 BaseAddress = new Uri(SharedClass.apiUrl)
             };
@@ -1168,7 +1168,7 @@ public partial class OrderDetailPageModel : ObservableObject
     {
         try
         {
-            var httpClient = new HttpClient(SharedClass.GetInsecureHandler())
+            var httpClient = new HttpClient()
             {
                 BaseAddress = new Uri(SharedClass.apiUrl)
             };
@@ -1193,7 +1193,7 @@ public partial class OrderDetailPageModel : ObservableObject
 
     public async Task<PickupDelivery> UpdateBarcode(string barcode, int employeeId,int pickupDeliveryTypeId, int selectedStatusId, int newStatusId, int OrderId = 0)
     {
-        HttpClient httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        HttpClient httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl ?? "");
 
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
@@ -1238,7 +1238,7 @@ public partial class OrderDetailPageModel : ObservableObject
 
     private async Task<PickupDelivery> UpdateFailure(int OrderId, int EmployeeId, int PickupDeliveryFailureStatusId, DateTime? ScheduleDate = default)
     {
-        HttpClient httpClient = new HttpClient(SharedClass.GetInsecureHandler());
+        HttpClient httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl ?? "");
 
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);

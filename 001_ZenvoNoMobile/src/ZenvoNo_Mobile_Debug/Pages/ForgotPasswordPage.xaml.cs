@@ -67,7 +67,7 @@ public partial class ForgotPasswordPage : ContentPage
     // The back end sends the reset link when an account has this e-mail.
     private async Task<bool> SendPasswordResetEmail(string email)
     {
-        using var httpClient = new HttpClient(SharedClass.GetInsecureHandler()) { BaseAddress = new Uri(SharedClass.apiUrl ?? "") };
+        using var httpClient = new HttpClient() { BaseAddress = new Uri(SharedClass.apiUrl ?? "") };
         var response = await httpClient.PostAsync("forgotpassword", new StringContent(JsonConvert.SerializeObject(new { Email = email }), Encoding.UTF8, "application/json"));
         return response.IsSuccessStatusCode;
     }

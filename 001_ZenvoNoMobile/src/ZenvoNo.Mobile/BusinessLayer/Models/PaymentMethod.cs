@@ -16,7 +16,7 @@ public class PaymentMethodModel
     List<PaymentMethod> objList;
     public PaymentMethodModel()
     {
-        httpClient = new HttpClient(new HttpClientHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(SharedClass.apiUrl);
         httpClient.DefaultRequestHeaders.Add("token", SharedClass.apiToken);
         objList = new List<PaymentMethod>();

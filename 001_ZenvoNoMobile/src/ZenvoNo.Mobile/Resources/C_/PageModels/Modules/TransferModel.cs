@@ -25,7 +25,7 @@ public class TransferModel : BaseViewModel
     public int TotalRows = 0;
     public TransferModel()
     {
-        httpClient = new HttpClient(Classes.SharedClass.GetInsecureHandler());
+        httpClient = new HttpClient();
         httpClient.BaseAddress = new Uri(Classes.SharedClass.apiUrl ?? "");
         httpClient.DefaultRequestHeaders.Add("token", Classes.SharedClass.apiToken);
         objList = new List<PickupDelivery>();
