@@ -225,7 +225,6 @@ public partial class SortingPage : ContentPage
                     orderHistory = orderZoneBin.OrderHistory;
                 }
 
-                //ZENVONO-598
                 if (orderZoneBin.PickupDelivery != null && orderZoneBin.PickupDelivery.PickupDeliveryTypeId == 3)
                 {
                     orderHistory.ZoneName = "Transfer";
@@ -233,7 +232,6 @@ public partial class SortingPage : ContentPage
                     Location location = await locationModel.Get(orderZoneBin.PickupDelivery.DeliveryLocationId);
                     lblTransferName.Text = "Transfer to: " + location.LocationName;
                 }
-                // end
 
                 orderHistory.ZoneName = "";
                 orderHistory.BinName = "";
