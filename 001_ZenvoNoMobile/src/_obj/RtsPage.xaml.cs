@@ -3,12 +3,12 @@ namespace ZenvoNo.Mobile.Views {
     
     public partial class RtsPage : global::Microsoft.Maui.Controls.ContentPage {
         
-        private sealed partial class qr {
-            internal sealed class qs {
+        private sealed partial class TaskTemplate {
+            internal sealed class CodTemplate {
                 internal object[] parentValues;
                 internal RtsPage root;
                 
-                public qs() {
+                public CodTemplate() {
                 }
                 
                 internal object LoadDataTemplate() {
@@ -28,11 +28,11 @@ namespace ZenvoNo.Mobile.Views {
                     return __root;
                 }
             }
-            internal sealed class qt {
+            internal sealed class CodRefundTemplate {
                 internal object[] parentValues;
                 internal RtsPage root;
                 
-                public qt() {
+                public CodRefundTemplate() {
                 }
                 
                 internal object LoadDataTemplate() {

@@ -433,7 +433,7 @@ namespace ZenvoNo.Mobile.Views
             IsBusy = false;
         }
 
-        private sealed partial class mm
+        private sealed partial class TaskTemplate
         {
             internal object LoadDataTemplate()
             {

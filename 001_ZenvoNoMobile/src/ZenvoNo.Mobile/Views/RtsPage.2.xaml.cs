@@ -17,7 +17,7 @@ public RtsPage ()
 {
 	InitializeComponent ();
 	ListViewPickupDeliveryGroup.ItemTemplate = new DataTemplate(CreateTaskGroupCell);
-	ListViewItems.ItemTemplate = new DataTemplate(new qr { root = this }.LoadDataTemplate);
+	ListViewItems.ItemTemplate = new DataTemplate(new TaskTemplate { root = this }.LoadDataTemplate);
   IPlatform platform = DependencyService.Get<IPlatform>();
   if(string.Compare(platform.GetPlatformname(), "Android", true) == 0){
     var toolbarItem4 = new ToolbarItem();
@@ -27,7 +27,7 @@ public RtsPage ()
   }
 }
 
-        private sealed partial class qr
+        private sealed partial class TaskTemplate
         {
             internal object LoadDataTemplate()
             {
@@ -167,10 +167,10 @@ public RtsPage ()
                 contactStack.Children.Add(contactNumberLabel);
 
                 var codListView = CreateCodListView(4, "CODheight", "ShowCODList", "OrderCod",
-                    new DataTemplate(new qs { root = root }.LoadDataTemplate));
+                    new DataTemplate(new CodTemplate { root = root }.LoadDataTemplate));
 
                 var codRefundListView = CreateCodListView(5, "CodRefundheight", "ShowCODRefundList", "CodRefundList",
-                    new DataTemplate(new qt { root = root }.LoadDataTemplate));
+                    new DataTemplate(new CodRefundTemplate { root = root }.LoadDataTemplate));
 
                 var buttonStack = new StackLayout
                 {

@@ -12,7 +12,7 @@ public partial class RtsPage
     PickupDelivery SelectedPickupDeliveryTemp = new PickupDelivery();
     bool isbtnScanTaskClicked, isbtnScanTaskGroupClicked;
 
-    private sealed partial class qr
+    private sealed partial class TaskTemplate
     {
         internal RtsPage root;
     }

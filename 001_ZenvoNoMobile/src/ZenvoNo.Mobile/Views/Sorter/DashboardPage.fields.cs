@@ -11,14 +11,14 @@ namespace ZenvoNo.Mobile.Views.Sorter
             intMonday, intTuesday, intWednesday, intThursday, intFriday, intSaturday, intSunday;
         ListView ListViewItems, ListViewItemsTransferred, ListViewItemsTotalTransferred;
 
-        sealed class tg
+        sealed class ItemsTemplate
         {
             internal object[] parentValues;
             internal DashboardPage root;
             internal object LoadDataTemplate() => root.CreateOrderItemTemplate().CreateContent();
         }
 
-        sealed partial class th
+        sealed partial class TransferredTemplate
         {
             internal object[] parentValues;
             internal DashboardPage root;

@@ -3,7 +3,7 @@ namespace ZenvoNo.Mobile.Views.Sorter {
     
     
     public partial class DashboardPage {
-        private sealed partial class th
+        private sealed partial class TransferredTemplate
         {
             internal object LoadDataTemplate ()
             {
@@ -44,12 +44,12 @@ namespace ZenvoNo.Mobile.Views.Sorter {
             }
         }
 
-        private sealed class ti
+        private sealed class TotalTransferredTemplate
         {
             internal object[] parentValues;
             internal global::ZenvoNo.Mobile.Views.Sorter.DashboardPage root;
 
-            public ti ()
+            public TotalTransferredTemplate ()
             {
             }
 

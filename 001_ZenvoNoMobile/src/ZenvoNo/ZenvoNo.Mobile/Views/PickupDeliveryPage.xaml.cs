@@ -3,7 +3,7 @@ using Xamarin.Forms.Bootstrap.Icons;
 
 namespace ZenvoNo.Mobile.Views {
     public partial class PickupDeliveryPage : ContentPage {
-        private sealed partial class os {
+        private sealed partial class TaskTemplate {
             internal object LoadDataTemplate() {
                 var cell = new ViewCell();
                 var nameScope = new NameScope();

@@ -23,7 +23,7 @@ namespace ZenvoNo.Mobile.Views
         {
             InitializeComponent();
             BindingContext = pickupDeliveryModel;
-            ListViewItems.ItemTemplate = new DataTemplate(new os { root = this }.LoadDataTemplate);
+            ListViewItems.ItemTemplate = new DataTemplate(new TaskTemplate { root = this }.LoadDataTemplate);
         }
 
         protected override async void OnAppearing()

@@ -210,7 +210,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                 RowHeight = 50
             };
             ListViewItems.ItemTapped += ListViewItems_ItemTapped;
-            var itemsLoader = new tg { root = this };
+            var itemsLoader = new ItemsTemplate { root = this };
             var itemsTemplate = new DataTemplate(itemsLoader.LoadDataTemplate);
             itemsLoader.parentValues = new object[] { itemsTemplate, ListViewItems, itemsStack, listsGrid, rootStack, this };
             ListViewItems.ItemTemplate = itemsTemplate;
@@ -235,7 +235,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                 RowHeight = 50
             };
             ListViewItemsTransferred.ItemTapped += ListViewItems_ItemTappedTransferred;
-            var transferredLoader = new th { root = this };
+            var transferredLoader = new TransferredTemplate { root = this };
             var transferredTemplate = new DataTemplate(transferredLoader.LoadDataTemplate);
             transferredLoader.parentValues = new object[] { transferredTemplate, ListViewItemsTransferred, transferredStack, listsGrid, rootStack, this };
             ListViewItemsTransferred.ItemTemplate = transferredTemplate;
@@ -260,7 +260,7 @@ namespace ZenvoNo.Mobile.Views.Sorter
                 RowHeight = 30
             };
             ListViewItemsTotalTransferred.ItemTapped += ListViewItems_ItemTappedTotalTransferred;
-            var totalLoader = new ti { root = this };
+            var totalLoader = new TotalTransferredTemplate { root = this };
             var totalTemplate = new DataTemplate(totalLoader.LoadDataTemplate);
             totalLoader.parentValues = new object[] { totalTemplate, ListViewItemsTotalTransferred, totalStack, listsGrid, rootStack, this };
             ListViewItemsTotalTransferred.ItemTemplate = totalTemplate;
