@@ -1,219 +1,543 @@
+using ZenvoNo.Mobile.PageModels;
 using ZenvoNo.Mobile.Classes;
-using ZenvoNo.Mobile.Models;
-using ZenvoNo.Mobile.Views;
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
-using ZXing.Net.Mobile.Forms;
+using System.Threading.Tasks;
 
 namespace ZenvoNo.Mobile.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransferPage : ContentPage
     {
-        private async void btnScanTask_Clicked(object sender, EventArgs e)
+        public ObservableCollection<PickupDelivery> Items { get; set; }
+        private TransferModel transferModel = new TransferModel();
+        private String SelectedTab = "New";
+        private PickupDelivery SelectedPickupDeliveryTemp = new PickupDelivery();
+
+        #region Checkin Checkout
+        private bool isbtnScanTaskClicked = false;
+        private bool isbtnScanTaskGroupClicked = false;
+        #endregion
+
+        public TransferPage()
         {
-            if (isbtnScanTaskClicked == true) { return; }
-            try
+            InitializeComponent();
+
+            BindingContext = transferModel;
+            ListViewPickupDeliveryGroup.ItemTemplate = new DataTemplate(CreateTaskGroupCell);
+            ListViewItems.ItemTemplate = new DataTemplate(LoadOrderTemplate);
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            SharedClass.SelectedDate = DateTime.Now;
+
+            if (!SharedClass.DoNotLoad)
             {
-                isbtnScanTaskClicked = true;
-                SharedClass.ScannedCode = "";
-                var Obj = (PickupDelivery)((Button)sender).BindingContext;
-                SelectedPickupDeliveryTemp = Obj;
-                SharedClass.SelectedPickupDeliveryTemp = SelectedPickupDeliveryTemp;
+                transferModel.EmployeeId = SharedClass.CurrentEmployee.EmployeeId;
 
-                SharedClass.OrderIdsShared = transferModel.Items.Select(d => d.OrderId).ToList();
-
-                if (SelectedTab == "CheckOut")
-                    SharedClass.ScannedAction = "CheckOutTransfer";
-                else if (SelectedTab == "CheckIn")
-                    SharedClass.ScannedAction = "CheckInTransfer";
-
-                await this.Navigation.PushModalAsync(new ScanPage());
-                SharedClass.DoNotLoad = true;
+                FillData();
             }
-            finally
+            else
             {
-                isbtnScanTaskClicked = false;
+                SharedClass.DoNotLoad = false;
             }
         }
 
-        private async void btnAcceptAllTasks_Clicked(object sender, EventArgs e)
-        {
-            string MyWhereClause = "PickupDeliveryTypeId = " + 3.ToString() + " AND PickupDeliveryStatusId = " + 1.ToString() + " AND EmployeeId = " + SharedClass.CurrentEmployee.EmployeeId;
-            MyWhereClause += " AND AssignDateTime.Date.ToString(\"dd-MM-yyyy\").StartsWith(\"" + SharedClass.SelectedDate.Date.ToString("dd-MM-yyyy") + "\") ";
+        #region UpdateCountALL
 
-            var Items = await transferModel.Get(MyWhereClause);
-            Items = Items.Select(x => { x.PickupDeliveryStatusId = 2; return x; }).ToList();
-            Items = await transferModel.EditList(Items);
-            if (Items != null)
+        public void UpdateCountAll()
+        {
+            TotalPending.Text = transferModel.TotalPending.ToString();
+            if (transferModel.TotalPending > 0)
             {
-                transferModel.RemoveAllItems();
-                transferModel.Last = "";
-                transferModel.BinsId = 0;
-                transferModel.Pagination.page = 1;
-                ExcuteParameter ExcuteParameter = new ExcuteParameter();
-                ExcuteParameter.Type = "";
-                ExcuteParameter.Date = SharedClass.SelectedDate;
-                ExcuteParameter.PickupDeliveryTypeId = 3;
-                ExcuteParameter.PickupDeliveryCategoryId = 1;
-                await transferModel.GetCountAllNew(ExcuteParameter);
-                UpdateCountAll();
+                TotalPendingFrame.IsVisible = true;
+
+            }
+            else
+            {
+                TotalPendingFrame.IsVisible = false;
+            }
+
+            TotalCheckOut.Text = transferModel.TotalCheckOut.ToString();
+            if (transferModel.TotalCheckOut > 0)
+            {
+                TotalCheckOutFrame.IsVisible = true;
+
+            }
+            else
+            {
+                TotalCheckOutFrame.IsVisible = false;
+            }
+
+            TotalCheckIn.Text = transferModel.TotalCheckIn.ToString();
+            if (transferModel.TotalCheckIn > 0)
+            {
+                TotalCheckInFrame.IsVisible = true;
+
+            }
+            else
+            {
+                TotalCheckInFrame.IsVisible = false;
+            }
+
+            TotalDone.Text = transferModel.TotalDone.ToString();
+            if (transferModel.TotalDone > 0)
+            {
+                TotalDoneFrame.IsVisible = true;
+
+            }
+            else
+            {
+                TotalDoneFrame.IsVisible = false;
+            }
+
+            TotalCheckIn.Text = transferModel.TotalCheckIn.ToString();
+            if (transferModel.TotalCheckIn > 0)
+            {
+                TotalCheckInFrame.IsVisible = true;
+
+            }
+            else
+            {
+                TotalCheckInFrame.IsVisible = false;
             }
         }
 
-        private async void btnRejectAllTasks_Clicked(object sender, EventArgs e)
-        {
-            string MyWhereClause = "PickupDeliveryTypeId = " + 3.ToString() + " AND PickupDeliveryStatusId = " + 1.ToString() + " AND EmployeeId = " + SharedClass.CurrentEmployee.EmployeeId;
-            MyWhereClause += " AND AssignDateTime.Date.ToString(\"dd-MM-yyyy\").StartsWith(\"" + SharedClass.SelectedDate.Date.ToString("dd-MM-yyyy") + "\") ";
+        #endregion
 
-            var Items = await transferModel.Get(MyWhereClause);
-            Items = Items.Select(x => { x.PickupDeliveryStatusId = 5; return x; }).ToList();
-            Items = await transferModel.EditList(Items);
-            if (Items != null)
-            {
-                transferModel.RemoveAllItems();
-                ExcuteParameter ExcuteParameter = new ExcuteParameter();
-                ExcuteParameter.Type = "";
-                ExcuteParameter.Date = SharedClass.SelectedDate;
-                ExcuteParameter.PickupDeliveryTypeId = 3;
-                ExcuteParameter.PickupDeliveryCategoryId = 1;
-                await transferModel.GetCountAllNew(ExcuteParameter);
-                UpdateCountAll();
-            }
-        }
-        private async void btnScanTaskGroup_Clicked(object sender, EventArgs e)
+        #region FillNew
+        private async void FillNew()
         {
-            if (isbtnScanTaskGroupClicked == true) { return; }
-            try
-            {
-                isbtnScanTaskGroupClicked = true;
-                SharedClass.ScannedCode = "";
-                var Obj = (PickupDeliveryGroup)((Button)sender).BindingContext;
-                SharedClass.pickupDeliveryGroupShared = Obj;
-                transferModel.Last = "";
-                transferModel.BinsId = Obj.BinsId;
-                transferModel.Pagination.page = 1;
-                ExcuteParameter ExcuteParameter = new ExcuteParameter();
-                ExcuteParameter.Type = "Shipper";
-                ExcuteParameter.Date = SharedClass.SelectedDate;
-                ExcuteParameter.PickupDeliveryTypeId = 3;
-                ExcuteParameter.PickupDeliveryCategoryId = 1;
-                await transferModel.ExecuteLoadItemsCommandNew(ExcuteParameter, false, false);
-                SharedClass.OrderIdsShared = transferModel.Items.Select(d => d.OrderId).ToList();
-                if (Obj.PickupDeliveryTypeId == 3)
-                {
-                    if (SelectedTab == "CheckOut")
-                    {
-                        SharedClass.ScannedAction = "CheckOutAllTransfer";
-                        await this.Navigation.PushModalAsync(new ScanPage());
-                        SharedClass.DoNotLoad = true;
-                    }
-                }
-            }
-            finally
-            {
-                isbtnScanTaskGroupClicked = false;
-            }
-        }
-        private async void btnFailedAllTasks_Clicked(object sender, EventArgs e)
-        {
-            var PickupDeliveries = transferModel.Items.Select(a => new PickupDelivery()
-            {
-                PickupDeliveryId = a.PickupDeliveryId,
-            }).ToList();
-            await this.Navigation.PushModalAsync(new FailurePage (PickupDeliveries));
-        }
+            lblTitle.Text = "Transfer - New";
 
-        private async void btnAcceptTaskGroup_Clicked(object sender, EventArgs e)
-        {
-            var Obj = (PickupDeliveryGroup)((Button)sender).BindingContext;
-            transferModel.Last = "";
-            transferModel.BinsId = Obj.BinsId;
-            transferModel.Pagination.page = 1;
-            ExcuteParameter ExcuteParameter = new ExcuteParameter();
-            ExcuteParameter.Type = "Shipper";
-            ExcuteParameter.Date = SharedClass.SelectedDate;
-            ExcuteParameter.PickupDeliveryTypeId = 3;
-            ExcuteParameter.PickupDeliveryCategoryId = 1;
-            await transferModel.ExecuteLoadItemsCommandNew(ExcuteParameter, false, false);
-
-
-            transferModel.objList = transferModel.objList.Select(x => { x.PickupDeliveryStatusId = 2; return x; }).ToList();
-            var Items = await transferModel.EditList(transferModel.objList);
-            if (Items != null && Items.Count() > 0)
-            {            
-                transferModel.RemoveItemGroup(Obj);
-                transferModel.TotalPending = transferModel.TotalPending - Items.Count();
-                transferModel.TotalCheckOut = transferModel.TotalCheckOut + Items.Count();
-                UpdateCountAll();
-            }
-        }
-
-        private async void btnRejectTaskGroup_Clicked(object sender, EventArgs e)
-        {
-            var Obj = (PickupDeliveryGroup)((Button)sender).BindingContext;
-            transferModel.Last = "";
-            transferModel.BinsId = Obj.BinsId;
-            transferModel.Pagination.page = 1;
-            ExcuteParameter ExcuteParameter = new ExcuteParameter();
-            ExcuteParameter.Type = "Shipper";
-            ExcuteParameter.Date = SharedClass.SelectedDate;
-            ExcuteParameter.PickupDeliveryTypeId = 3;
-            ExcuteParameter.PickupDeliveryCategoryId = 1;
-            await transferModel.ExecuteLoadItemsCommandNew(ExcuteParameter, false, false);
-
-            transferModel.objList = transferModel.objList.Select(x => { x.PickupDeliveryStatusId = 5; return x; }).ToList();
-            var Items = await transferModel.EditList(transferModel.objList);
-            if (Items != null && Items.Count() > 0)
-            {
-                transferModel.RemoveItemGroup(Obj); transferModel.TotalPending = transferModel.TotalPending - Items.Count();
-                transferModel.TotalRejected = transferModel.TotalRejected + Items.Count();
-                UpdateCountAll();
-            }
-        }
-        private async void btnViewTaskGroup_Clicked(object sender, EventArgs e)
-        {
             ListViewPickupDeliveryGroup.IsVisible = false;
             ListOfItems.IsVisible = true;
-            btnBackToListGroup.IsVisible = true;
-            var Obj = (PickupDeliveryGroup)((Button)sender).BindingContext;
-            transferModel.Last = "";
-            transferModel.BinsId = Obj.BinsId;
-            transferModel.Pagination.page = 1;
-            ExcuteParameter ExcuteParameter = new ExcuteParameter();
-            ExcuteParameter.Type = "Shipper";
-            ExcuteParameter.Date = SharedClass.SelectedDate;
-            ExcuteParameter.PickupDeliveryTypeId = 3;
-            ExcuteParameter.PickupDeliveryCategoryId = 1;
-            await transferModel.ExecuteLoadItemsCommandNew(ExcuteParameter, false, false);
+            btnBackToListGroup.IsVisible = false;
+            AcceptRejectAll.IsVisible = true;
+            btnAcceptAllTasks.IsVisible = true;
+            btnRejectAllTasks.IsVisible = true;
+            transferModel.ItemsGroup.Clear();
+            transferModel.Items.Clear();
+            btnBulkScan.IsVisible = false;
+            InternalMenu.IsVisible = false;
 
+            btnNew.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+            btnNew.TextColor = Colors.White;
+            iconNew.Color = Colors.White;
+
+            btnCheckOut.BackgroundColor = Colors.White;
+            btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
+
+            btnCheckIn.BackgroundColor = Colors.White;
+            btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
+
+            SelectedTab = "New";
+            transferModel.Last = "";
+            transferModel.StatusId = 1;
+            transferModel.Pagination.page = 1;
+            transferModel.BinsId = 0;
+
+            ExcuteParameter excuteParameter = new ExcuteParameter();
+
+            excuteParameter.Type = "Reload";
+            excuteParameter.Date = SharedClass.SelectedDate;
+
+            excuteParameter.PickupDeliveryTypeId = 3;
+            excuteParameter.PickupDeliveryCategoryId = 1;
+
+            await transferModel.GetCountAllNew(excuteParameter);
+
+            UpdateCountAll();
+
+            await transferModel.ExecuteLoadItemsCommandNew(excuteParameter, false, false);
+
+            if(transferModel.TotalRows == 0)
+            {
+                btnAcceptAllTasks.IsVisible = false;
+                btnRejectAllTasks.IsVisible = false;
+                btnFailedAllTasks.IsVisible = false;
+            }
+            else
+            {
+                btnAcceptAllTasks.IsVisible = true;
+                btnRejectAllTasks.IsVisible = true;
+                btnFailedAllTasks.IsVisible = false;
+            }
         }
-        private void btnBackToListGroup_Clicked(object sender, EventArgs e)
+        #endregion
+
+        #region FillCheckOut
+        private async void FillCheckOut()
         {
+            lblTitle.Text = "Transfer - Check Out";
+
             ListViewPickupDeliveryGroup.IsVisible = true;
             ListOfItems.IsVisible = false;
             btnBackToListGroup.IsVisible = false;
-        }
-
-        private void MainGridTapped(object sender, EventArgs e)
-        {
+            AcceptRejectAll.IsVisible = false;
+            transferModel.ItemsGroup.Clear();
+            transferModel.Items.Clear();
+            btnBulkScan.IsVisible = false;
             InternalMenu.IsVisible = false;
-        }
 
-        private async void btnBulkScan_Clicked(object sender, EventArgs e)
-        {
-            SharedClass.ScannedCode = "";
-            if (SelectedTab == "CheckIn")
+            btnNew.BackgroundColor = Colors.White;
+            btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconNew.Color = (Color)Application.Current.Resources["Primary"];
+
+            btnCheckOut.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+            btnCheckOut.TextColor = Colors.White;
+            iconCheckOut.Color = Colors.White;
+
+            btnCheckIn.BackgroundColor = Colors.White;
+            btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
+
+            SelectedTab = "CheckOut";
+            transferModel.Last = "";
+            transferModel.StatusId = 2;
+            transferModel.Pagination.page = 1;
+            transferModel.BinsId = 0;
+
+            ExcuteParameter excuteParameter = new ExcuteParameter();
+
+            excuteParameter.Type = "Reload";
+            excuteParameter.Date = SharedClass.SelectedDate;
+
+            excuteParameter.PickupDeliveryTypeId = 3;
+            excuteParameter.PickupDeliveryCategoryId = 1;
+
+            await transferModel.GetCountAllNew(excuteParameter);
+
+            UpdateCountAll();
+
+            await transferModel.ExecuteLoadItemsGroupCommand(excuteParameter);
+
+            TotalCheckOut.Text = transferModel.ItemsGroup.Sum(x => x.Count).ToString();
+
+            if (transferModel.TotalRows == 0)
             {
-                SharedClass.ScannedAction = "CheckInAllTransfer";
-                await this.Navigation.PushModalAsync(new ScanPage());
-                SharedClass.DoNotLoad = true;
+                btnAcceptAllTasks.IsVisible = false;
+                btnRejectAllTasks.IsVisible = false;
+                btnFailedAllTasks.IsVisible = false;
+            }
+            else
+            {
+                btnAcceptAllTasks.IsVisible = false;
+                btnRejectAllTasks.IsVisible = false;
+                btnFailedAllTasks.IsVisible = true;
+            }
+        }
+        #endregion
+
+        #region FillDone
+        private async void FillDone()
+        {
+            lblTitle.Text = "Transfer - Done";
+
+            ListViewPickupDeliveryGroup.IsVisible = false;
+            ListOfItems.IsVisible = true;
+            btnBackToListGroup.IsVisible = false;
+            transferModel.ItemsGroup.Clear();
+            transferModel.Items.Clear();
+
+            SelectedTab = "Done";
+            btnBulkScan.IsVisible = false;
+            InternalMenu.IsVisible = false;
+
+            btnAcceptAllTasks.IsVisible = false;
+            btnRejectAllTasks.IsVisible = false;
+            btnFailedAllTasks.IsVisible = false;
+
+            btnNew.BackgroundColor = Colors.White;
+            btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconNew.Color = (Color)Application.Current.Resources["Primary"];
+
+            btnCheckOut.BackgroundColor = Colors.White;
+            btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
+
+            btnCheckIn.BackgroundColor = Colors.White;
+            btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
+
+            transferModel.Last = "";
+            transferModel.StatusId = 4;
+            transferModel.Pagination.page = 1;
+            transferModel.BinsId = 0;
+
+            ExcuteParameter excuteParameter = new ExcuteParameter();
+
+            excuteParameter.Type = "Reload";
+            excuteParameter.Date = SharedClass.SelectedDate;
+
+            excuteParameter.PickupDeliveryTypeId = 3;
+            excuteParameter.PickupDeliveryCategoryId = 1;
+            await transferModel.ExecuteLoadItemsCommandNew(excuteParameter, false, false);
+            UpdateCountAll();
+        }
+        #endregion
+
+        #region FillCheckIn
+        private async void FillCheckIn()
+        {
+            lblTitle.Text = "Transfer - Check In";
+
+            ListViewPickupDeliveryGroup.IsVisible = false;
+            ListOfItems.IsVisible = true;
+            btnBackToListGroup.IsVisible = false;
+            transferModel.ItemsGroup.Clear();
+            transferModel.Items.Clear();
+
+            SelectedTab = "CheckIn";
+            btnBulkScan.IsVisible = true;
+            InternalMenu.IsVisible = false;
+
+            btnAcceptAllTasks.IsVisible = false;
+            btnRejectAllTasks.IsVisible = false;
+            btnFailedAllTasks.IsVisible = false;
+
+            btnNew.BackgroundColor = Colors.White;
+            btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconNew.Color = (Color)Application.Current.Resources["Primary"];
+
+            btnCheckOut.BackgroundColor = Colors.White;
+            btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
+
+            btnCheckIn.BackgroundColor = (Color)Application.Current.Resources["Primary"];
+            btnCheckIn.TextColor = Colors.White;
+            iconCheckIn.Color = Colors.White;
+
+            transferModel.Last = "";
+            transferModel.StatusId = 3;
+            transferModel.Pagination.page = 1;
+            transferModel.BinsId = 0;
+
+            ExcuteParameter excuteParameter = new ExcuteParameter();
+
+            excuteParameter.Type = "Reload";
+            excuteParameter.Date = SharedClass.SelectedDate;
+
+            excuteParameter.PickupDeliveryTypeId = 3;
+            excuteParameter.PickupDeliveryCategoryId = 1;
+
+            await transferModel.ExecuteLoadItemsCommandNew(excuteParameter, false, true);
+            UpdateCountAll();
+        }
+        #endregion
+
+        #region FillRejected
+
+        private async void FillRejected()
+        {
+            lblTitle.Text = "Transfer - Rejected";
+
+            ListViewPickupDeliveryGroup.IsVisible = false;
+            ListOfItems.IsVisible = true;
+            btnBackToListGroup.IsVisible = false;
+            transferModel.ItemsGroup.Clear();
+            transferModel.Items.Clear();
+
+            SelectedTab = "Rejected";
+            btnBulkScan.IsVisible = false;
+            InternalMenu.IsVisible = false;
+
+            btnNew.BackgroundColor = Colors.White;
+            btnNew.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconNew.Color = (Color)Application.Current.Resources["Primary"];
+
+            btnCheckOut.BackgroundColor = Colors.White;
+            btnCheckOut.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckOut.Color = (Color)Application.Current.Resources["Primary"];
+
+            btnCheckIn.BackgroundColor = Colors.White;
+            btnCheckIn.TextColor = (Color)Application.Current.Resources["Primary"];
+            iconCheckIn.Color = (Color)Application.Current.Resources["Primary"];
+
+            transferModel.Last = "";
+            transferModel.StatusId = 5;
+            transferModel.Pagination.page = 1;
+            transferModel.BinsId = 0;
+
+            ExcuteParameter excuteParameter = new ExcuteParameter();
+
+            excuteParameter.Type = "Reload";
+            excuteParameter.Date = SharedClass.SelectedDate;
+
+            excuteParameter.PickupDeliveryTypeId = 3;
+            excuteParameter.PickupDeliveryCategoryId = 1;
+
+            await transferModel.GetCountAllNew(excuteParameter);
+
+            UpdateCountAll();
+
+            await transferModel.ExecuteLoadItemsCommandNew(excuteParameter, false, false);
+
+            if (transferModel.TotalRows == 0)
+            {
+                btnAcceptAllTasks.IsVisible = false;
+                btnRejectAllTasks.IsVisible = false;
+                btnFailedAllTasks.IsVisible = false;
+            }
+            else
+            {
+                btnAcceptAllTasks.IsVisible = true;
+                btnRejectAllTasks.IsVisible = false;
+                btnFailedAllTasks.IsVisible = false;
             }
         }
 
-        private void btnRejected_Clicked(object sender, EventArgs e)
-        {
-            FillRejected();
-        }
+        #endregion
 
+        #region FillData
+        private void FillData()
+        {
+            ExcuteParameter excuteParameter = new ExcuteParameter();
+
+            excuteParameter.Type = "";
+            excuteParameter.Date = SharedClass.SelectedDate;
+
+            excuteParameter.PickupDeliveryTypeId = 3;
+            excuteParameter.PickupDeliveryCategoryId = 1;
+
+            if (SelectedTab == "New")
+            {
+                FillNew();
+            }
+            else if (SelectedTab == "CheckOut")
+            {
+                FillCheckOut();
+            }
+            else if (SelectedTab == "Done")
+            {
+                FillDone();
+            }
+            else if (SelectedTab == "CheckIn")
+            {
+                FillCheckIn();
+            }
+        }
+        #endregion
+
+        #region New
+        private void btnNew_Clicked(object sender, EventArgs e)
+        {
+            FillNew();
+        }
+        #endregion
+
+        #region CheckOut
+        private void btnCheckOut_Clicked(object sender, EventArgs e)
+        {
+            FillCheckOut();
+        }
+        #endregion
+
+        #region More
+        private async void btnMore_Clicked(object sender, EventArgs e)
+        {
+            if (InternalMenu.IsVisible == false)
+            {
+                InternalMenu.IsVisible = !InternalMenu.IsVisible;
+                InternalMenu.AnchorX = 0;
+                InternalMenu.AnchorY = 0;
+                var scaleAnimation = new Animation(f => InternalMenu.Scale = f, 0.5, 1, Easing.SinInOut);
+                var opacityAnimation = new Animation(f => InternalMenu.Opacity = f, 0.2, 1, Easing.SinInOut);
+                scaleAnimation.Commit(InternalMenu, "popupScaleAnimation", rate: 250, length: 250);
+                opacityAnimation.Commit(InternalMenu, "popupFadeAnimation", rate: 250, length: 250);
+            }
+            else
+            {
+                await Task.WhenAny(InternalMenu.FadeTo(0, 200, Easing.SinInOut));
+                InternalMenu.IsVisible = !InternalMenu.IsVisible;
+            }
+        }
+        #endregion
+
+        #region Done
+        private void btnDone_Clicked(object sender, EventArgs e)
+        {
+            FillDone();
+        }
+        #endregion
+
+        #region CheckIn
+        private void btnCheckIn_Clicked(object sender, EventArgs e)
+        {
+            FillCheckIn();
+        }
+        #endregion
+
+        #region btnAcceptTask_Clicked
+        private async void btnAcceptTask_Clicked(object sender, EventArgs e)
+        {
+            Loading.IsVisible = true;
+
+            PickupDelivery pickupDeliveryTemp = (PickupDelivery)((Button)sender).BindingContext;
+
+            PickupDelivery itemNew = await transferModel.Get(pickupDeliveryTemp.PickupDeliveryId);
+            itemNew.PickupDeliveryStatusId = 2;
+
+            itemNew = await transferModel.Edit(itemNew);
+
+            if (itemNew != null)
+            {
+                transferModel.RemoveItem(pickupDeliveryTemp);
+            }
+
+            ExcuteParameter excuteParameter = new ExcuteParameter();
+
+            excuteParameter.Type = "";
+            excuteParameter.Date = SharedClass.SelectedDate;
+
+            excuteParameter.PickupDeliveryTypeId = 3;
+            excuteParameter.PickupDeliveryCategoryId = 1;
+
+            await transferModel.GetCountAllNew(excuteParameter);
+
+            UpdateCountAll();
+
+            Loading.IsVisible = false;
+        }
+        #endregion
+
+        #region btnRejectTask_Clicked
+        private async void btnRejectTask_Clicked(object sender, EventArgs e)
+        {
+            Loading.IsVisible = true;
+
+            PickupDelivery pickupDeliveryTemp = (PickupDelivery)((Button)sender).BindingContext;
+
+            PickupDelivery itemNew = await transferModel.Get(pickupDeliveryTemp.PickupDeliveryId);
+            itemNew.PickupDeliveryStatusId = 5;
+
+            itemNew = await transferModel.Edit(itemNew);
+
+            if (itemNew != null)
+            {
+                transferModel.RemoveItem(pickupDeliveryTemp);
+            }
+
+            ExcuteParameter excuteParameter = new ExcuteParameter();
+
+            excuteParameter.Type = "";
+            excuteParameter.Date = SharedClass.SelectedDate;
+
+            excuteParameter.PickupDeliveryTypeId = 3;
+            excuteParameter.PickupDeliveryCategoryId = 1;
+
+            await transferModel.GetCountAllNew(excuteParameter);
+
+            UpdateCountAll();
+
+            Loading.IsVisible = false;
+        }
+        #endregion
     }
 }

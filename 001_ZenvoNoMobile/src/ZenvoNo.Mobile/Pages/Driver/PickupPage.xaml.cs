@@ -1,7 +1,0 @@
-using ZenvoNo.Mobile.PageModels;
-
-namespace ZenvoNo.Mobile.Pages.Driver;
-
-public partial class PickupPage : ContentPage
-{
-}
