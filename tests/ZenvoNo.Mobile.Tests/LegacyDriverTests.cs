@@ -114,6 +114,14 @@ public class LegacyDriverTests : AppSession
         Run("tap Click to continue", "scan SKY1002-1");
         Assert.Equal(3, StatusOf(2));
         Assert.IsType<PickupPage>(Ui.CurrentPage);
+        var order = Row("order", 104); // an accepted pickup whose reference holds a quote
+        order["OrderReference"] = "REF-1008\"1";
+        Session.Live.Store.Update("order", order);
+        var task = Row("pickupdelivery", 102);
+        task["PickupDeliveryStatusId"] = 2;
+        Session.Live.Store.Update("pickupdelivery", task);
+        Run("tap Pickup", "tap Orders", "tap Scan", "scan REF-1008\"1");
+        Assert.Equal(3, StatusOf(102));
     }
 
     [Fact]

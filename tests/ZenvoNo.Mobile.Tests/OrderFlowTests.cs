@@ -137,6 +137,10 @@ public class OrderFlowTests : AppSession
         Open("driver.delivery", "Delivery#1", "SKY2012-1");
         Assert.Contains("Collect the old phone in its box", Run("tap ScanButton", "type ReceiverEntry Hiba Mansour", "tap Save", "scan SKY2012-1"));
         Assert.Contains("Order Reference already exists", Run("scan REF-2002"));
+        var taken = Store.Get("order", 16); // a reference with a quote in it is found taken too
+        taken["OrderReference"] = "REF-2002\"B";
+        Store.Update("order", taken);
+        Assert.Contains("Order Reference already exists", Run("answer OK", "scan REF-2002\"B"));
         Assert.Contains("Refund Amount: 20.00  USD", Run("answer OK", "scan RET-7001"));
         Run("tap Confirm", "tap icon F0100", "tap Done", "draw 1,1 9,9", "tap Save Signature", "answer OK");
         Assert.Equal("RET-7001", (string)Store.Get("order", 60)["OrderReference"]);

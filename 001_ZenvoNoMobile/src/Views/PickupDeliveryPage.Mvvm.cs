@@ -35,12 +35,12 @@ namespace ZenvoNo.Mobile.Views
                 {
                     FontAttributes = FontAttributes.Bold
                 };
-                lblShipperName.SetBinding(Label.TextProperty, "ShipperName");
+                lblShipperName.SetBinding(Label.TextProperty, "[0].ShipperName");
                 Label lblShipperAddressCity = new Label()
                 {
                     FontAttributes = FontAttributes.Bold
                 };
-                lblShipperAddressCity.SetBinding(Label.TextProperty, "ShipperAddressCity");
+                lblShipperAddressCity.SetBinding(Label.TextProperty, "[0].ShipperAddressCity");
                 Label lblCount = new Label
                 {
                     TextColor = Color.Red,
@@ -74,7 +74,7 @@ namespace ZenvoNo.Mobile.Views
                 {
                     View = frame
                 };
-                viewCell.SetBinding(Element.ClassIdProperty, "ShipperId");
+                viewCell.SetBinding(Element.ClassIdProperty, "[0].ShipperId");
                 return viewCell;
             });
 
@@ -196,7 +196,7 @@ namespace ZenvoNo.Mobile.Views
                     ListViewItems.ItemsSource = _viewModel.PUDeliveriesPickupDeliveryItems;
                     break;
                 case 1:
-                    ListViewPickupDeliveryGroup.ItemsSource = _viewModel.PUDeliveriesPickupDeliveryItems.GroupBy(x => x.ShipperId);
+                    ListViewPickupDeliveryGroup.ItemsSource = _viewModel.PUDeliveriesPickupDeliveryItems.GroupBy(x => x.ShipperId).Select(x => x.ToList());
                     break;
             }
         }

@@ -218,7 +218,8 @@ namespace ZenvoNo.Mobile.Views
                 else
                 {
                     int OrderId = 0;
-                    var order = (await orderModel.Get("Label = \"" + ScannedCode + "\" ")).FirstOrDefault();
+                    var safeCode = Uri.EscapeDataString(ScannedCode.Replace("\\", "\\\\").Replace("\"", "\\\""));
+                    var order = (await orderModel.Get("Label = \"" + safeCode + "\" ")).FirstOrDefault();
                     if (order != null)
                     {
                         OrderId = order.OrderId;
@@ -240,7 +241,7 @@ namespace ZenvoNo.Mobile.Views
                     }
                     else
                     {
-                        var orders = await orderModel.Get("(ShipperReference == \"" + ScannedCode + "\" OR AlternateReference == \"" + ScannedCode + "\") AND Canceled == false");
+                        var orders = await orderModel.Get("(ShipperReference == \"" + safeCode + "\" OR AlternateReference == \"" + safeCode + "\") AND Canceled == false");
                         if (orders != null && orders.Count > 0)
                         {
                             if (SharedClass.OrderIdsShared != null && orders.Where(d => SharedClass.OrderIdsShared.Contains(d.OrderId)).Count() > 0)
@@ -251,7 +252,7 @@ namespace ZenvoNo.Mobile.Views
                     }
                     if (pickupDeliveries == null || pickupDeliveries.Count() == 0)
                     {
-                        var orders = await orderModel.Get(" (ShipperReference == \"" + ScannedCode + "\" OR Label == \"" + ScannedCode + "\" OR AlternateReference == \"" + ScannedCode + "\" OR OrderReference == \"" + ScannedCode + "\") AND Canceled == false");
+                        var orders = await orderModel.Get(" (ShipperReference == \"" + safeCode + "\" OR Label == \"" + safeCode + "\" OR AlternateReference == \"" + safeCode + "\" OR OrderReference == \"" + safeCode + "\") AND Canceled == false");
                         if (orders.Count() > 0)
                         {
                             pickupDeliveries = await pickupDeliveryModel.Get("OrderId = " + orders.FirstOrDefault().OrderId + " And EmployeeId=" + SharedClass.CurrentEmployee.EmployeeId);

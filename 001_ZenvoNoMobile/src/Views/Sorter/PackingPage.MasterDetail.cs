@@ -432,6 +432,8 @@ namespace ZenvoNo.Mobile.Views.Sorter
 
                 (ViewOrderDetails.BindingContext as OrderCore).Confirmed = true;
 
+                Store.Sp.CreateOrderByUser(new EntityUpdateOneArgs(ViewOrderDetails.BindingContext as OrderCore));
+
                 ExistsControlTransfer = false;
 
                 this.Data<Customer>(null);
