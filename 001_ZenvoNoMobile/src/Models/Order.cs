@@ -33,7 +33,7 @@ public class OrderModel
             }
             else
             {
-                response = await httpClient.GetAsync("order" + "/listwhere/" + expression);
+                response = await httpClient.GetAsync("order" + "/listwhere/" + Uri.EscapeDataString(expression));
             }
 
             var result = response.Content.ReadAsStringAsync().Result;

@@ -775,7 +775,7 @@ public partial class OrderDetailPageModel : ObservableObject
 
                         if (returnOrder != null)
                         {
-                            var safeReference = Uri.EscapeDataString(reference?.Replace("\\", "\\\\").Replace("\"", "\\\"") ?? "");
+                            var safeReference = reference?.Replace("\\", "\\\\").Replace("\"", "\\\"");
                             var existingOrders = await orderModel.Get($"ClientId={order.ClientId} && OrderReference=\"{safeReference}\"");
 
                             if (existingOrders != null && existingOrders.Count > 0)

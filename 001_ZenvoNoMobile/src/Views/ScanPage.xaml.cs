@@ -218,7 +218,7 @@ namespace ZenvoNo.Mobile.Views
                 else
                 {
                     int OrderId = 0;
-                    var safeCode = Uri.EscapeDataString(ScannedCode.Replace("\\", "\\\\").Replace("\"", "\\\""));
+                    var safeCode = ScannedCode.Replace("\\", "\\\\").Replace("\"", "\\\"");
                     var order = (await orderModel.Get("Label = \"" + safeCode + "\" ")).FirstOrDefault();
                     if (order != null)
                     {
